@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// All dragon title rows.
+/// </summary>
+public class DragonTitleDataBase : ScriptableObject {
+    public DragonTitleData[] _dataTable;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// All enemy prefab entries.
+/// </summary>
+public class EnemyList : ScriptableObject
+{
+	public Enemy[] _allEnemys;
+}

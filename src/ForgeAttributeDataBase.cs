@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Forge attribute rows.
+/// </summary>
+public class ForgeAttributeDataBase : ScriptableObject {
+    public ForgeAttributeData[] dataTable;
+}

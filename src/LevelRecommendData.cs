@@ -1,0 +1,28 @@
+using UnityEngine;
+
+/// <summary>
+/// Recommended gear, with scores, and skill upgrade for a level.
+/// </summary>
+[System.Serializable]
+public class LevelRecommendData
+{
+    public string _levelId;
+
+    public string _recommendWeaponId;
+    public int  _weaponScore;
+
+    public string _recommendArmorArm;
+    public string _recommendArmorBreast;
+    public string _recommendArmorLeg;
+    public string _recommendArmorShoulder;
+    public string _recommendArmorHead;
+    public int _armorScore;
+
+    public string _recommendSkillUpgradeId;
+    public int  _skillIndex;
+}
+
+public class LevelRecommendDataBase : ScriptableObject
+{
+    public LevelRecommendData[] _dataTable;
+}
