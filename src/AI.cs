@@ -337,8 +337,8 @@ public class AI : MonoBehaviour
         if (CombatController._inPause) return;
         if (TargetTransform)
         {
-            // DEATHFACEUP counts as dead even while IsAlive is still true.
-            if (!TargetActor.IsAlive || TargetActor.CurrentState == (int)PlayerCharacter.STATE.DEATHFACEUP)
+            // STATE_DIE counts as dead even while IsAlive is still true.
+            if (!TargetActor.IsAlive || TargetActor.CurrentState == (int)EW_STATE_LIST.STATE_DIE)
             {
                 RemoveThreatTarget(TargetActor);
             }
@@ -626,8 +626,8 @@ public class AI : MonoBehaviour
     //
     public void CommandEvent(COMMAND_TYPE cmt, object param1)
     {
-        // While the owner holds HOLD, all AI input is dropped.
-        if (_owner == null || _owner.HasActionSwitchFlag((int)STATE_MASK.HOLD)) return;
+        // While the owner has NO_AI, all AI input is dropped.
+        if (_owner == null || _owner.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.NO_AI)) return;
         switch (cmt)
         {
             case COMMAND_TYPE.STICK_PRESS:

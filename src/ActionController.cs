@@ -3539,7 +3539,7 @@ public class ActionController :IObjectEW
 
         if (NetworkManager.Instance.IsPVPEnabled && Networkcontroller != null )
         {
-            if (PvPManager.Instance.PvPGameMode == EWPvPGameMode.NORMAL_MODE)
+            if (PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_1VS1)
             {
                 if (!CombatController.Instance.IsLevelStart)
                 {

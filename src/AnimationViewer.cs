@@ -459,7 +459,7 @@ public class AnimationViewer : MonoBehaviour
 		_currentEventParam = eventParam;
 		_currentEventType = eventType;
 		PlayerSimple playerSimple = null;
-		if(_owner.HasActionSwitchFlag(ActionSwitchFlag.NOTIFY_STATECODE_TO_OTHER_PLAYER) && _owner.IsMine)
+		if(_owner.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED) && _owner.IsMine)
 		{
 			playerSimple = _owner.GetComponent<PlayerSimple>();
 			if (playerSimple == null)
@@ -519,9 +519,9 @@ public class AnimationViewer : MonoBehaviour
 				_currentAni = "idle";
 			}
 
-			if( null != _owner && _owner.HasActionSwitchFlag(ActionSwitchFlag.ACCELERATE_NETWORKPLAYER))
+			if( null != _owner && _owner.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ANGRY))
 			{
-				// Network-accelerated owners run 25% faster, e.g. base 1.0, percent 1 and scale
+				// Owners in IN_ANGRY run 25% faster, e.g. base 1.0, percent 1 and scale
 				// 0.8 give 0.8, then 1.0.
 				_curSpeed = _curSpeedMax = _aniSpeed[_currentAniCode] * percent * _aniSpeedScale * 1.25f;
 			}

@@ -119,13 +119,13 @@ public class Arrow : MonoBehaviour
 		//玩家类型处理
 		if (_type == ARROW_TYPE.PLAYER_INDICATOR)
 		{
-			if(_ac != null && _ac.CurrentState != (int)EW_ACTION.DISPLAY)
+			if(_ac != null && _ac.CurrentState != (int)EW_STATE_LIST.STATE_DIE)
 			{
 				//如果是起龙、竞技场、联网玩家的话，计算所在位置并且显示
 				if (CombatController.Instance.IsDragonLevel() ||CombatController.Instance.IsArenaLevel() || NetworkManager.Instance.IsPVPEnabled)
 				{
 					Vector3 worldPosition = _anchor.position;
-					if (GameManager.Instance.SelectedGameMode == GameMode.CO_OP)
+					if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.Multiplay)
 					{
 						worldPosition += new Vector3(0,1,0);
 					}
@@ -143,7 +143,7 @@ public class Arrow : MonoBehaviour
            			point.z = _depth;
 					_transform.position = _uiCamera.ViewportToWorldPoint(point);
 					
-					if (GameManager.Instance.SelectedGameMode == GameMode.CO_OP)
+					if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.Multiplay)
 					{
 						if (CombatController.Instance.ShowPlayerIndicator)
 						{
@@ -281,7 +281,7 @@ public class Arrow : MonoBehaviour
 			
 			if (!_isDoor)
 			{
-				if (_type != ARROW_TYPE.ENEMY_INDICATOR)
+				if (_type != ARROW_TYPE.NORMAL)
 					rotation += 180;
 				_zero.z = rotation;
 				_transform.rotation = Quaternion.Euler(_zero);

@@ -91,8 +91,8 @@ public class AttackBase : IObjectEW
 	[HideInInspector] public int DamageSet
     {
         // If the array is missing or the step is out of range, this falls back to
-        // SUBSTANTIVE_ATTACK.
-        get { return (_damageSetEnabled != null && CurrentPoint < _damageSetEnabled.Length && CurrentPoint >= 0) ? _damageSetEnabled[CurrentPoint]._damageSet : (int)EW_PLAYER_ATTACK_FACTOR.SUBSTANTIVE_ATTACK; }
+        // damage set 2 (physical).
+        get { return (_damageSetEnabled != null && CurrentPoint < _damageSetEnabled.Length && CurrentPoint >= 0) ? _damageSetEnabled[CurrentPoint]._damageSet : 2; }
     }
 
     //普通攻击阶段
@@ -244,7 +244,7 @@ public class AttackBase : IObjectEW
     /// </param>
     public void InitStateAni(ref EW_State_code [] stateCode, ref AnimationViewer aniViewer)
 	{
-		int stateIndex = (int)ObjectStateDefine.ACTION_ATTACK;
+		int stateIndex = (int)EW_STATE_LIST.STATE_ATTACK;
 		
 		// Clip codes are looked up from the viewer once and reused on later calls.
 		if (null != _aniCode && _aniCode.Length > 0)

@@ -104,16 +104,16 @@ public class AttackRegionSys : MonoBehaviour {
 				{
                     ActionController attack = item as ActionController;
 					// Actors that cannot move or cannot be hurt get no dot and no damage credit.
-					if (attack.HasActionSwitchFlag(ActionController.ACTION_SWITCH_FLAG.CANT_MOVE) || attack.HasActionSwitchFlag(ActionController.ACTION_SWITCH_FLAG.CAN_NOT_HURT))
+					if (attack.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE) || attack.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD))
 					{
 						continue;
 					}
 
     				attack.AddDot(ehdt, dotTime, dotValue);
                     attack.DamageFromWho(dotValue, ac);
-                    // Only SIMPLE_OBJECT actors with network sync forward the dot to other peers.
+                    // Only RPC_ENABLED actors with network sync forward the dot to other peers.
                     // The hit type goes out as an int in the RPC payload.
-                    if (attack.HasActionSwitchFlag(ActionController.ACTION_SWITCH_FLAG.SIMPLE_OBJECT) && attack.IsNetworkSyncEnabled)
+                    if (attack.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED) && attack.IsNetworkSyncEnabled)
                     {
                         if(VALMELORNetworkManager.UsingVALMELOR)
                         {

@@ -217,7 +217,7 @@ public class Attacker : EquipBase
         {
             num += (num * (this.Owner.Hit_Params[3] + ComboCounter.Instance.CurrentCriDamIncrease));
             beCriticalHit = true;
-            if(this.Owner.HasActionSwitchFlag(EW_ACTION_SWITCH_LIST.ADD_MP_WHEN_CRIT))
+            if(this.Owner.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SPECIAL_EQUIP))
             {
                 this.Owner.OnHandleSepcialEquipmentSkill(EQUIPMENT_SKILL_TYPE.EXTRA_RECOVER_MP_CRITIAL);
             }
@@ -238,9 +238,9 @@ public class Attacker : EquipBase
             message = message + "-----------------------------------------------------------------------\n\n";
             Debug.Log(message);
         }
-        if(this.Owner.HasActionSwitchFlag(EW_ACTION_SWITCH_LIST.DIE))
+        if(this.Owner.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_SAIYAJIN))
         {
-            // With the DIE flag set, damage becomes ten times the target's Hit_Params[0] plus one,
+            // With IN_SUPER_SAIYAJIN set, damage becomes ten times the target's Hit_Params[0] plus one,
             // which overrides everything above.
             damageTotal = (ac.Hit_Params[0] * 10f) + 1f;
         }
@@ -422,7 +422,7 @@ public class Attacker : EquipBase
         {
             if(isCriticalHit)
             {
-                CameraController.Inst().SetCameraAnimation(EW_SHAKETYPE.VIBRATION);
+                CameraController.Inst().SetCameraAnimation(0);
 
                 if (objT == EW_OBJECT_TYPE.OBJ_ENEMY && _owner.IsMine )
                 {                   

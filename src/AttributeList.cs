@@ -1,12 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds one float per EW_HIT_PARAMS slot. The array length is MAX_NUM_PARAMS.
+/// Holds one float per EW_HIT_PARAMS slot. The array length is MAX.
 /// </summary>
 public class AttributeList : ScriptableObject 
 {
 	
-	public float[] _attribute = new float[(int)EW_HIT_PARAMS.MAX_NUM_PARAMS];
+	public float[] _attribute = new float[(int)EW_HIT_PARAMS.MAX];
 	
 	public EnemyData Data
 	{
@@ -26,19 +26,19 @@ public class AttributeList : ScriptableObject
 	{
 		_data = data;
 		
-		_attribute[(int)EW_HIT_PARAMS.HP] = data._hp;
+		_attribute[(int)EW_HIT_PARAMS.HITPOINT] = data._hp;
 		
-		_attribute[(int)EW_HIT_PARAMS.SPEED_MOVE] = data._runSpeed;
+		_attribute[(int)EW_HIT_PARAMS.RUNSPEED] = data._runSpeed;
 		
 		// Crit values are stored as percentages and kept as fractions: 25 becomes 0.25.
-		_attribute[(int)EW_HIT_PARAMS.CRIT_RATE] = data._critRate/100.0f;
-		_attribute[(int)EW_HIT_PARAMS.CRIT_DAMAGE] = data._critDamage/100.0f;
+		_attribute[(int)EW_HIT_PARAMS.CRITICAL_STRIKE_CHANCE] = data._critRate/100.0f;
+		_attribute[(int)EW_HIT_PARAMS.CRITICAL_STRIKE_DAMAGE] = data._critDamage/100.0f;
 		
-		_attribute[(int)EW_HIT_PARAMS.DAMAGE_MULTIPLIER] = data._attack;
+		_attribute[(int)EW_HIT_PARAMS.PHYSICAL_DAMAGE] = data._attack;
 		
-		_attribute[(int)EW_HIT_PARAMS.ARMOR] =data._armor;
+		_attribute[(int)EW_HIT_PARAMS.PHYSICAL_RESIST] =data._armor;
 		
-		_attribute[(int)EW_HIT_PARAMS.THRESHOLD] = data._threshold;
+		_attribute[(int)EW_HIT_PARAMS.THRESHOLD_MAX] = data._threshold;
 		
 		_attribute[(int)EW_HIT_PARAMS.POISON_RESIST] =data._posionResist;
 		_attribute[(int)EW_HIT_PARAMS.POISON_DAMAGE] = data._posionDamage;
@@ -49,6 +49,6 @@ public class AttributeList : ScriptableObject
 		_attribute[(int)EW_HIT_PARAMS.FIRE_RESIST] = data._fireResist;
 		_attribute[(int)EW_HIT_PARAMS.FIRE_DAMAGE] = data._fireDamage;
         // exp
-        _attribute[(int)EW_HIT_PARAMS.EXP] = data._exp;
+        _attribute[(int)EW_HIT_PARAMS.EXP_ADD] = data._exp;
 	}
 }

@@ -134,12 +134,12 @@ public class AutoDefense : DefenseBase
             // Each new block starts with a zero hit count and a full parry timer.
             _attackReceived = 0;
             _parryTime = _parryTimeMax;
-            _owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.BLOCKINPUT);
-            _owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.STRUNG);
-            _owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.HITBACKCONTINUE);
-			_owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.GOD);
+            _owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_DEFENCE);
+            _owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE);
+            _owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+			_owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK);
             // Incoming damage is scaled by _damageScale while blocking. DISABLE puts it back to 1.
-            _owner.Hit_Params[(int)HitParameter.ATTACK_FIX] = _damageScale;
+            _owner.Hit_Params[(int)EW_HIT_PARAMS.DAMAGE_SCALE] = _damageScale;
 			
 			// Set by BlockTarget on a FORCE_BACK hit. The PREPARE flags stay set, and the step
 			// jumps straight to the counter.
@@ -156,17 +156,17 @@ public class AutoDefense : DefenseBase
         }
 		else if (_defenseStep == EW_DEFENCE_ACTION.PARRYATT || _defenseStep == EW_DEFENCE_ACTION.PARRYATT1)
         {
-            _owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.ATTACKINPUT);
+            _owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
             _aniViewer.OnChangeState(_aniCode[GetCodeIdx(eda)], true);
             _inBlock = false;
             _inBlockBullet = false;
 			_owner.thisTransform.forward = _inBlockDirection;
-			// The counter is fired with ATTACK_FIX at 0. The previous value is then restored, so
+			// The counter is fired with DAMAGE_SCALE at 0. The previous value is then restored, so
 			// hits taken during the counter still use the block scale.
-			float parryAttDamage = _owner.Hit_Params[(int)HitParameter.ATTACK_FIX];
-			_owner.Hit_Params[(int)HitParameter.ATTACK_FIX] = 0;
+			float parryAttDamage = _owner.Hit_Params[(int)EW_HIT_PARAMS.DAMAGE_SCALE];
+			_owner.Hit_Params[(int)EW_HIT_PARAMS.DAMAGE_SCALE] = 0;
 			_owner.FireRangeDamage(360f, EW_HIT_TYPE.PARRYATT, _parryAttRange);
-            _owner.Hit_Params[(int)HitParameter.ATTACK_FIX] = parryAttDamage;
+            _owner.Hit_Params[(int)EW_HIT_PARAMS.DAMAGE_SCALE] = parryAttDamage;
             _parryAttIsOver = false;
 			_owner.DefenseIsPress = false;
         }
@@ -174,7 +174,7 @@ public class AutoDefense : DefenseBase
         {
 			if (_defenseStep == EW_DEFENCE_ACTION.RELEASE)
 			{
-				_owner.ClearActionSwitchFlag(EW_ACTION_BITINDEX.BLOCKINPUT);
+				_owner.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_DEFENCE);
 				_aniViewer.OnChangeState(_aniCode[GetCodeIdx(_defenseStep)]);
 				_owner.DefenseIsPress = false;
 			}
@@ -191,12 +191,12 @@ public class AutoDefense : DefenseBase
 		else
 		{
             // Clears every flag that PREPARE and PARRYATT set, so DISABLE is the only full exit.
-            _owner.ClearActionSwitchFlag(EW_ACTION_BITINDEX.STRUNG);
-            _owner.ClearActionSwitchFlag(EW_ACTION_BITINDEX.BLOCKINPUT);
-			_owner.ClearActionSwitchFlag(EW_ACTION_BITINDEX.HITBACKCONTINUE);
-			_owner.ClearActionSwitchFlag(EW_ACTION_BITINDEX.GOD);
-            _owner.ClearActionSwitchFlag(EW_ACTION_BITINDEX.ATTACKINPUT);
-			_owner.Hit_Params[(int)HitParameter.ATTACK_FIX] = 1f;
+            _owner.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE);
+            _owner.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_DEFENCE);
+			_owner.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+			_owner.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK);
+            _owner.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
+			_owner.Hit_Params[(int)EW_HIT_PARAMS.DAMAGE_SCALE] = 1f;
 			_owner.DefenseIsPress = false;
 		}
     }
@@ -305,7 +305,7 @@ public class AutoDefense : DefenseBase
 
     public override void InitStateAni(ref EW_State_code[] stateCode, ref AnimationViewer aniViewer)
     {
-        int stateIndex = (int)ObjectStateDefine.DEFENSE;
+        int stateIndex = (int)EW_STATE_LIST.STATE_DEFENCE;
 		
 		// Unlike the attack and charge classes, any non-null cache is reused, even an empty one.
 		if (null != _aniCode)

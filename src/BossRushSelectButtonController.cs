@@ -167,7 +167,7 @@ public class BossRushSelectButtonController : MonoBehaviour {
 			
 			_numberText.Color = _oldColor;
 		}
-		else if(state == BossRushButtonState.E_BRBS_UNLOCKED)
+		else if(state == BossRushButtonState.E_BRBS_FINISH)
 		{
 			_icon.Hide(false);
 			_button.controlIsEnabled = true;

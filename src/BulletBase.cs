@@ -396,7 +396,7 @@ public class BulletBase : IObjectEW
 	{					
 		for (int i = 0; i < bt._bulletEffect.Length; i++)
 		{
-			if (bt._bulletEffect[i]._particleType == EW_BULLET_PARTICLE_TYPE.NORMAL || 
+			if (bt._bulletEffect[i]._particleType == EW_BULLET_PARTICLE_TYPE.HEAD || 
 				bt._bulletEffect[i]._particleType == EW_BULLET_PARTICLE_TYPE.TRAIL)
 			{
 				ParticleManager.Instance.StopParticle(bt._bulletEffect[i]._particleID, 0.1f);
@@ -678,7 +678,7 @@ public class BulletBase : IObjectEW
 				  
 			for (int j = 0; j < bullet._bulletEffect.Length; j++)
 			{
-				if (bullet._bulletEffect[j]._particleType == EW_BULLET_PARTICLE_TYPE.NORMAL || 
+				if (bullet._bulletEffect[j]._particleType == EW_BULLET_PARTICLE_TYPE.HEAD || 
 					bullet._bulletEffect[j]._particleType == EW_BULLET_PARTICLE_TYPE.TRAIL ||
 					bullet._bulletEffect[j]._particleType == EW_BULLET_PARTICLE_TYPE.NOANCHOR)
 				{			

@@ -104,7 +104,7 @@ public class BulletWeb : BulletBase {
 		{					
 			for (int i = 0; i < _bulletEffect.Length; i++)
 			{
-				if (_bulletEffect[i]._particleType == EW_BULLET_PARTICLE_TYPE.NORMAL || 
+				if (_bulletEffect[i]._particleType == EW_BULLET_PARTICLE_TYPE.HEAD || 
 					_bulletEffect[i]._particleType == EW_BULLET_PARTICLE_TYPE.TRAIL)
 				{
 					ParticleManager.Instance.StopParticle(_bulletEffect[i]._particleID, 0.1f);

@@ -78,8 +78,8 @@ public class ChargeBase : IObjectEW
     public int DamageSet
     {
         // Indexed by level directly, so element 0 is never read. Level 0, or a level past the
-        // array, falls back to SUBSTANTIVE_ATTACK.
-        get { return CurrentChargingLv < _damageSetEnabled.Length && CurrentChargingLv >= 1 ? _damageSetEnabled[CurrentChargingLv]._damageSet : (int)EW_PLAYER_ATTACK_FACTOR.SUBSTANTIVE_ATTACK; }
+        // array, falls back to damage set 2 (physical).
+        get { return CurrentChargingLv < _damageSetEnabled.Length && CurrentChargingLv >= 1 ? _damageSetEnabled[CurrentChargingLv]._damageSet : 2; }
     }
 
     float _rageCost;
@@ -253,7 +253,7 @@ public class ChargeBase : IObjectEW
     /// </param>
     public void InitStateAni(ref EW_State_code[] stateCode, ref AnimationViewer aniViewer)
 	{
-		int stateIndex = (int)ObjectStateDefine.ACTION_CHARGE;
+		int stateIndex = (int)EW_STATE_LIST.STATE_CHARGE;
 		
 		if (_aniCode != null && _aniCode.Length > 0)
 		{
@@ -353,24 +353,24 @@ public class ChargeBase : IObjectEW
         _chargeStep = eca;
         if (_chargeStep == EW_CHARGE_ACTION.PREPARE)
         {
-            _owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.CHARGEINPUT);
+            _owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_CHARGE);
             // In PVP, PREPARE does not open attack input.
             if (!NetworkManager.Instance.IsPVPEnabled)
             {
-                _owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.ATTACKINPUT);
+                _owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
             }
-            _owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.STRUNG);
-            _owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.HITBACKCONTINUE);
-			_owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.GOD);
+            _owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE);
+            _owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+			_owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK);
             _aniViewer.OnChangeState(_aniCode[AniCodeIdx]);
         }
         else if (_chargeStep == EW_CHARGE_ACTION.CHARGING)
         {
 			if (!NetworkManager.Instance.IsPVPEnabled)
 			{
-				_owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.ATTACKINPUT);
+				_owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
 			}
-            _owner.ClearActionSwitchFlag(EW_ACTION_BITINDEX.HITBACKCONTINUE);
+            _owner.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
             SoundManager.Instance.PlaySoundEffect("charging_loop", true);
             CameraController.Inst().StopPreserveEffect();
             CameraController.Inst().StartPreserveEffect();
@@ -408,9 +408,9 @@ public class ChargeBase : IObjectEW
         else if (_chargeStep == EW_CHARGE_ACTION.RELEASE)
         {
             // Rage is spent on release, not on start, unless an infinite flag is set.
-            if (!_owner.HasActionSwitchFlag(EW_ACTION_BITINDEX.INFINIT_SKILL_CHARGE) &&
-                !_owner.HasActionSwitchFlag(EW_ACTION_BITINDEX.INFINIT_SKILL) &&
-                !_owner.HasActionSwitchFlag(EW_ACTION_BITINDEX.INFINIT_ENERGY))
+            if (!_owner.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.NO_COST_WITH_SKILL) &&
+                !_owner.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.NO_COST_WITH_SKILL) &&
+                !_owner.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_SAIYAJIN2))
             {
                 _owner.PowerPoint -= CurrentRageCost;
             }
@@ -420,8 +420,8 @@ public class ChargeBase : IObjectEW
             SoundManager.Instance.StopSoundEffect("charging_loop");
 
             StopAllChargingParticleEffect();
-            _owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.ATTACKINPUT);
-            _owner.SetActionSwitchFlag(EW_ACTION_BITINDEX.HITBACKCONTINUE);
+            _owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
+            _owner.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
 
             _aniViewer.OnChangeState(_aniCode[AniCodeIdx]);
         }
@@ -450,7 +450,7 @@ public class ChargeBase : IObjectEW
         {
             // Once the timer runs out, attack input is cleared every frame.
             _currentGodTimer = 0;
-			_owner.ClearActionSwitchFlag(EW_ACTION_BITINDEX.ATTACKINPUT);
+			_owner.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
         }
 
         switch(_chargeStep)
@@ -577,8 +577,8 @@ public class ChargeBase : IObjectEW
     {
         // The infinite flags make the cost 0 for this check.
         pCost = CurrentRageCost;
-        if(_owner.HasActionSwitchFlag(EW_ACTION_BITINDEX.INFINIT_SKILL_CHARGE) ||
-            _owner.HasActionSwitchFlag(EW_ACTION_BITINDEX.INFINIT_ENERGY))
+        if(_owner.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.NO_COST_WITH_SKILL) ||
+            _owner.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_SAIYAJIN2))
         {
             pCost = 0;
         }

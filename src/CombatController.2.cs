@@ -284,7 +284,7 @@ public partial class CombatController : MonoBehaviour
 		this._levelUpObj = null;
 		this._killButNotDieCount = 0;
 		this._isShowTimeUpWindow = false;
-		if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.SINGLE)
+		if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay)
 		{
 			// The charge-skill unlock check runs only once, on this one stage, and only while the
 			// skill is still locked.
@@ -402,7 +402,7 @@ public partial class CombatController : MonoBehaviour
 		}
 		this._buttonInput.ConnectionFunction(new ButtonInput.ButtonPress(this.HandlePowerButton));
 		GameManager.Instance.ResetScoreCounter();
-		if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.SINGLE)
+		if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay)
 		{
 			CombatController.BULLET_RANDOM_SEED = Time.realtimeSinceStartup;
 		}
@@ -456,7 +456,7 @@ public partial class CombatController : MonoBehaviour
 				BossRushTimerController.Instance.ShouldRun = true;
 			}
 		}
-		else if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PVP_CHOICE.FURY_MODE)
+		else if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_1VS1)
 		{
 			GameObject gameObject2 = GameObject.Find("pvptimer");
 			if (gameObject2)
@@ -501,6 +501,40 @@ public partial class CombatController : MonoBehaviour
 		if (GamepadInstructionController.Instance != null)
 		{
 			GamepadInstructionController.Instance.Show(false);
+		}
+		yield break;
+	}
+
+	/// <summary>
+	/// After the delay the mission text prefab is shown for showTime seconds. A finished mission
+	/// then hands on to its result: the summary (the co-op one in multiplayer) on success, the
+	/// failure popup otherwise.
+	/// </summary>
+	private IEnumerator DelayPlayerAnimation(float delay, float showTime, GameObject misssionTextPrefab, CombatController.MissionState state)
+	{
+		yield return new WaitForSeconds(delay);
+		if (misssionTextPrefab != null)
+		{
+			this._misssionObj = (UnityEngine.Object.Instantiate(misssionTextPrefab) as GameObject);
+			yield return new WaitForSeconds(showTime);
+			UnityEngine.Object.Destroy(this._misssionObj);
+			this._misssionObj = null;
+		}
+		if (state == CombatController.MissionState.success)
+		{
+			bool isMultiplayer = VALMELORNetworkManager.UsingVALMELOR ? VALMELORNetworkManager.Instance.IsMultiplayerMode : NetworkManager.Instance.IsMultiplayerEnabled;
+			if (isMultiplayer)
+			{
+				MultiSummaryController.Instance.ShowVictory();
+			}
+			else
+			{
+				this.ShowVictory();
+			}
+		}
+		else if (state == CombatController.MissionState.fail)
+		{
+			this.ShowFail();
 		}
 		yield break;
 	}
@@ -702,7 +736,7 @@ public partial class CombatController : MonoBehaviour
 		cancelButton._text = LanguageTextManager.GetString("IDS_BUTTON_NO");
 		cancelButton.script = this;
 		cancelButton._method = "DoClosePopup";
-		List<ButtonConfig> list = null;
+		ButtonConfig list = null;
 		PopupManager.Instance.ShowPopup(string.Empty, LanguageTextManager.GetString("IDS_POPUP_BU_HC_ANDROID"), string.Empty, string.Empty, null, okButton, null, cancelButton, list);
 	}
 
@@ -804,7 +838,7 @@ public partial class CombatController : MonoBehaviour
 		Mechanism componentInChildren = me.gameObject.GetComponentInChildren<Mechanism>();
 		// A cure mechanism heals the toucher and then goes to sleep. Every other kind is activated
 		// on enter.
-		if (state == TRIGGER_STATE.TRIGGER)
+		if (state == TRIGGER_STATE.ENTER)
 		{
 			if (componentInChildren.MType == Mechanism.MechanismType.CURE)
 			{

@@ -583,7 +583,7 @@ public partial class CombatController : MonoBehaviour {
 			}
 			BossRushTimerController.Instance.startTimer( _arenaWaveTimeLimitedArr[_nextWaveId] );
 			BossRushTimerController.Instance.show();
-			ChangeCameraState(EW_CAMERA_TYPE.FOCUS_OBJ, CAMERA_PRIORITY.ABOVE_NORMAL, "cameraFocus_spawn", "OnLookAtAndHandleSpawnEnemy");
+			ChangeCameraState(EW_CAMERA_TYPE.FOCUS_OBJ, 2, "cameraFocus_spawn", "OnLookAtAndHandleSpawnEnemy");
 			StartCoroutine( OnDelayHandleSpawnWaveEnemys() );
 		}
 		else
@@ -601,7 +601,7 @@ public partial class CombatController : MonoBehaviour {
 			}
 			BossRushTimerController.Instance.startTimer( _arenaWaveTimeLimitedArr[_nextWaveId] );
 			BossRushTimerController.Instance.show();
-			ChangeCameraState(EW_CAMERA_TYPE.FOCUS_OBJ, CAMERA_PRIORITY.ABOVE_NORMAL, "cameraFocus_spawn", "OnLookAtAndHandleSpawnEnemy");
+			ChangeCameraState(EW_CAMERA_TYPE.FOCUS_OBJ, 2, "cameraFocus_spawn", "OnLookAtAndHandleSpawnEnemy");
 			StartCoroutine( OnDelayHandleSpawnWaveEnemys() );
 		}
 	}
@@ -782,7 +782,7 @@ public partial class CombatController : MonoBehaviour {
 				else if ( _nextWaveId == 3 )
 				{
 					_dragonNomalEnemy = false;
-					ChangeCameraState(EW_CAMERA_TYPE.THE_3RD_ROLE_VIEW, CAMERA_PRIORITY.ABOVE_NORMAL, null);
+					ChangeCameraState(EW_CAMERA_TYPE.THE_3RD_ROLE_VIEW, 2, null);
 					
 					GameObject.FindGameObjectWithTag("dragon").SendMessage("Land");
 					
@@ -794,13 +794,126 @@ public partial class CombatController : MonoBehaviour {
 				else if ( _nextWaveId == 5)
 				{
 					_dragonNomalEnemy = false;
-					ChangeCameraState(EW_CAMERA_TYPE.THE_3RD_ROLE_VIEW, CAMERA_PRIORITY.ABOVE_NORMAL, null);
+					ChangeCameraState(EW_CAMERA_TYPE.THE_3RD_ROLE_VIEW, 2, null);
 					GameObject.FindGameObjectWithTag("dragon").SendMessage("Land");
 				}
 			}
 		}
 	}
 
+	/// <summary>
+	/// Drives the level while it runs: the back key, the level-up banner and the charge unlock tip,
+	/// the block tutorial's button lock, the timers, the wave rule, the boss rush time-up window
+	/// and, in solo play or on the host, the win once the last wave is cleared.
+	/// </summary>
+	void Update()
+	{
+		updateInput();
+		
+		if( !_isLevelStart || _isOver )
+		{
+			return;
+		}
+		
+		if( _showLevelUpEffect )
+		{
+			_showLevelUpEffect = false;
+			DoLevelUpEffect();
+		}
+		if( _showChargeUnlock )
+		{
+			_showChargeUnlock = false;
+			CheckSkillState();
+			DoShowChargeUnlockTip();
+		}
+		CheckTutorialBlock();
+		
+		// A running timer counts down to zero, where HandleTimer takes over.
+		if( !_pauseTimer )
+		{
+			for( int i = 0; i < _timers.Length; i++ )
+			{
+				if( _timers[i] <= 0 )
+				{
+					continue;
+				}
+				_timers[i] -= Time.deltaTime;
+				if( _timers[i] <= 0 )
+				{
+					_timers[i] = 0;
+					HandleTimer( (EW_Timer)i );
+				}
+				else
+				{
+					UpdateTimerHUD( (EW_Timer)i );
+				}
+			}
+			if( _isOver )
+			{
+				return;
+			}
+		}
+		
+		if( _nextWaveWaitingTime >= 0 )
+		{
+			_nextWaveWaitingTime -= Time.deltaTime;
+		}
+		
+		// Dragon waves follow the dragon (SpawnDragonWaveEnemys, DragonWaveClear), not the triggers.
+		if( !IsDragonLevel() )
+		{
+			RunSpawnEnemyRule();
+		}
+		
+		if( IsArenaLevel() )
+		{
+			if( BossRushTimerController.Instance.isFinish() )
+			{
+				showTimeUpWindow();
+			}
+			// The extra time is paid, here or by the other player: the round goes on.
+			if( _isShowTimeUpWindow && _isAddBossRushTime )
+			{
+				doAddBossRushTime();
+			}
+		}
+		
+		// A duel ends by rounds (PlayerDeadNotification, roundTimeUp, onNextRound).
+		if( NetworkManager.Instance.IsPVPEnabled )
+		{
+			return;
+		}
+		
+		// Only the spawning side counts the enemies, so it decides the win and tells the others.
+		bool isJudge;
+		if( VALMELORNetworkManager.UsingVALMELOR )
+		{
+			isJudge = !VALMELORNetworkManager.Instance.IsMultiplayerMode || VALMELORNetworkManager.Instance.IsServer;
+		}
+		else
+		{
+			isJudge = !NetworkManager.Instance.IsMultiplayerEnabled || NetworkManager.Instance._isServer;
+		}
+		
+		int lastWaveId = _map._waveGroup.Length;
+		if( IsArenaLevel() )
+		{
+			lastWaveId = ArenaWavesMaxCount;
+		}
+		else if( IsDragonLevel() )
+		{
+			lastWaveId = 5;	// after the fourth wave the dragon lands for the last time (DragonWaveClear)
+		}
+		// Bosses are not in _curWaveEnemyCount and a wave's enemies appear up to 3 s after it is
+		// spawned, so the level is won once every wave is out, none is counted, none is alive and
+		// those 3 s have passed.
+		if( isJudge && _nextWaveId >= lastWaveId && _curWaveEnemyCount == 0 && _enemys.Count == 0
+			&& Time.realtimeSinceStartup - _lastWaveTime > 3.0f )
+		{
+			MissionFinished( true, true );
+		}
+	}
+	
 // state
 	private void RunSpawnEnemyRule()
 	{
@@ -927,7 +1040,7 @@ public partial class CombatController : MonoBehaviour {
 	{
 		_isShowTimeUpWindow = false;
 		
-		_playerController.ClearActionSwitchFlag(IWarriorAction.BROADCAST_PAIR);
+		_playerController.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ACCEPT_INPUT);
 		
 		Logger.log(LOG_TYPE.Normal,"doAddBossRushTime()");
 		if( VALMELORNetworkManager.UsingVALMELOR )
@@ -960,7 +1073,7 @@ public partial class CombatController : MonoBehaviour {
 			_hud.EnableBuyButton();	
 		
 		// show resurge
-		if( _playerController.CurrentState == WarriorState.BASE_DEAD )
+		if( _playerController.CurrentState == (int)EW_STATE_LIST.STATE_DIE )
 		{
 			this.ShowResurgeWindow();
 		}

@@ -471,6 +471,92 @@ public partial class CombatController : MonoBehaviour
     }
 
     /// <summary>
+    /// Ends the mission once. With sendToOthers the other players of a match end it as well
+    /// (OnRPCMissionFinished); a lost connection passes false, there being no one left to tell.
+    /// </summary>
+    public void MissionFinished(bool isSucceed, bool sendToOthers)
+    {
+        if (_missionFinishInvoked)
+        {
+            return;
+        }
+        bool isMultiplayer = VALMELORNetworkManager.UsingVALMELOR ? VALMELORNetworkManager.Instance.IsMultiplayerMode : NetworkManager.Instance.IsMultiplayerEnabled;
+        if (sendToOthers && isMultiplayer)
+        {
+            SendRPC("OnRPCMissionFinished", RPCMode.Others, isSucceed);
+        }
+        MissionFinishedInteral(isSucceed);
+    }
+
+    /// <summary>
+    /// Ends the mission on this device. A duel goes to its summary. Otherwise the play time is
+    /// taken for the score, a won level unlocks what follows it (the next floor, endless mode, the
+    /// next tower, or the end of the tutorial level) and counts a boss rush run, the game is saved,
+    /// and the mission text leads on to the summary or the failure popup.
+    /// </summary>
+    public void MissionFinishedInteral(bool isSucceed)
+    {
+        if (_missionFinishInvoked)
+        {
+            return;
+        }
+        _missionFinishInvoked = true;
+        _isOver = true;
+        PlayerAcceptInput = false;
+
+        if (NetworkManager.Instance.IsPVPEnabled)
+        {
+            PvpSummaryController.Instance.ShowVictory();
+            return;
+        }
+
+        GameManager.Instance.LevelPlayTime = Time.realtimeSinceStartup - _beginTime;
+        // A tip or the arena pause stops the clock, which would hold the result back.
+        if (_inHpTip)
+            FinishHpTip();
+        else if (_inRageTip)
+            FinishRageTip();
+        if (_pauseWindow.IsShowing())
+            Resume();
+        _hud.SetTimer(-1.0f);
+
+        string stageId = GameManager.Instance.SelectedStageId;
+        if (isSucceed)
+        {
+            FlurryManager.Instance.SendEvent_FloorClear(GameManager.Instance.PlayerProfile.CurrentLevel, GameManager.Instance.GetPlayerCount(), stageId);
+            if (TutorialManager.Instance.IsTutorialLevel)
+            {
+                TutorialManager.Instance.IsTutorialLevelFinish = true;
+                TutorialManager.Instance.FinishTutorialLevel(0.0f);
+            }
+            else
+            {
+                // GetNextLevel gives the stage itself on the last floor.
+                string nextStageId = GameManager.Instance.LevelManager.GetNextLevel(stageId);
+                if (!string.IsNullOrEmpty(nextStageId) && nextStageId != stageId)
+                {
+                    GameManager.Instance.PlayerProfile.UnlockLevel(nextStageId, 1);
+                }
+                GameManager.Instance.LevelManager.TryUnlockEndless(stageId);
+                GameManager.Instance.LevelManager.TryUnlockNextTower(stageId);
+
+                int bossRushIndex = BossRushManager.Instance.getIndex(stageId);
+                if (bossRushIndex >= 0)
+                {
+                    BossRushManager.Instance.finishLevel(bossRushIndex);
+                }
+            }
+        }
+        else
+        {
+            FlurryManager.Instance.SendEvent_FloorFailed(GameManager.Instance.PlayerProfile.CurrentLevel, GameManager.Instance.GetPlayerCount(), stageId);
+        }
+        GameManager.Instance.Save();
+
+        StartCoroutine(DelayPlayerAnimation(0.5f, 1.5f, _misssionTextPrefab, isSucceed ? MissionState.success : MissionState.fail));
+    }
+
+    /// <summary>
     /// Handles another player's request to add boss rush time. The first request gets a true reply
     /// and later ones get false, because the flag is set right after replying.
     /// </summary>
@@ -637,6 +723,20 @@ public partial class CombatController : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Reports the dragon points the summary has just added to the renown leaderboard, the way
+    /// PvPManager.Settle reports PvP kills.
+    /// </summary>
+    public void ReportDragonPointLeaderboard()
+    {
+        string leaderboardID = LeaderboardIdManager.Instance.GetLeaderboardGameCenterId("EW2_DRAGON_POINT");
+        if (!string.IsNullOrEmpty(leaderboardID))
+        {
+            UnityEngine.Social.ReportScore(GameManager.Instance.PlayerProfile.DragonPoint,
+                leaderboardID, (bool success) => { Debug.Log(success ? "Reported score successfully" : "Failed to report score"); });
+        }
+    }
+
     [ContextMenu("Show Resurge Window")]
 
     public void ShowResurgeWindow()
@@ -675,7 +775,7 @@ public partial class CombatController : MonoBehaviour
         }
         AirPlayManager.Instance.uiCtrlShowInDeviceWhenAP = true;
         _hud.DisableBuyButton();
-        if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.Tutorial)
+        if(TutorialManager.Instance.IsTutorialLevel)
 		{
 			// In the tutorial a death also pauses and hides the boss rush timer.
 			TutorialManager.Instance.OnPlayerDie();			
@@ -827,7 +927,7 @@ public partial class CombatController : MonoBehaviour
                                         GameManager.Instance.SelectedStageId, _playerController.Killer);
                 }
 
-                if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == NetworkManager.PVP_GAMEMODE.DEATH_MATCH)
+                if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_1VS1)
                 {
                     PvPManager.Instance.timerPVP.stop();
 
@@ -877,7 +977,7 @@ public partial class CombatController : MonoBehaviour
                     PluginManager.Instance.trackPlayerDie(_playerController.Killer, GameManager.Instance.GetPlayerCount());
                 }
 
-                if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == NetworkManager.PVP_GAMEMODE.DEATH_MATCH)
+                if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_1VS1)
                 {
                     PvPManager.Instance.timerPVP.stop();
 
@@ -910,7 +1010,7 @@ public partial class CombatController : MonoBehaviour
     {
         yield return new WaitForSeconds(time);
 
-        if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == NetworkManager.PVP_GAMEMODE.DEATH_MATCH)
+        if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_1VS1)
         {
             //autoStartNextRound
             PvPManager.Instance.StartNextRound();
@@ -921,6 +1021,47 @@ public partial class CombatController : MonoBehaviour
         {
             Revive();
         }
+    }
+
+    /// <summary>
+    /// A duel round is over. Once PvPManager has settled the match the duel ends after a short
+    /// wait; otherwise the players respawn for the next round.
+    /// </summary>
+    public void onNextRound()
+    {
+        if (_missionFinishInvoked)
+        {
+            return;
+        }
+        if (!PvPManager.Instance.IsPvPFighting)
+        {
+            StartCoroutine(WaitForMissionFinish(3.0f));
+        }
+        else
+        {
+            StartCoroutine(PvPManager.Instance.nextRound(0.0f));
+        }
+    }
+
+    /// <summary>
+    /// The round timer ran out with both players standing. Only a kill wins a round, so the round
+    /// is a draw; input stops until the next round starts.
+    /// </summary>
+    public void roundTimeUp()
+    {
+        IsLevelStart = false;
+        PlayerAcceptInput = false;
+        PvPManager.Instance.curRoundResult = PvPManager.Result.E_DRAW;
+        PvPManager.Instance.OnRoundOver();
+    }
+
+    /// <summary>
+    /// Waits, then ends the duel with the match result PvPManager has settled.
+    /// </summary>
+    public IEnumerator WaitForMissionFinish(float time)
+    {
+        yield return new WaitForSeconds(time);
+        MissionFinished(PvPManager.Instance.matchResult == PvPManager.Result.E_WIN, false);
     }
 
     /// <summary>

@@ -215,7 +215,7 @@ public partial class CombatController : MonoBehaviour
 		_joyStick.OnGamePause();
 		
 		// Only arena mode freezes time. Resume sets the scale back to 1, not to any earlier value.
-		if (GameManager.Instance.SelectedGameMode == EW_GAMEMODE_TYPE.GM_ARENA)
+		if (GameManager.Instance.IsArenaLevel())
 			Time.timeScale = 0;
 	}
 
@@ -227,7 +227,7 @@ public partial class CombatController : MonoBehaviour
 		_inPause = false;
 		_pauseWindow.MoveOut();
 		
-		if (GameManager.Instance.SelectedGameMode == EW_GAMEMODE_TYPE.GM_ARENA)
+		if (GameManager.Instance.IsArenaLevel())
 			Time.timeScale = 1;
 	}
 	
@@ -378,6 +378,22 @@ public partial class CombatController : MonoBehaviour
 		// Requires an object tagged MagicWall. The message itself needs no receiver.
 		GameObject magicWall = GameObject.FindGameObjectWithTag("MagicWall");
 		magicWall.SendMessage("OnObjDesappear",SendMessageOptions.DontRequireReceiver);
+	}
+	
+	/// <summary>
+	/// CameraFocus calls this on each device once a look-at is over: the camera follows the focused
+	/// player again in the default view the mode has set (PvP, arena, third person or normal). The
+	/// opening look-at of a duel then starts its first round.
+	/// </summary>
+	public void CameraBackToPlayer()
+	{
+		FollowCameraToPlayerByNID(CameraFocusPlayerIdx);
+		CameraController.Inst().SetFeatureCamera(null, 2, null, string.Empty);
+		
+		if (NetworkManager.Instance.IsPVPEnabled && _curr_pvp_round == 0)
+		{
+			PvPManager.Instance.StartRound();
+		}
 	}
 	
 	public void PVP_RoundFinish()

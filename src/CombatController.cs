@@ -259,7 +259,7 @@ public partial class CombatController : MonoBehaviour {
 	/// idles the player so the tutorial starts from a still state, then unlocks the defense skill.
 	/// </summary>
 	public void StartTutorialBlock() {
-		if (!TutorialManager.Instance.IsTutorialBlockFinish && GameManager.Instance.SelectedGameMode == GAME_MODE.STORY_MODE) {
+		if (!TutorialManager.Instance.IsTutorialBlockFinish && GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay) {
 			_canUseGangnan = false;
 			TutorialManager.Instance.IsTutorialBlock = true;
 			
@@ -541,11 +541,11 @@ public partial class CombatController : MonoBehaviour {
         {
             if (superman)
             {
-                _playerController.SetActionSwitchFlag(ActionSwitchFlags.SUPER_MAN_HALF);
+                _playerController.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
             }
             else
             {
-                _playerController.ClearActionSwitchFlag(ActionSwitchFlags.SUPER_MAN_HALF);
+                _playerController.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
             }
         }
     }
@@ -556,13 +556,13 @@ public partial class CombatController : MonoBehaviour {
         {
             if (superman)
             {
-                _playerController.SetActionSwitchFlag(ActionSwitchFlags.SUPER_MAN);
-                _playerController.ClearActionSwitchFlag(ActionSwitchFlags.SUPER_MAN_2);
+                _playerController.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_SAIYAJIN);
+                _playerController.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_SAIYAJIN2);
             }
             else
             {
-                _playerController.ClearActionSwitchFlag(ActionSwitchFlags.SUPER_MAN);
-                _playerController.ClearActionSwitchFlag(ActionSwitchFlags.SUPER_MAN_2);
+                _playerController.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_SAIYAJIN);
+                _playerController.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_SAIYAJIN2);
             }
         }
     }
@@ -573,13 +573,13 @@ public partial class CombatController : MonoBehaviour {
         {
             if (superman)
             {
-                _playerController.SetActionSwitchFlag(ActionSwitchFlags.SUPER_MAN_2);
-                _playerController.ClearActionSwitchFlag(ActionSwitchFlags.SUPER_MAN);
+                _playerController.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_SAIYAJIN2);
+                _playerController.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_SAIYAJIN);
             }
             else
             {
-                _playerController.ClearActionSwitchFlag(ActionSwitchFlags.SUPER_MAN_2);
-                _playerController.ClearActionSwitchFlag(ActionSwitchFlags.SUPER_MAN);
+                _playerController.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_SAIYAJIN2);
+                _playerController.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_SAIYAJIN);
             }
         }
     }
@@ -590,11 +590,11 @@ public partial class CombatController : MonoBehaviour {
         {
             if (dontReduce)
             {
-                _playerController.SetActionSwitchFlag(ActionSwitchFlags.DONT_REDUCE_ENERGY);
+                _playerController.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.NO_COST_WITH_SKILL);
             }
             else
             {
-                _playerController.ClearActionSwitchFlag(ActionSwitchFlags.DONT_REDUCE_ENERGY);
+                _playerController.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.NO_COST_WITH_SKILL);
             }
         }
     }
@@ -622,6 +622,11 @@ public partial class CombatController : MonoBehaviour {
                 break;
             }
         }
+    }
+
+    public void CheatMissionComplete()
+    {
+        MissionFinished(true, true);
     }
 
     public void CheatDropItem(string itemId) {
@@ -992,7 +997,7 @@ public partial class CombatController : MonoBehaviour {
             // The HP tip is shown at most once per profile, because the "HP_TIP" key is added
             // before StartHpTip. The percent > 0.02 check keeps it from appearing when the player
             // is dying, and it is skipped while the rage tip is showing.
-            if (!GameManager.Instance.PlayerProfile.TutorialTip.ContainsKey("HP_TIP") && GameManager.Instance.SelectedGameMode == GAME_MODE.STORY_MODE
+            if (!GameManager.Instance.PlayerProfile.TutorialTip.ContainsKey("HP_TIP") && GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay
                 && TutorialManager.Instance.IsTutorialLevelFinish && TutorialManager.Instance.IsTutorialUIFInish && !_isOver
                 && !_resureWindow.IsShowing() && percent > 0.02f && percent <= GameManager.Instance.LateGameConst.HpTipValue
                 && !_inRageTip) {
@@ -1007,7 +1012,7 @@ public partial class CombatController : MonoBehaviour {
             _hud.changeEnergyValue(nid, percent);
             // The rage tip is shown once per profile, only in story mode after the tutorials, and
             // not while the HP tip is on screen.
-            if (!GameManager.Instance.PlayerProfile.TutorialTip.ContainsKey("RAGE_TIP") && GameManager.Instance.SelectedGameMode == GAME_MODE.STORY_MODE && TutorialManager.Instance.IsTutorialLevelFinish && TutorialManager.Instance.IsTutorialUIFInish && !_isOver
+            if (!GameManager.Instance.PlayerProfile.TutorialTip.ContainsKey("RAGE_TIP") && GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay && TutorialManager.Instance.IsTutorialLevelFinish && TutorialManager.Instance.IsTutorialUIFInish && !_isOver
                 && !_resureWindow.IsShowing() && percent <= GameManager.Instance.LateGameConst.RageTipValue && !_inHpTip) {
                 GameManager.Instance.PlayerProfile.TutorialTip.Add("RAGE_TIP", 1);
                 StartCoroutine(ReadyRageTip());

@@ -113,7 +113,7 @@ public class Crystal : ActionController
         if (_AI)
         {
             _AI.EnterIdle(ref timeCount);
-            ButtonAction(false);
+            ButtonAction(false, ButtonInput.BUTTONID.MAX);
         }
 
         while (_inState)
@@ -202,7 +202,7 @@ public class Crystal : ActionController
                     }
                     else
                     {
-                        ConsiderNextState(EW_STATE_LIST.STATE_IDLE);
+                        ConsiderNextState(EW_STATE_LIST.STATE_IDLE, true);
                     }
                 }
             }

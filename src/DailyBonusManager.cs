@@ -139,7 +139,7 @@ public class DailyBonusManager : MonoBehaviour
             return;
         }
 
-        if (data._type == DailyBonusRewardType.SC)
+        if (data._type == DailyBonusRewardType.GOLD)
         {
             GameManager.Instance.PlayerProfile.AddSoftCurrency(data._amount);
 			PluginManager.Instance.trackGainSc("Daily_Bonus", data._amount);
@@ -156,7 +156,7 @@ public class DailyBonusManager : MonoBehaviour
             GWalletHelper.AddCurrency(data._amount, "CREDIT_IN_GAME_AWARD", "Daily Bonus");
 			PluginManager.Instance.trackGainHc("HC_GAME", data._amount);
         }
-        else if (data._type == DailyBonusRewardType.Item)
+        else if (data._type == DailyBonusRewardType.ITEM)
         {
             ItemData item = GameManager.Instance.ItemDatabase[data._itemId];
             if (item != null)

@@ -125,8 +125,8 @@ public class EnemyBossDragon : ActionController
 
     protected override IEnumerator STATE_RUN()
     {
-        ClearActionSwitchFlag(EW_ActionSwitch.UseSkill);
-        SetActionSwitchFlag(EW_ActionSwitch.StopRotate);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
         _beHitType = EW_HIT_TYPE.NORMAL;
         _currentState = EW_STATE_LIST.STATE_RUN;
 
@@ -171,7 +171,7 @@ public class EnemyBossDragon : ActionController
                 EW_RUN_STATE ews = _AI.UpdateRun(ref timeCount);
                 // Only switch clips for a real, new run sub-state that has a clip in this state's
                 // code table.
-                if (ews != EW_RUN_STATE.NONE && ews != _currentRunState && (int)ews < _stateCode[rr].code.Length)
+                if (ews != _currentRunState && (int)ews < _stateCode[rr].code.Length)
                 {
                     CurrentAniCodeIdx = (int)ews;
                     _currentRunState = ews;
@@ -184,7 +184,7 @@ public class EnemyBossDragon : ActionController
         }
 
         _runSpeedScale = 1;
-        ClearActionSwitchFlag(EW_ActionSwitch.StopRotate);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
         AniViewer.SetAniSpeed(_runSpeedScale);
 
         ChangeState(_nextState);
@@ -192,10 +192,10 @@ public class EnemyBossDragon : ActionController
 
     protected IEnumerator STATE_FLY()
     {
-        // UseAbsoluteAniDir makes ReduceHp ignore all damage, so the dragon cannot be hurt while
+        // IN_GOD_2 makes ReduceHp ignore all damage, so the dragon cannot be hurt while
         // airborne.
-        SetActionSwitchFlag(EW_ActionSwitch.UseAbsoluteAniDir);
-        ClearActionSwitchFlag(EW_ActionSwitch.UseRagdoll);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ANGRY);
 
         //speed factor
         _runSpeedScale = 1;
@@ -289,7 +289,7 @@ public class EnemyBossDragon : ActionController
             yield return null;
         }
 
-        ClearActionSwitchFlag(EW_ActionSwitch.UseAbsoluteAniDir);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
         AniViewer.DisconnectFuntion(ref AniViewer.FireRangeDamage, FireRangeDamage);
         ChangeState(_nextState);
     }
@@ -302,8 +302,8 @@ public class EnemyBossDragon : ActionController
 
     protected IEnumerator STATE_TIRED()
     {
-        ClearActionSwitchFlag(EW_ActionSwitch.UseSkill);
-        ClearActionSwitchFlag(EW_ActionSwitch.UseAbsoluteAniDir);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
 
         _isBossStageChanging = false;
         _currentState = EW_STATE_LIST.STATE_TIRED;
@@ -345,7 +345,7 @@ public class EnemyBossDragon : ActionController
     {
         Debug.Log("run in STATE_CUTSCENE , current state = " + _currentState);
 
-        SetActionSwitchFlag(EW_ActionSwitch.UseAbsoluteAniDir);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
         _currentState = EW_STATE_LIST.STATE_CUTSCENE;
         _isBossStageChanging = false;
 
@@ -459,7 +459,7 @@ public class EnemyBossDragon : ActionController
         _isBossStageChanging = true;
         // Only the owning copy broadcasts, and only to others, since it has already advanced
         // locally.
-        if ((HasActionSwitchFlag(EW_ActionSwitch.UseGravity)) && IsMine)
+        if ((HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED)) && IsMine)
             SendRPC("OnRPCSetNextBossState", RPCMode.Others, _bossState);
     }
 
@@ -516,11 +516,11 @@ public class EnemyBossDragon : ActionController
         }
         else if (_bossState == EW_ENEMY_STATE_STAGE.STAGE_4)
         {
-            SetActionSwitchFlag(EW_ActionSwitch.UseRagdoll);
+            SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ANGRY);
         }
         else if (BossState == EW_ENEMY_STATE_STAGE.STAGE_3 || BossState == EW_ENEMY_STATE_STAGE.STAGE_6)
         {
-            ClearActionSwitchFlag(EW_ActionSwitch.UseAbsoluteAniDir);
+            ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
 
             CombatController.Instance.ShowDragonMessage((int)BossState);
             SetNextState(EW_STATE_LIST.STATE_TIRED);
@@ -532,7 +532,7 @@ public class EnemyBossDragon : ActionController
         }
         else if (_bossState == EW_ENEMY_STATE_STAGE.STAGE_7)
         {
-            SetActionSwitchFlag(EW_ActionSwitch.UseSkillAbnomal);
+            SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_FIERCE_FURY);
         }
 
         // Push the new stage's data to the AI after every advance, whichever branch ran.
@@ -543,7 +543,7 @@ public class EnemyBossDragon : ActionController
     {
         // Damage shares are counted only on the owning copy and only for player hits. They are
         // counted after stage scaling, so they match the HP actually lost.
-        if ((IsMine == true) && (ac.ObjectType == OBJECTTYPE.PLAYER))
+        if ((IsMine == true) && (ac.ObjectType == EW_OBJECT_TYPE.OBJ_PLAYER))
         {
             PlayerWarrior player = ac as PlayerWarrior;
             _damageFromPlayer[player._NID] += GetFinalDamage(damage);
@@ -601,7 +601,7 @@ public class EnemyBossDragon : ActionController
 
     public void StartDragonCrystalState()
     {
-        SetActionSwitchFlag(EW_ActionSwitch.UseAbsoluteAniDir);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
         CombatController.Instance.ChangeCameraState(EW_CAMERA_TYPE.FOCUS_OBJ, 2, "cameraFocus_crystal");
         CameraController.Inst().Is3rdRoleCameraEnabled = false;
 
@@ -616,8 +616,8 @@ public class EnemyBossDragon : ActionController
     {
         // No damage is taken while flying, in a cutscene or using a skill, since those states set
         // these flags.
-        if ((HasActionSwitchFlag(EW_ActionSwitch.UseAbsoluteAniDir) == true) ||
-            (HasActionSwitchFlag(EW_ActionSwitch.UseSkill) == true))
+        if ((HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2) == true) ||
+            (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD) == true))
         {
             return;
         }
@@ -677,8 +677,8 @@ public class EnemyBossDragon : ActionController
         float speedBack = 0;
         _hurtAniOver = false;
 
-        SetActionSwitchFlag(EW_ActionSwitch.StopRotate);
-        SetActionSwitchFlag(EW_ActionSwitch.UseImmoveAbility);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE);
 
         AniViewer.ConnectFuntion(ref AniViewer.AnimationOver, HurtAniOver);
 
@@ -749,10 +749,10 @@ public class EnemyBossDragon : ActionController
             yield return null;
         }
 
-        ClearActionSwitchFlag(EW_ActionSwitch.UseSkill);
-        ClearActionSwitchFlag(EW_ActionSwitch.StopRotate);
-        ClearActionSwitchFlag(EW_ActionSwitch.UseImmoveAbility);
-        ClearActionSwitchFlag(EW_ActionSwitch.Weakness);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_RIGIDBODY);
 
         if (_AI)
             _AI.OnLeaveState(EW_STATE_LIST.STATE_HURT);

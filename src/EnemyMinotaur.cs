@@ -228,10 +228,10 @@ public class EnemyMinotaur : ActionController
 		_attackOffset = Mathf.Abs(_attackNodeTransform.localPosition.z);
 		AniViewer.ConnectFuntion(ref AniViewer.AnimationOver, _dashBase.OnAniOver);
 		AniViewer.ConnectFuntion(ref AniViewer.ChangeGameSpeed, ChangeGameSpeed);
-		SetActionSwitchFlag(ACTION_SWITCH.CAN_CLIP_MOVE);
-		SetActionSwitchFlag(ACTION_SWITCH.CAN_SKILL);
-		SetActionSwitchFlag(ACTION_SWITCH.CAN_RUSH);
-		SetActionSwitchFlag(ACTION_SWITCH.CAN_REDUCE_B_REGION);
+		SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK);
+		SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_RIGIDBODY2);
+		SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+		SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE);
 		_moveSpeed = Vector3.zero;
 		// Stays THREADHOLD unless something sets _nextState while the loop runs. That value is
 		// applied after the loop.
@@ -250,12 +250,12 @@ public class EnemyMinotaur : ActionController
 			_attackOffset = Mathf.Abs(_attackNodeTransform.localPosition.z);
 			yield return null;
 		}
-		ClearActionSwitchFlag(ACTION_SWITCH.CAN_CLIP_MOVE);
-		ClearActionSwitchFlag(ACTION_SWITCH.CAN_RUSH);
-		ClearActionSwitchFlag(ACTION_SWITCH.CAN_REDUCE_B_REGION);
-		ClearActionSwitchFlag(ACTION_SWITCH.CAN_SKILL);
+		ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK);
+		ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+		ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE);
+		ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_RIGIDBODY2);
 		
-		ClearActionSwitchFlag(ACTION_SWITCH.CAN_INPUT);
+		ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
 		
 		AniViewer.DisconnectFuntion(ref AniViewer.AnimationOver, _dashBase.OnAniOver);
 		AniViewer.DisconnectFuntion(ref AniViewer.ChangeGameSpeed, ChangeGameSpeed);
@@ -307,9 +307,9 @@ public class EnemyMinotaur : ActionController
 			AniViewer.ConnectFuntion(ref AniViewer.AttackIsOver, AttackOver);
 			AniViewer.ConnectFuntion(ref AniViewer.FireRangeDamage, FireRangeDamage);
 			AniViewer.ConnectFuntion(ref AniViewer.SetWeaponNode, ActiveWeapon);
-			SetActionSwitchFlag(ACTION_SWITCH.CAN_CLIP_MOVE);
-			SetActionSwitchFlag(ACTION_SWITCH.CAN_RUSH);
-			SetActionSwitchFlag(ACTION_SWITCH.CAN_REDUCE_B_REGION);
+			SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK);
+			SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+			SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE);
 			_moveSpeed = Vector3.zero;
 			_nextState = EW_STATE_LIST.STATE_THREADHOLD;
 			_inState = true;		
@@ -351,9 +351,9 @@ public class EnemyMinotaur : ActionController
 				yield return null;
 			}
 			
-			ClearActionSwitchFlag(ACTION_SWITCH.CAN_CLIP_MOVE);
-			ClearActionSwitchFlag(ACTION_SWITCH.CAN_RUSH);
-			ClearActionSwitchFlag(ACTION_SWITCH.CAN_REDUCE_B_REGION);
+			ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK);
+			ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+			ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE);
 			AniViewer.DisconnectFuntion(ref AniViewer.AnimationOver, AttackAniOver);
 			AniViewer.DisconnectFuntion(ref AniViewer.AttackIsOver, AttackOver);
 			AniViewer.DisconnectFuntion(ref AniViewer.FireRangeDamage, FireRangeDamage);

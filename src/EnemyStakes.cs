@@ -10,9 +10,8 @@ public class EnemyStakes : ActionController
 	protected override void Awake()
 	{
 		base.Awake();
-		SetActionSwitchFlag(ACTION_SWITCH.STATIC_TARGET);
+		SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_RIGIDBODY2);
 		_dotTransform = thisTransform;
-		SetActionSwitchFlag(ACTION_SWITCH.USE_DOT_SFX);
 	}
 	#endregion
 	

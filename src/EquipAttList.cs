@@ -74,7 +74,7 @@ public class EquipAttList : ScriptableObject
 	/// <summary>
 	/// Same as the string overload without the parse, so any enum value is accepted.
 	/// </summary>
-	public void AddParam(EW_HIT_PARAMS type, float paramValue, bool isNature)
+	public void AddParam(EW_HIT_PARAMS type, float paramValue, bool isNature = true)
 	{
 		EW_HIT_PARAMS _type = type;
 		

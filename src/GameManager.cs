@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AStats;
+using static AStats;
 using Zenmetor.Plugins.AAds;
 using System.IO;
 using Zenmetor.Plugins.ASocial;
@@ -199,6 +199,22 @@ public partial class GameManager : MonoBehaviour
         }
 
         saveObject[name] = arrayContainer;
+    }
+
+    /// <summary>
+    /// Counterpart of SaveList: appends the strings saved under name to list. A save without that
+    /// name leaves the list as it is.
+    /// </summary>
+    public void LoadList(SaveObject saveObject, List<string> list, string name)
+    {
+        var arrayContainer = saveObject[name] as SaveArray;
+        if (arrayContainer == null)
+            return;
+
+        foreach (string item in arrayContainer)
+        {
+            list.Add(item);
+        }
     }
 
     private int _otherDragonPoint = 0;
@@ -577,7 +593,7 @@ public partial class GameManager : MonoBehaviour
     private ButtonConfig _midButtonConfig;
     private ButtonConfig _closeButtonConfig;
 
-    public void ShowStateMessagePopup(string message, ButtonConfig midButtonConfig, ButtonConfig closeButtonConfig)
+    public void ShowStateMessagePopup(string message, ButtonConfig midButtonConfig, ButtonConfig closeButtonConfig = null)
     {
         StopCoroutine("WaitShowMessagePopup");
 
@@ -1473,7 +1489,7 @@ public partial class GameManager : MonoBehaviour
         IObjectEW networkObject = go.GetComponent<IObjectEW>();
         if (SelectedGameMode == GameMode.Multiplay && networkObject)
         {
-            if (networkObject.ObjectType == EW_OBJECT_TYPE.OBJ_ACTION_CONTROLLER || networkObject.ObjectType == EW_OBJECT_TYPE.OBJ_ENEMY)
+            if (networkObject.ObjectType == EW_OBJECT_TYPE.OBJ_PLAYER || networkObject.ObjectType == EW_OBJECT_TYPE.OBJ_ENEMY)
             {
                 NetworkManager.Instance.BindNetworkComponent(go, prefab.name, position, rotation);
             }

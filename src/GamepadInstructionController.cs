@@ -139,7 +139,7 @@ public class GamepadInstructionController : MonoBehaviour {
                 GamePadManager.Instance.combatShowed = true;
             }
 
-            if (GameManager.Instance.SelectedGameMode == GameConstants.GameMode.ARENA_SURVIVAL)
+            if (GameManager.Instance.IsArenaLevel())
             {
                 // Arena survival is frozen while help is open and resumes at timeScale 1 on Hide,
                 // whatever the scale was before.
@@ -164,7 +164,7 @@ public class GamepadInstructionController : MonoBehaviour {
             _panel.Dismiss();
             isShowing = false;
 
-            if (GameManager.Instance.SelectedGameMode == GameConstants.GameMode.ARENA_SURVIVAL)
+            if (GameManager.Instance.IsArenaLevel())
             {
                 Time.timeScale = 1;
             }

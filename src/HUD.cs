@@ -194,7 +194,7 @@ public class HUD : MonoBehaviour {
 	void Start () {
 		if ( NetworkManager.Instance.IsPVPEnabled )
 		{
-			if ( PvPManager.Instance.PvPGameMode == PVP_GAME_MODE.MODE_3VS3  )
+			if ( PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_1VS1  )
 			{
 				_player2Info.position = new Vector3( _pvpAnchor.position.x,_pvpAnchor.position.y, _player2Info.position.z );
 			}

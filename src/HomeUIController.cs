@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using AStats;
+using static AStats;
 
 public class HomeUIController : MonoBehaviour
 {

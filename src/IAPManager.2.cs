@@ -480,7 +480,7 @@ public class IAPManager : MonoBehaviour
 			
 			bool isHc = hcCount > 0 ? true : false;
 			int singedHcCount = isHc ? hcCount : scCount;
-			PluginManager.HcSource hcSrc = GameManager.Instance.CurrentState == GameManager.State.COMBAT ? PluginManager.HcSource.E_HCS_IN_GAME : PluginManager.HcSource.E_HCS_ENTERPRISE;
+			PluginManager.HcSource hcSrc = GameManager.Instance.CurrentState == GameManager.State.COMBAT ? PluginManager.HcSource.E_HCS_IN_GAME : PluginManager.HcSource.E_HCS_STORE;
 			PluginManager.Instance.trackIAPPurchase(hcSrc, isHc, successProductID, singedHcCount, GetProductPriceStr(successProductID));
 			if (!isHc)
 				PluginManager.Instance.trackGainSc("Iap", singedHcCount);

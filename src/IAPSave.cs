@@ -18,9 +18,9 @@ public class IAPSave{
 	public int _day;
 
 	/// <summary>
-	/// This method writes the fields into saveObject, and Save reads them back out of it.
+	/// Writes the fields into saveObject; Load reads them back out of it.
 	/// </summary>
-	public void Load(SaveObject saveObject, SaveDocument document)
+	public void Save(SaveObject saveObject, SaveDocument document)
 	{
 		saveObject["ID"] 			= _id;
 		saveObject["type"] 			= _moneyType;
@@ -35,7 +35,7 @@ public class IAPSave{
 
 	}
 	
-	public void Save(SaveObject saveObject, SaveDocument document)
+	public void Load(SaveObject saveObject, SaveDocument document)
 	{
 		
 		_id 			= (string)saveObject["ID"];

@@ -61,7 +61,7 @@ public class IObjectEW : MonoBehaviour
 	{		
 		get
 		{
-			if (GameManager.Instance == null || GameManager.Instance.SelectedGameMode == GameManager.GameMode.Campaign)
+			if (GameManager.Instance == null || GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay)
 				return true;
 
 			if (_networkcontroller == null)

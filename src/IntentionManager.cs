@@ -1,7 +1,6 @@
 using LitJson;
 using System.Linq;
 using System;
-using ExitGames.Demos.DemoPunPlatformer;
 using UnityEngine;
 
 /// <summary>

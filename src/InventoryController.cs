@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using AJavaTools;
-using AAds;
+using static AJavaTools;
+using static AAds;
 using Zenmetor.Plugins;
 
 /// <summary>
@@ -837,7 +837,7 @@ public class InventoryController : MonoBehaviour
         OnItemRemoved();
 
         SoundManager.Instance.PlaySoundEffect("ui_inventory_sell");
-        PopupManager.Instance.ShowHcScPopup(PopupManager.HcScType.HS, sell, _buttonSell.transform.position);
+        PopupManager.Instance.ShowHcScPopup(0, sell, _buttonSell.transform.position);
         HomeUIController.Instance.RefreshInventoryCountText();
     }
     

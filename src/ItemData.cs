@@ -77,6 +77,40 @@ public class ItemData : ScriptableObject
 		Element,
 		NONE
 	} 
+
+	/// <summary>
+	/// Drug ids, held in _class for drugs (PlayerInventory.GetDrugCount).
+	/// </summary>
+	public enum DrugType
+	{
+		HPPotion = 0,
+		RagePotion = 1,
+	}
+
+	/// <summary>
+	/// The _class that the inventory list leaves out, as PlayerInventory.GetWeaponAndArmorCount does.
+	/// </summary>
+	public enum ClassTyep
+	{
+		EC_DRUG = 9,
+	}
+
+	/// <summary>
+	/// Inventory filter codes, _type * 10 + _class: _type 0 armor, 1 element, 2 drug, 3 one-hand
+	/// weapon, 4 two-hand weapon; _class is the EW_EQUIP_TYPE slot, or the DrugType for drugs.
+	/// </summary>
+	public enum EquipTypeTag
+	{
+		EC_EQUIP_TYPE_HELM = 0,
+		EC_EQUIP_TYPE_SHOULDER = 1,
+		EC_EQUIP_TYPE_BREAST = 2,
+		EC_EQUIP_TYPE_ARM = 3,
+		EC_EQUIP_TYPE_LEG = 4,
+		EC_EQUIP_TYPE_ELEMENT = 10,
+		EC_EQUIP_TYPE_DRUG = 20,
+		EC_EQUIP_TYPE_SINGLE_HAND_WEAPON = 30,
+		EC_EQUIP_TYPE_DOUBLE_HAND_WEAPON = 40,
+	}
 	
 	/// <summary>
 	/// The name id is the database key, so it must be non-empty and contain no spaces.

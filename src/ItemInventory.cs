@@ -99,11 +99,11 @@ public class ItemInventory {
 	{
 		float iScore = 0;
 
-		if(_itemData.GetItemType() == ItemData.ItemType.Weapon || _itemData.GetItemType() == ItemData.ItemType.Armor)
+		if(ItemData.GetItemType(_itemData) == ItemData.ItemType.Weapon || ItemData.GetItemType(_itemData) == ItemData.ItemType.Armor)
 		{
 			foreach (EquipAttributes eEquipAtt in _equipAttList._equipAttributes) 
             {			
-				if(_itemData.GetItemType() == ItemData.ItemType.Weapon)
+				if(ItemData.GetItemType(_itemData) == ItemData.ItemType.Weapon)
 				{
 					iScore +=  eEquipAtt.HitValues * CraftManager.GetWeaponAttValue(eEquipAtt.HitParames, _itemData._level);
 				}
@@ -287,7 +287,7 @@ public class ItemInventory {
 		saveObject["Info"] = saveInfo;
 
         // The attribute list is saved only for weapons and armor and only when it exists.
-        if (_itemData.GetItemType() == ItemData.ItemType.Weapon || _itemData.GetItemType() == ItemData.ItemType.Armor)
+        if (ItemData.GetItemType(_itemData) == ItemData.ItemType.Weapon || ItemData.GetItemType(_itemData) == ItemData.ItemType.Armor)
         {
             if (_equipAttList != null)
             {
@@ -314,7 +314,7 @@ public class ItemInventory {
 		_itemInfo = new ItemInfo();
 		_itemInfo.Load((SaveObject)saveObject["Info"], document);
 
-		if(_itemData.GetItemType() == ItemData.ItemType.Weapon || _itemData.GetItemType() == ItemData.ItemType.Armor)
+		if(ItemData.GetItemType(_itemData) == ItemData.ItemType.Weapon || ItemData.GetItemType(_itemData) == ItemData.ItemType.Armor)
 		{
 			if(saveObject["AttList"] != null)
 			{

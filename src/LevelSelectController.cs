@@ -790,7 +790,7 @@ public class LevelSelectController : MonoBehaviour
 					// counts.
 					BossRushManager.Instance.checkReset();
 					setupBossRush();
-					if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.Story&&
+					if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay&&
 						GameManager.Instance.IsHardMode){
 						_hardHCText.Hide(false);
 					}
@@ -799,7 +799,7 @@ public class LevelSelectController : MonoBehaviour
 			else
 			{
 				SetupDragonLevel();
-				if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.Story&&
+				if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay&&
 					GameManager.Instance.IsHardMode){
 					_hardRewanText.Hide(false);
 				}
@@ -982,7 +982,7 @@ public class LevelSelectController : MonoBehaviour
 		string weaponId = _weaponStoreData.Items[0].ItemID;
 		ItemData iData = GameManager.Instance.ItemDatabase[weaponId];
 		EquipAttList attList = GetAttList(iData);
-		ItemDetailController.Instance.ShowDetail(_weaponStoreData,iData,attList,GetStoreItemScore(attList,iData),ItemDetailController.ItemDetailMode.MODE_RECOMMEND_WEAPON);
+		ItemDetailController.Instance.ShowDetail(_weaponStoreData,iData,attList,GetStoreItemScore(attList,iData),ItemDetailController.ItemDetailMode.MODE_RECOMMEND_WEAPON, false);
 		
 	}
 	/// <summary>
@@ -1238,7 +1238,7 @@ public class LevelSelectController : MonoBehaviour
 				return ;
 			}
 			
-			if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.Story)
+			if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay)
 			{
 				if(tryWarningInventroySpace() == false)
 				{
@@ -1266,7 +1266,7 @@ public class LevelSelectController : MonoBehaviour
 		{
 			GameManager.Instance.SelectedStageId = (string)((IEZDragDrop)ptr.targetObj).Data;
 			
-			if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.Story)
+			if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay)
 			{
 				if(tryWarningInventroySpace() == false)
 				{
@@ -1394,7 +1394,7 @@ public class LevelSelectController : MonoBehaviour
           	PopupManager.Instance.DisableLevelRecommendRightButton();
           	
 			IntentionManager.Instance.IsBuyRecommned = true;
-			PluginManager.HcConsumeType2 type2 = isPopup?PluginManager.HcConsumeType2.recommendedYes :PluginManager.HcConsumeType2.recommended;
+			PluginManager.HcConsumeType2 type2 = isPopup?PluginManager.HcConsumeType2.popup :PluginManager.HcConsumeType2.stageSelect;
 			PluginManager.Instance.trackHcConsume(PluginManager.HcSource.E_HCS_RECOMMEND,
 				itemData._nameId, type2, PluginManager.HcConsumeType3.weapon, cost.HardCurrency);
 		}

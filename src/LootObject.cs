@@ -36,7 +36,7 @@ public class LootObject : MonoBehaviour {
     void Start () {
         // Non-coin loot keeps its collider off for _enableTriggerTime seconds so the player is not
         // credited the instant it spawns; coins can be picked up at once.
-        if (EW_LOOT_OBJ_TYPE.LOOT_COIN != _lootType)
+        if (EW_LOOT_OBJ_TYPE.LOOT_MONEY != _lootType)
         {
             _collider = GetComponent<BoxCollider>();
             _collider.enabled = false;
@@ -68,7 +68,7 @@ public class LootObject : MonoBehaviour {
     // private //
     void OnCollect()
     {
-        if(_lootType == EW_LOOT_OBJ_TYPE.LOOT_COIN)
+        if(_lootType == EW_LOOT_OBJ_TYPE.LOOT_MONEY)
         {
             // Bonuses apply in order, promotion first and hard mode second, and the hard-mode
             // product is truncated toward zero; 10 coins scaled to 15 with a hard-mode factor of

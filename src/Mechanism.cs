@@ -72,18 +72,18 @@ public class Mechanism : ActionController
 		_trigger = transform.parent.GetComponent<Trigger>();
 		if(_trigger)
 		{
-			// Destroyable mechanisms become static targets. All other types get CAN_INPUT.
+			// Destroyable mechanisms become static targets. All other types get IN_GOD.
 			if(_trigger.Type != Trigger.TYPE.MECHANISM_DESTROYABLE)
 			{
-				SetActionSwitchFlag(ACTION_SWITCH.CAN_INPUT);
+				SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
 			}else
 			{
-				SetActionSwitchFlag(ACTION_SWITCH.STATIC_TARGET);
+				SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_RIGIDBODY2);
 			}
 		}
-		SetActionSwitchFlag(ACTION_SWITCH.CAN_REDUCE_B_REGION);
-		SetActionSwitchFlag(ACTION_SWITCH.CAN_RUSH);
-		SetActionSwitchFlag(ACTION_SWITCH.MECHANISM);
+		SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE);
+		SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+		SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.NO_GRAVITY);
 		
 		_AI = (MechanismAI)_AI;
 		for(int i=0; i<_dotID.Length; i++)
@@ -191,7 +191,7 @@ public class Mechanism : ActionController
 					attacker._attributeList = _trigger.AttributeListOverride;
 					attacker._hitObject.layer = _attackNoneLayer;
 					attacker.AddToTarget(ref _hit_params, ref len);
-					if (attacker.WeaponType != EW_WEAPON_TYPE.WEAPON_BOW && attacker.WeaponType != EW_WEAPON_TYPE.WEAPON_SECONDARY)
+					if (attacker.WeaponType != EW_WEAPON_TYPE.WEAPON_MAIN && attacker.WeaponType != EW_WEAPON_TYPE.WEAPON_SECONDARY)
 					{
 						// Melee damage per hit is a quarter of the first weapon's base value, so
 						// 40 gives 10. Bows and secondary weapons keep their own value.
@@ -335,9 +335,9 @@ public class Mechanism : ActionController
 			AniViewer.ConnectFuntion(ref AniViewer.AttackIsStart, AttackStart);
 			AniViewer.ConnectFuntion(ref AniViewer.AttackIsEnd, AttackEnd);
 		}
-		SetActionSwitchFlag(ACTION_SWITCH.CAN_CLIP_MOVE);
-		SetActionSwitchFlag(ACTION_SWITCH.CAN_RUSH);
-		SetActionSwitchFlag(ACTION_SWITCH.CAN_REDUCE_B_REGION);
+		SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK);
+		SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+		SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE);
 		_moveSpeed = Vector3.zero;
 		_nextState = EW_STATE_LIST.STATE_THREADHOLD;
 		_inState = true;		
@@ -359,8 +359,8 @@ public class Mechanism : ActionController
 			yield return null;
 		}
 		_attackIsPress = false;
-		ClearActionSwitchFlag(ACTION_SWITCH.CAN_CLIP_MOVE);
-		ClearActionSwitchFlag(ACTION_SWITCH.CAN_RUSH);
+		ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK);
+		ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
 		if (AniViewer)
 		{
 			AniViewer.DisconnectFuntion(ref AniViewer.AnimationOver, AttackAniOver);
@@ -451,15 +451,15 @@ public class Mechanism : ActionController
 	
 	public IEnumerator DoActiveRefMechanism()
 	{
-		// The linked mechanism clears CAN_INPUT 0.5 s after the wake signal. Sleeping sets the
+		// The linked mechanism clears IN_GOD 0.5 s after the wake signal. Sleeping sets the
 		// flag again.
 		yield return new WaitForSeconds(0.5f);
-		ClearActionSwitchFlag(ACTION_SWITCH.CAN_INPUT);
+		ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
 	}
 	
 	public void OnSleepRefMechanism()
 	{
-		SetActionSwitchFlag(ACTION_SWITCH.CAN_INPUT);
+		SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
 	}
 	
 	public Mechanism referenceMechanism;
@@ -474,12 +474,12 @@ public class Mechanism : ActionController
 		CurrentAniCodeIdx = 0;
 		if (AniViewer)
 		{
-			// Backstab-capable enemies play no idle clip on clients. The server and every other
+			// Multiplayer enemies play no idle clip on clients. The server and every other
 			// object type do.
 			if (VALMELORNetworkManager.UsingVALMELOR)
             {
                 if (ObjectType == EW_OBJECT_TYPE.OBJ_ENEMY 
-					&& HasActionSwitchFlag(ACTION_SWITCH.CAN_BACKSTAB) 
+					&& HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_MULTIPLAYER) 
 					&& !VALMELORNetworkManager.Instance.IsServer)
                 {
                 }
@@ -490,7 +490,7 @@ public class Mechanism : ActionController
             }
             else
             {
-                if (ObjectType == EW_OBJECT_TYPE.OBJ_ENEMY && HasActionSwitchFlag(ACTION_SWITCH.CAN_BACKSTAB) && 
+                if (ObjectType == EW_OBJECT_TYPE.OBJ_ENEMY && HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_MULTIPLAYER) && 
                     !NetworkManager.Instance._isServer)
                 {
                 }

@@ -42,7 +42,7 @@ public class MechanismDesert : Mechanism
         {
             // Turning on renderers of MightUnseenObjects makes hidden parts visible for the
             // attack.
-            _hit_params[(int)EW_HIT_KEY.ANGLE] = 1.0f;
+            _hit_params[(int)EW_HIT_PARAMS.DAMAGE_SCALE] = 1.0f;
             foreach (GameObject unseenObj in MightUnseenObjects)
                 unseenObj.renderer.enabled = true;
 
@@ -63,9 +63,9 @@ public class MechanismDesert : Mechanism
                 AniViewer.ConnectFuntion(ref AniViewer.AttackIsEnd, AttackEnd);
             }
 
-            SetActionSwitchFlag(EW_ACTION.FORBIT_TURN);
-            SetActionSwitchFlag(EW_ACTION.FORBIT_SELF_INMUTABLE);
-            SetActionSwitchFlag(EW_ACTION.FORBIT_DAMAGE);
+            SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+            SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK);
+            SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_MOVE);
 
             _moveSpeed = Vector3.zero;
             _nextState = EW_STATE_LIST.STATE_THREADHOLD;
@@ -100,9 +100,9 @@ public class MechanismDesert : Mechanism
             }
 
             _attackIsPress = false;
-            // FORBIT_DAMAGE is not cleared here, unlike the other two flags.
-            ClearActionSwitchFlag(EW_ACTION.FORBIT_TURN);
-            ClearActionSwitchFlag(EW_ACTION.FORBIT_SELF_INMUTABLE);
+            // CANT_MOVE is not cleared here, unlike the other two flags.
+            ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.CANT_ROTATE);
+            ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK);
             if (AniViewer)
             {
                 AniViewer.DisconnectFuntion(ref AniViewer.AnimationOver, AttackAniOver);

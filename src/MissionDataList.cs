@@ -1,5 +1,5 @@
 using UnityEngine;
-using LitJSON;
+using LitJson;
 
 /// <summary>
 /// Asset holding one or more mission groups; Items must be ordered so each group is contiguous.

@@ -139,8 +139,8 @@ public class MultiSummaryController : MonoBehaviour
 			{
 				var packet = Zenmetor.Plugins.ASocial.Packet.BuildPacketToWrite(
 					Zenmetor.Plugins.ASocial.PlayGameServices.ParticipantID, 
-					gameObject.name, 
-					this.GetType().FullName,
+					CombatController.Instance.gameObject.name, 
+					CombatController.Instance.GetType().FullName,
 					"OnRPCRemoteQuit"
 					);
 				packet.SendPacket();

@@ -734,7 +734,7 @@ public class NetworkManager : MonoBehaviour
 		{
 			if(PvPUIController.Instance != null)
 			{
-				if(PvPManager.Instance.PvPGameMode == PvPManager.PVPGameMode.Champion)
+				if(PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_1VS1)
 				{
 					PvPUIController.Instance.onJoinRoom();
 				}
@@ -1652,6 +1652,7 @@ public class NetworkManager : MonoBehaviour
 		// Doing it with stringsplit, so we can split any levelName at _ chars. Allowing for future expansion.
 		
 		GameManager.Instance.SelectedStageId = stageID.ToString();
+		CombatController.BULLET_RANDOM_SEED = bullet_random_seed;
 		
 		char separator = '_';
 		string[] tempLevel = stageID.Split(separator);

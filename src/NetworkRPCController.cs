@@ -135,8 +135,8 @@ public class NetworkRPCController : MonoBehaviour
 		attacker.HitType = (EW_HIT_TYPE)eht;
 		
 		// 若是自己無敵就不接受受創
-		if( _controller.HasActionSwitchFlag( ActionSwitchFlagType.IS_INVINCIBLE ) ||
-			_controller.HasActionSwitchFlag( ActionSwitchFlagType.IS_GOD ) )
+		if( _controller.HasActionSwitchFlag( (int)EW_ACTION_SWITCH_FLAG.IN_GOD ) ||
+			_controller.HasActionSwitchFlag( (int)EW_ACTION_SWITCH_FLAG.IN_GOD_2 ) )
 			return;
 
 		// 暫時選擇不讓別台client在自己的螢幕上看到的effect有papa動畫(也就是iscomposite = false)
@@ -295,7 +295,7 @@ public class NetworkRPCController : MonoBehaviour
 	{
 		Logger.log( LOG_TYPE.PvPBattle, "OnRPCPlayerDead" );
 		// 若是自己的物件，則停止輸入
-		if( NetworkManager.Instance.IsPVPEnabled == true && PvPManager.Instance.PvPGameMode == PVP_MODE.PLAYER_CLIENT )
+		if( NetworkManager.Instance.IsPVPEnabled == true && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_1VS1 )
 		{
 			CombatController.Instance.PlayerAcceptInput = false;
 			CombatController.Instance.IsLevelStart = false;
@@ -381,17 +381,17 @@ public class NetworkRPCController : MonoBehaviour
 			dragon.BossState = (EW_ENEMY_STATE_STAGE)state;
 			if( dragon.BossState.Equals(EW_ENEMY_STATE_STAGE.STAGE_2) || dragon.BossState.Equals(EW_ENEMY_STATE_STAGE.STAGE_5) )
 			{
-				dragon.SetActionSwitchFlag(ActionSwitchFlagType.IS_GOD);
+				dragon.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
 				if( CombatController.Instance._crystalWallGroupCollide != null )
 					CombatController.Instance._crystalWallGroupCollide.SetActive(true);
 			}
 			else if( dragon.BossState.Equals(EW_ENEMY_STATE_STAGE.FLY_1) || dragon.BossState.Equals(EW_ENEMY_STATE_STAGE.FLY_2) )
 			{
-				dragon.SetActionSwitchFlag(ActionSwitchFlagType.IS_GOD);
+				dragon.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
 				if( CombatController.Instance._crystalWallGroupCollide != null )
 					CombatController.Instance._crystalWallGroupCollide.SetActive(false);
 			}else{
-				dragon.ClearActionSwitchFlag(ActionSwitchFlagType.IS_GOD);
+				dragon.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
 			}
 		}
 	}
@@ -400,9 +400,9 @@ public class NetworkRPCController : MonoBehaviour
 	private void OnRPCSetBossIsGod(bool isGod)
 	{
 		if( isGod )
-			_controller.SetActionSwitchFlag(ActionSwitchFlagType.IS_GOD);
+			_controller.SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
 		else
-			_controller.ClearActionSwitchFlag(ActionSwitchFlagType.IS_GOD);
+			_controller.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
 	}
 	
 	//Test Delay Time用

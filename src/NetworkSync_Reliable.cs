@@ -105,7 +105,7 @@ public class NetworkSync_Reliable : NetworkSyncController
 
     /// <summary>
     /// Stores the last values that were sent. The common keys are always set; the character-only
-    /// keys are set only for OBJ_CHARACTER. bIsDataSet becomes true only when a controller exists.
+    /// keys are set only for OBJ_PLAYER. bIsDataSet becomes true only when a controller exists.
     /// </summary>
     private void SetNetworkData()
     {
@@ -117,7 +117,7 @@ public class NetworkSync_Reliable : NetworkSyncController
             prevData[NetworkDataType.currentState] = _controller.CurrentState;
             prevData[NetworkDataType.currentAttackIdx] = _controller.CurrentAttackIdx;
 
-            if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_CHARACTER)
+            if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_PLAYER)
             {
                 PlayerWarrior plyr = (PlayerWarrior)_controller;
                 prevData[NetworkDataType.maxhitPoint] = plyr.FullHpValue;
@@ -254,14 +254,14 @@ public class NetworkSync_Reliable : NetworkSyncController
                     bool bNeedToUpdate = false;
 
                     // Each unbox must match the type SetNetworkData stored. The character keys are
-                    // only read under the same OBJ_CHARACTER test that wrote them, because a
+                    // only read under the same OBJ_PLAYER test that wrote them, because a
                     // missing key returns null and would throw on unboxing.
                     if((float)prevData[NetworkDataType.hitPoint] != _controller.HitPoint || (int)prevData[NetworkDataType.bulletRandSeed] != _controller.BulletRandSeed || (short)prevData[NetworkDataType.currentState] != _controller.CurrentState || (int)prevData[NetworkDataType.currentAttackIdx] != _controller.CurrentAttackIdx)
                     {
                         bNeedToUpdate = true;
                     }
 
-                    if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_CHARACTER)
+                    if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_PLAYER)
                     {
                         PlayerWarrior plyr = (PlayerWarrior)_controller;
 
@@ -302,7 +302,7 @@ public class NetworkSync_Reliable : NetworkSyncController
 
                 _syncDataSend_R.currentAttackIdx = (short)_controller.CurrentAttackIdx;
 
-                if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_CHARACTER)
+                if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_PLAYER)
                 {
                     PlayerWarrior plyr = (PlayerWarrior)_controller;
 
@@ -321,7 +321,7 @@ public class NetworkSync_Reliable : NetworkSyncController
             stream.Serialize(ref _syncDataSend_R.currentState);
             stream.Serialize(ref _syncDataSend_R.currentAttackIdx);
 
-            if(_controller && _controller.ObjectType == EW_OBJECT_TYPE.OBJ_CHARACTER)
+            if(_controller && _controller.ObjectType == EW_OBJECT_TYPE.OBJ_PLAYER)
             {
                 stream.Serialize(ref _syncDataSend_R.maxhitPoint);
                 stream.Serialize(ref _syncDataSend_R.actionSwitchFlag);
@@ -343,7 +343,7 @@ public class NetworkSync_Reliable : NetworkSyncController
 
             if(_controller)
             {
-                if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_CHARACTER)
+                if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_PLAYER)
                 {
                     stream.Serialize(ref _syncDataRecv_R.maxhitPoint);
                     stream.Serialize(ref _syncDataRecv_R.actionSwitchFlag);
@@ -366,7 +366,7 @@ public class NetworkSync_Reliable : NetworkSyncController
                 _controller.CurrentState = _syncDataRecv_R.currentState;
                 _controller.CurrentAttackIdx = _syncDataRecv_R.currentAttackIdx;
 
-                if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_CHARACTER)
+                if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_PLAYER)
                 {
                     PlayerWarrior plyr = (PlayerWarrior)_controller;
 
@@ -377,14 +377,14 @@ public class NetworkSync_Reliable : NetworkSyncController
                     
                     // The Active checks make the buff apply once. Later packets that still carry
                     // the potion and buff flags do not add it again.
-                    if(plyr.HasActionSwitchFlag(EW_ACT.ACT_POTION_USE) && plyr.HasActionSwitchFlag(EW_ACT.ACT_ADD_Def_BUFF) && !plyr.IsDedendBuffActive)
+                    if(plyr.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_POTION_BUFF) && plyr.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_DEF_BUFF) && !plyr.IsDedendBuffActive)
                     {
                         //방어력 증가 버프 생김.
                         plyr.AddPotionDefBuff();
 
                     }
 
-                    if(plyr.HasActionSwitchFlag(EW_ACT.ACT_POTION_USE) && plyr.HasActionSwitchFlag(EW_ACT.ACT_ADD_AtkG_BUFF) && !plyr.IsAttackGBuffActive)
+                    if(plyr.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_POTION_BUFF) && plyr.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK_BUFF) && !plyr.IsAttackGBuffActive)
                     {
                         //공격력 증가 버프 생김
                         plyr.AddPotionAttBuff();
@@ -401,9 +401,9 @@ public class NetworkSync_Reliable : NetworkSyncController
                     
                     plyr.CurrentChargeSkill.CurrentChargingLv = _syncDataRecv_R.currentChargingLv;
 
-                    // Charging effects stop when the sender reports Charging_OFF or the
+                    // Charging effects stop when the sender reports RELEASE or the
                     // charging-loop flag is missing, even if the charge level is non-zero.
-                    if(_syncDataRecv_R.chargeStep == (short)CHARGESTEP.Charging_OFF || !_controller.HasActionSwitchFlag(EW_ACT.ACT_CHARGING_LOOP))
+                    if(_syncDataRecv_R.chargeStep == (short)EW_CHARGE_ACTION.RELEASE || !_controller.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_CHARGE))
                     {
                         plyr.CurrentChargeSkill.StopAllChargingParticleEffect();        //차지 상태 끝
                         SoundManager.Instance.StopSoundEffect("charging_loop");
@@ -420,14 +420,14 @@ public class NetworkSync_Reliable : NetworkSyncController
 
                     //Apply Dead State
 
-                    if(_controller.CurrentState == EW_STATE_LIST.STATE_DEAD)
+                    if(_controller.CurrentState == (int)EW_STATE_LIST.STATE_DESTORY)
                     {
                         // CurrentState was just overwritten from the packet at the assignments
-                        // above, so a remote death moves this copy to destroy at once.
+                        // above, so a remote destroy moves this copy to destroy at once.
                         _controller.SetNextState(EW_STATE_LIST.STATE_DESTORY, true);
-                    }else if(_controller.CurrentState == EW_STATE_LIST.STATE_ATTACK || _controller.CurrentState == EW_STATE_LIST.STATE_DEFEND)
+                    }else if(_controller.CurrentState == (int)EW_STATE_LIST.STATE_ATTACK || _controller.CurrentState == (int)EW_STATE_LIST.STATE_DEFENCE)
                     {
-                        _controller.ClearActionSwitchFlag(EW_ACT.ACT_NONE);
+                        _controller.ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
                     }
                 }
             }
@@ -448,7 +448,7 @@ public class NetworkSync_Reliable : NetworkSyncController
                 _syncDataSend_R.hitPoint = _controller.HitPoint;
                 _syncDataSend_R.bulletRandSeed = _controller.BulletRandSeed;
 
-                if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_CHARACTER)
+                if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_PLAYER)
                 {
                     PlayerWarrior plyr = (PlayerWarrior)_controller;
 
@@ -465,7 +465,7 @@ public class NetworkSync_Reliable : NetworkSyncController
             stream.Serialize(ref _syncDataSend_R.hitPoint);
             stream.Serialize(ref _syncDataSend_R.bulletRandSeed );
 
-            if(_controller && _controller.ObjectType == EW_OBJECT_TYPE.OBJ_CHARACTER)
+            if(_controller && _controller.ObjectType == EW_OBJECT_TYPE.OBJ_PLAYER)
             {
                 stream.Serialize(ref _syncDataSend_R.maxhitPoint);
                 stream.Serialize(ref _syncDataSend_R.actionSwitchFlag);
@@ -486,7 +486,7 @@ public class NetworkSync_Reliable : NetworkSyncController
 
             if(_controller)
             {
-               if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_CHARACTER)
+               if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_PLAYER)
                {
                     stream.Serialize(ref _syncDataRecv_R.maxhitPoint);
                     stream.Serialize(ref _syncDataRecv_R.actionSwitchFlag);
@@ -500,7 +500,7 @@ public class NetworkSync_Reliable : NetworkSyncController
 
                 _controller.BulletRandSeed = _syncDataRecv_R.bulletRandSeed;
 
-                if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_CHARACTER)
+                if(_controller.ObjectType == EW_OBJECT_TYPE.OBJ_PLAYER)
                 {
                     PlayerWarrior plyr = (PlayerWarrior)_controller;
 
@@ -519,7 +519,7 @@ public class NetworkSync_Reliable : NetworkSyncController
 
                     plyr.CurrentChargeSkill.CurrentChargingLv = _syncDataRecv_R.currentChargingLv;
 
-                    if(_syncDataRecv_R.chargeStep == (short)CHARGESTEP.Charging_OFF || !_controller.HasActionSwitchFlag(EW_ACT.ACT_CHARGING_LOOP))
+                    if(_syncDataRecv_R.chargeStep == (short)EW_CHARGE_ACTION.RELEASE || !_controller.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_CHARGE))
                     {
                         plyr.CurrentChargeSkill.StopAllChargingParticleEffect();        //차지 상태 끝
                     }

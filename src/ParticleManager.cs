@@ -338,7 +338,7 @@ public class ParticleManager : MonoBehaviour
 	/// Only sets the death delay and marks the player done; the slot is freed later through
 	/// RemoveAt.
 	/// </summary>
-	public void StopParticle(int idx, float timeDead)
+	public void StopParticle(int idx, float timeDead = 0f)
 	{
 		if (idx >= 0 && idx < ParticleMax)
 		{

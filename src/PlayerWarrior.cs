@@ -72,15 +72,15 @@ public class PlayerWarrior : ActionController
         get { return _hitPoint; }
         set 
         {
-            float _lastHitPoint = _hitPoint/ _hit_params[(int)HIT_PARAMS.HP_MAX];
+            float _lastHitPoint = _hitPoint/ _hit_params[(int)EW_HIT_PARAMS.HITPOINT];
             _hitPoint = value;
-            if (_hitPoint > _hit_params[(int)HIT_PARAMS.HP_MAX])
+            if (_hitPoint > _hit_params[(int)EW_HIT_PARAMS.HITPOINT])
             {
-                _hitPoint = _hit_params[(int)HIT_PARAMS.HP_MAX];
+                _hitPoint = _hit_params[(int)EW_HIT_PARAMS.HITPOINT];
             }
             if (OnPlayerHPChange != null)
             {
-                OnPlayerHPChange(_NID, _hitPoint / _hit_params[(int)HIT_PARAMS.HP_MAX],_lastHitPoint);
+                OnPlayerHPChange(_NID, _hitPoint / _hit_params[(int)EW_HIT_PARAMS.HITPOINT],_lastHitPoint);
             }
         }
     }
@@ -115,10 +115,10 @@ public class PlayerWarrior : ActionController
         get { return _powerPoint; }
         set
         {
-            _powerPoint = Mathf.Clamp(value, 0.0f, _hit_params[(int)HIT_PARAMS.MP_MAX]);
+            _powerPoint = Mathf.Clamp(value, 0.0f, _hit_params[(int)EW_HIT_PARAMS.MANAPOINT]);
             if (OnPowerPointChange != null)
             {
-                OnPowerPointChange(_NID, _powerPoint / _hit_params[(int)HIT_PARAMS.MP_MAX]);
+                OnPowerPointChange(_NID, _powerPoint / _hit_params[(int)EW_HIT_PARAMS.MANAPOINT]);
             }
         }
     }
@@ -157,20 +157,14 @@ public class PlayerWarrior : ActionController
         _currentWeaponSet = 0;
         _attackColliLayer = EW_CONST.LAYER_PLAYER_WEAPON;
         _attackNoneLayer = EW_CONST.LAYER_NONE;
-        //set game logic type pvp or pve
-        if (!NetworkManager.Instance.IsPVPEnabled)
-        {
-            SetActionSwitchFlag(EW_ACTION_SWITCH.PVE);
 
-        }
-
-        if (HasActionSwitchFlag(EW_ACTION_SWITCH.NETWORK))
+        if (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_MULTIPLAYER))
         {
             Logger.log(LOG_TYPE.Normal, "Awake() setting RPC_ENABLED!");
             IsPlayerSelf = false;//this will get called on the client when instantiating
 
             //add this flag to thisObject so the Update function will run on both client and host.
-            SetActionSwitchFlag(EW_ACTION_SWITCH.RPC_ENABLED);
+            SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED);
         }
         else
         {
@@ -279,7 +273,7 @@ public class PlayerWarrior : ActionController
 
     public void Revive()
     {
-        if (HasActionSwitchFlag(EW_ACTION_SWITCH.RPC_ENABLED) && IsMine)// avatar not revive
+        if (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED) && IsMine)// avatar not revive
         {
             SendRPC("OnRPCRevive", RPCMode.All);
         }
@@ -307,7 +301,7 @@ public class PlayerWarrior : ActionController
         else
         {
             Transform allyTransform = CombatController.Instance._playerspawn.transform.GetChild(VALMELORNetworkManager.Instance.LocalParticipant.ParticipantIndex);
-            if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_DOMINATION && !CombatController.Instance.IsLevelStart)
+            if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_1VS1 && !CombatController.Instance.IsLevelStart)
             {   //set rotation before position as an exception.
                 SpawnPointInfo spawninfo = allyTransform.GetComponent<SpawnPointInfo>();
                 if (spawninfo)
@@ -345,7 +339,7 @@ public class PlayerWarrior : ActionController
             case EQUIPMENT_SKILL_TYPE.EXTRA_RECOVER_MP_BY_CURE_MECHANISM:
                 if (!IsPowerPointFull)
                 {
-                    PowerPoint += _hit_params[(int)HIT_PARAMS.MP_MAX] * _specialEquipSkillValues[iValue];
+                    PowerPoint += _hit_params[(int)EW_HIT_PARAMS.MANAPOINT] * _specialEquipSkillValues[iValue];
                 }
                 break;
             case EQUIPMENT_SKILL_TYPE.EXTRA_RECOVER_MP_CRITIAL:
@@ -356,8 +350,8 @@ public class PlayerWarrior : ActionController
                 }
                 break;
             case EQUIPMENT_SKILL_TYPE.EXTRA_RECOVER_MP_MAX:
-                _hit_params[(int)HIT_PARAMS.MP_MAX] = GameManager.Instance.LateGameConst.MPMaxForPlayer * (1f + _specialEquipSkillValues[iValue]);
-                ConsoleManager.Instance.OutputToConsole("total rage = " + _hit_params[(int)HIT_PARAMS.MP_MAX], EW_OUTPUT_TYPE.DAMAGE);
+                _hit_params[(int)EW_HIT_PARAMS.MANAPOINT] = GameManager.Instance.LateGameConst.MPMaxForPlayer * (1f + _specialEquipSkillValues[iValue]);
+                ConsoleManager.Instance.OutputToConsole("total rage = " + _hit_params[(int)EW_HIT_PARAMS.MANAPOINT], EW_OUTPUT_TYPE.DAMAGE);
                 break;
             case EQUIPMENT_SKILL_TYPE.EXTRA_PVP_DEFENSE_SCALE:
                 _specialEquipDefenseScale = _specialEquipSkillValues[iValue];
@@ -387,16 +381,16 @@ public class PlayerWarrior : ActionController
     {
         BufferEffect.AddBufferTo(this, GameManager.Instance.LateGameConst.AttackBuffEffect / 100.0f, EW_BUFFER_TYPE.POTION_ADD_ATTACK);
         IsAttackGBuffActive = true;
-        SetActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_ATTACK);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.BUFFERS);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK_BUFF);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_POTION_BUFF);
     }
 
     public void AddPotionDefBuff()
     {
         BufferEffect.AddBufferTo(this, GameManager.Instance.LateGameConst.DefendBuffEffect / 100.0f, EW_BUFFER_TYPE.POTION_ADD_DEFENSE);
         IsDedendBuffActive = true;
-        SetActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_DEFENSE);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.BUFFERS);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_DEF_BUFF);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_POTION_BUFF);
 	}
 
     public override void OnAddBuffEffect(BufferEffect bufferEffect)
@@ -412,10 +406,10 @@ public class PlayerWarrior : ActionController
         switch (bufferEffect.BufferType)
         {
             case EW_BUFFER_TYPE.ATTACK:
-                SetActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_ATTACK);
+                SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK_BUFF);
                 break;
             case EW_BUFFER_TYPE.DEFENSE:
-                SetActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_DEFENSE);
+                SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_DEF_BUFF);
                 break;
             case EW_BUFFER_TYPE.CURE:
                 float curPercent = BufferEffect.GetBufferEffectPercentValue(this, bufferEffect.BufferType);
@@ -435,24 +429,24 @@ public class PlayerWarrior : ActionController
                 break;
             case EW_BUFFER_TYPE.SPEED:
             case EW_BUFFER_TYPE.SUB_SPEED:
-                SetActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_SPEED);
+                SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SPEED_BUFF);
                 break;
             case EW_BUFFER_TYPE.AVATAR:
-                SetActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_AVATAR);
+                SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_AVATAR_BUFF);
                 _avatar_buff_damange_scale = BufferEffect.GetBufferEffectPercentValue(this, bufferEffect.BufferType);
                 this.StartCoroutine("UpdateAvatarBuffEffect", 2);
                 break;
             case EW_BUFFER_TYPE.POTION_ADD_ATTACK:
-                SetActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_ATTACK);
-                SetActionSwitchFlag(EW_ACTION_SWITCH.BUFFERS);
+                SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK_BUFF);
+                SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_POTION_BUFF);
                 break;
             case EW_BUFFER_TYPE.POTION_ADD_DEFENSE:
-                SetActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_DEFENSE);
-                SetActionSwitchFlag(EW_ACTION_SWITCH.BUFFERS);
+                SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_DEF_BUFF);
+                SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_POTION_BUFF);
                 break;
             case EW_BUFFER_TYPE.ON_FIRE:
                 float ratioFire = BufferEffect.GetBufferEffectPercentValue(this, bufferEffect.BufferType);
-                if (HasActionSwitchFlag(EW_ACTION_SWITCH.RPC_ENABLED) && IsNetworkSyncEnabled)
+                if (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED) && IsNetworkSyncEnabled)
                 {
                     SendRPC("OnRPCAddDot", RPCMode.Others, (int)EW_HIT_DOT_TYPE_SET.FIRE, bufferEffect.TimeRemaining, FullHpValue * ratioFire);
                 }
@@ -466,7 +460,7 @@ public class PlayerWarrior : ActionController
                 break;
             case EW_BUFFER_TYPE.ON_POISON:
                 float ratioPoison = BufferEffect.GetBufferEffectPercentValue(this, bufferEffect.BufferType);
-                if (HasActionSwitchFlag(EW_ACTION_SWITCH.RPC_ENABLED) && IsNetworkSyncEnabled)
+                if (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED) && IsNetworkSyncEnabled)
                 {
                     SendRPC("OnRPCAddDot", RPCMode.Others, (int)EW_HIT_DOT_TYPE_SET.POISON, bufferEffect.TimeRemaining, FullHpValue * ratioPoison);
                 }
@@ -554,10 +548,10 @@ public class PlayerWarrior : ActionController
         switch (bufferType)
         {
             case EW_BUFFER_TYPE.ATTACK:
-                ClearActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_ATTACK);
+                ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK_BUFF);
                 break;
             case EW_BUFFER_TYPE.DEFENSE:
-                ClearActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_DEFENSE);
+                ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_DEF_BUFF);
                 break;
             case EW_BUFFER_TYPE.CURE:
                 this.StopCoroutine("UpdateCureBuff");
@@ -567,10 +561,10 @@ public class PlayerWarrior : ActionController
                 break;
             case EW_BUFFER_TYPE.SPEED:
             case EW_BUFFER_TYPE.SUB_SPEED:
-                ClearActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_SPEED);
+                ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SPEED_BUFF);
                 break;
             case EW_BUFFER_TYPE.AVATAR:
-                ClearActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_AVATAR);
+                ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_AVATAR_BUFF);
                 _avatar_buff_damange_scale = 0.0f;
                 this.StartCoroutine("ReturnNormal", 2);
                 break;
@@ -578,12 +572,12 @@ public class PlayerWarrior : ActionController
                 this.StopCoroutine("UpdateBuffFreeze");
                 break;
             case EW_BUFFER_TYPE.POTION_ADD_ATTACK:
-                ClearActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_ATTACK);
-                ClearActionSwitchFlag(EW_ACTION_SWITCH.BUFFERS);
+                ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK_BUFF);
+                ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_POTION_BUFF);
                 break;
             case EW_BUFFER_TYPE.POTION_ADD_DEFENSE:
-                ClearActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_DEFENSE);
-                ClearActionSwitchFlag(EW_ACTION_SWITCH.BUFFERS);
+                ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_DEF_BUFF);
+                ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_POTION_BUFF);
                 break;
             default:
                 break;
@@ -619,9 +613,9 @@ public class PlayerWarrior : ActionController
         else
         {
             //client's object, deal with things here
-            SetActionSwitchFlag(EW_ACTION_SWITCH.NOT_NETWORK_ME);
+            SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.NO_GRAVITY);
             _canAccetInput = false;
-            SetActionSwitchFlag(EW_ACTION_SWITCH.PLAYER_AVATAR);
+            SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.NO_AI);
             //disable local player indicator
             GameObject IndicatorPoint = Utils.GetNode("Direction_halo", thisObject);
             IndicatorPoint.SetActive(false);
@@ -686,7 +680,7 @@ public class PlayerWarrior : ActionController
         ActiveEquipmentSkill(equipmentIds);
 
         //we need to update client's localPlayer's data after host's one instantiate
-        if (HasActionSwitchFlag(EW_ACTION_SWITCH.RPC_ENABLED) && IsMine)
+        if (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED) && IsMine)
         {
             string strEquipmentId = string.Join(",", equipmentIds);
             string[] tmp = new string[39];
@@ -717,7 +711,7 @@ public class PlayerWarrior : ActionController
             IsSpecialEquipment = GameManager.Instance.IsSpecialEquipment(itemId, ref equipmentSkillType);
             if (IsSpecialEquipment)
             {
-                SetActionSwitchFlag(EW_ACTION_SWITCH.WEAPON_ARMY);
+                SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SPECIAL_EQUIP);
                 AddSpecialEquipmentSkill(equipmentSkillType);
                 switch (equipmentSkillType)
                 {
@@ -776,7 +770,7 @@ public class PlayerWarrior : ActionController
             return;
         }
         _level = GameManager.Instance.PlayerProfile.CurrentLevel;
-        _hit_params[(int)HIT_PARAMS.HP_MAX] = GameManager.Instance.PlayerProfile.GetCurrentLevelHp();
+        _hit_params[(int)EW_HIT_PARAMS.HITPOINT] = GameManager.Instance.PlayerProfile.GetCurrentLevelHp();
 
         for (int i = 0; i < 10; ++i)
         {
@@ -784,16 +778,16 @@ public class PlayerWarrior : ActionController
                 _equip[i].ObjectType == EW_OBJECT_TYPE.OBJ_ARMOR)
             {
                 Defender defendScript = _equip[i] as Defender;
-                _hit_params[(int)HIT_PARAMS.HP_MAX] += defendScript.Hit_Params_equip[(int)HIT_PARAMS.HP_MAX];
+                _hit_params[(int)EW_HIT_PARAMS.HITPOINT] += defendScript.Hit_Params_equip[(int)EW_HIT_PARAMS.HITPOINT];
             }
         }
 
-        HitPoint = _hit_params[(int)HIT_PARAMS.HP_MAX];
+        HitPoint = _hit_params[(int)EW_HIT_PARAMS.HITPOINT];
 
-        _dangerousHP = _hit_params[(int)HIT_PARAMS.HP_MAX] * 0.2f;
+        _dangerousHP = _hit_params[(int)EW_HIT_PARAMS.HITPOINT] * 0.2f;
 
 
-        _hit_params[(int)HIT_PARAMS.MP_MAX] = GameManager.Instance.LateGameConst.MPMaxForPlayer;
+        _hit_params[(int)EW_HIT_PARAMS.MANAPOINT] = GameManager.Instance.LateGameConst.MPMaxForPlayer;
     }
 
     protected override void Start()
@@ -802,7 +796,7 @@ public class PlayerWarrior : ActionController
 
         //update something from PlayerProfile
 
-        if (HasActionSwitchFlag(EW_ACTION_SWITCH.RPC_ENABLED) && IsMine)
+        if (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED) && IsMine)
         {
             int dashDamageLvl = CurrentAttackSkill.CurrentDamageLvl;
             int dashRageLvl = CurrentAttackSkill.CurrentRageLvl;
@@ -845,7 +839,7 @@ public class PlayerWarrior : ActionController
         }
         if (CombatController.Instance.IsDragonLevel() || CombatController.Instance.IsArenaLevel())
         {
-            if (GameManager.Instance.SelectedGameMode == VALMELOR_GAME_MODE.SINGLE_PLAYER)
+            if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay)
             {
                 StartCoroutine(BindPlayerIndicatorInDragon());       
             }
@@ -874,9 +868,9 @@ public class PlayerWarrior : ActionController
 
         if (!IsMine)
         {
-            SetActionSwitchFlag(EW_ACTION_SWITCH.NOT_NETWORK_ME);
+            SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.NO_GRAVITY);
         }
-        if (!HasActionSwitchFlag(EW_ACTION_SWITCH.NOT_NETWORK_ME))
+        if (!HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.NO_GRAVITY))
         {
             CombatController.Instance._buttonInput.ConnectionFunction(this.ButtonAction);
             CombatController.Instance._joyStick.ConnectionFunction(this.StickAction);
@@ -900,19 +894,19 @@ public class PlayerWarrior : ActionController
 
         if (!_noHurtAction)
         {
-            ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_HIT);
+            ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_RIGIDBODY);
         }
         else
         {
-            SetActionSwitchFlag(EW_ACTION_SWITCH.NO_HIT);
+            SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_RIGIDBODY);
         }
         if (NetworkManager.Instance.IsPVPEnabled)
         {
-            ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_HIT);
+            ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_RIGIDBODY);
         }
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE);
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE_DAMAGE);
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.BUFFER_AVATAR);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_AVATAR_BUFF);
         ChangeState((int)_nextState);
         MaterialManager materialMgr = MaterialManager.Instance;
         MaterialAnimUtil.RegisterActor(materialMgr, this);
@@ -950,7 +944,7 @@ public class PlayerWarrior : ActionController
 
     protected override IEnumerator STATE_DIE()
     {
-        if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_DOMINATION &&
+        if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_1VS1 &&
             VALMELORNetworkManager.Instance.IsMultiplayerMode && IsMine)
         {
             CameraController.Inst().SetCameraAnimationByName("pvpKillPlayer");
@@ -958,11 +952,11 @@ public class PlayerWarrior : ActionController
         }
         HandleDie();
         float timeCount = 0f;
-        SetActionSwitchFlag(EW_ACTION_SWITCH.HIT_OFF);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE_DAMAGE);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
         while (_inState)
         {
-            if (AniViewer.AllOver() && NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_DOMINATION &&
+            if (AniViewer.AllOver() && NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_1VS1 &&
                 VALMELORNetworkManager.Instance.IsMultiplayerMode && IsMine)
             {
                 SendRPC("OnRPCSetTimeScale", RPCMode.All, 1.0f);
@@ -981,8 +975,8 @@ public class PlayerWarrior : ActionController
             }
             yield return null;
         }
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.HIT_OFF);
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE_DAMAGE);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
         Debug.Log("STATE_DIE _nextState = " + _nextState);
         ChangeState(_nextState);
     }
@@ -1012,7 +1006,7 @@ public class PlayerWarrior : ActionController
                 return;
             }
 
-            if (HasActionSwitchFlag(EW_ACTION_SWITCH.NETWORK))
+            if (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_MULTIPLAYER))
             {
                 if ((NetworkManager.Instance.IsPVPEnabled && IsMine) || !NetworkManager.Instance.IsPVPEnabled)
                 {
@@ -1124,29 +1118,29 @@ public class PlayerWarrior : ActionController
         HitPoint = 1f;
         CurrentAniCodeIdx = _reviveBase.CurrnetAniPoint;
         AniViewer.OnChangeState(_stateCode[rr].code[CurrentAniCodeIdx]);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE_DAMAGE);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.HIT_OFF);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
         _inState = true;
         _moveSpeed = Vector3.zero;
-        _hit_params[(int)HIT_PARAMS.DAMAGE_SCALE] = _reviveBase._reviveDamagePercent;
+        _hit_params[(int)EW_HIT_PARAMS.DAMAGE_SCALE] = _reviveBase._reviveDamagePercent;
         if (CombatController.Instance != null)
         {
-            _hit_params[(int)HIT_PARAMS.DAMAGE_SCALE] = GameManager.Instance.LateGameConst.ReviveDamage;
+            _hit_params[(int)EW_HIT_PARAMS.DAMAGE_SCALE] = GameManager.Instance.LateGameConst.ReviveDamage;
             if (CombatController.Instance.IsDragonLevel())
             {
                 if (!CombatController.Instance.DragonNomalEnemy)
                 {
-                    _hit_params[(int)HIT_PARAMS.DAMAGE_SCALE] = GameManager.Instance.LateGameConst.ReviveDamageForDragon;
+                    _hit_params[(int)EW_HIT_PARAMS.DAMAGE_SCALE] = GameManager.Instance.LateGameConst.ReviveDamageForDragon;
                 }
 
             }
         }
         if (HasSpecialEquipmentSkill(EQUIPMENT_SKILL_TYPE.AUTO_REVIVE_ONCE))
         {
-            _hit_params[(int)HIT_PARAMS.DAMAGE_SCALE] = GameManager.Instance.LateGameConst.ReviveDamageForAutoRevive;
+            _hit_params[(int)EW_HIT_PARAMS.DAMAGE_SCALE] = GameManager.Instance.LateGameConst.ReviveDamageForAutoRevive;
         }
-        SetActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE_DAMAGE);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
         AniViewer.ConnectFuntion(ref AniViewer.ChangeGameSpeed, this.ChangeGameSpeed);
         AniViewer.ConnectFuntion(ref AniViewer.FireRangeDamage, this.FireRangeDamage);
 
@@ -1172,11 +1166,11 @@ public class PlayerWarrior : ActionController
         }
         AniViewer.DisconnectFuntion(ref AniViewer.ChangeGameSpeed, this.ChangeGameSpeed);
         AniViewer.DisconnectFuntion(ref AniViewer.FireRangeDamage, this.FireRangeDamage);
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.HIT_OFF);
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE_DAMAGE);
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
         _reviveTime = _reviveBase._reviveTime;
-        _hit_params[(int)HIT_PARAMS.DAMAGE_SCALE] = 1.0f;
+        _hit_params[(int)EW_HIT_PARAMS.DAMAGE_SCALE] = 1.0f;
         float hpValue = HitPoint;
         float powerValue = PowerPoint;
         Spawn();
@@ -1200,16 +1194,16 @@ public class PlayerWarrior : ActionController
         _nextState = EW_STATE_LIST.STATE_THREADHOLD;
         _inState = true;
         AniViewer.ConnectFuntion(ref AniViewer.AnimationOver, StandAniOver);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.HIT_OFF);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE_DAMAGE);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
         while (_inState)
         {
             yield return null;
         }
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE_DAMAGE);
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE);
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.HIT_OFF);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
         AniViewer.DisconnectFuntion(ref AniViewer.AnimationOver, StandAniOver);
         ChangeState(_nextState);
     }
@@ -1217,7 +1211,7 @@ public class PlayerWarrior : ActionController
     protected IEnumerator STATE_PVP_RESPAWN()
     {
         Logger.log(LOG_TYPE.PvPBattle, "STATE_PVP_RESPAWN");
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
         _currentState = EW_STATE_LIST.STATE_PVP_RESPAWN;
         _beHitType = EW_HIT_TYPE.NORMAL;
         int rr = (int)_currentState;
@@ -1248,15 +1242,15 @@ public class PlayerWarrior : ActionController
         {
             return;
         }
-        HitPoint = _hit_params[(int)HIT_PARAMS.HP_MAX];
-        PowerPoint = _hit_params[(int)HIT_PARAMS.MP_MAX];
+        HitPoint = _hit_params[(int)EW_HIT_PARAMS.HITPOINT];
+        PowerPoint = _hit_params[(int)EW_HIT_PARAMS.MANAPOINT];
 
         if (NetworkManager.Instance.IsPVPEnabled && IsMine)
         {
             StaminaPoint = GameManager.Instance.LateGameConst.StMaxForPlayer;
 
             //set hurt threshold to user's threshold
-            _thresholdMax = GameManager.Instance.PlayerProfile.getCurrentThreshold() * _hit_params[(int)HIT_PARAMS.HP_MAX];
+            _thresholdMax = GameManager.Instance.PlayerProfile.getCurrentThreshold() * _hit_params[(int)EW_HIT_PARAMS.HITPOINT];
 
             if (_hurtBase != null)
             {
@@ -1293,11 +1287,11 @@ public class PlayerWarrior : ActionController
 
     public void RemoveFromThreat()//need to do on client, host cannot distinguish other clients.
     {
-        if (HasActionSwitchFlag(EW_ACTION_SWITCH.RPC_ENABLED))
+        if (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED))
         {
             SendRPC("OnRPCRemoveFromThreat", RPCMode.Server);
         }
-        else if (!HasActionSwitchFlag(EW_ACTION_SWITCH.NETWORK))//dosen't have netcontroller
+        else if (!HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_MULTIPLAYER))//dosen't have netcontroller
         {
             OnRemoveFromThreat();
         }
@@ -1318,12 +1312,12 @@ public class PlayerWarrior : ActionController
 
     public void AddToThreat()//need to do on client, host cannot distinguish other clients.
     {
-        if (HasActionSwitchFlag(EW_ACTION_SWITCH.RPC_ENABLED))
+        if (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED))
         {
             Logger.log(LOG_TYPE.Normal, "AddToThreat() THIS IS GOOD!");
             SendRPC("OnRPCAddToThreat", RPCMode.Server);
         }
-        else if (!HasActionSwitchFlag(EW_ACTION_SWITCH.NETWORK))//dosen't have netcontroller
+        else if (!HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_MULTIPLAYER))//dosen't have netcontroller
         {
             Logger.logError(LOG_TYPE.Normal, "AddToThreat() THIS IS NOT GOOD!");
 
@@ -1368,7 +1362,7 @@ public class PlayerWarrior : ActionController
             }
         }
 
-        if (HasActionSwitchFlag(EW_ACTION_SWITCH.NETWORK) && IsMine)
+        if (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_MULTIPLAYER) && IsMine)
         {
             SendRPC("OnRPCAutoRevive", RPCMode.Others);
         }
@@ -1386,40 +1380,40 @@ public class PlayerWarrior : ActionController
     {
         _currentState = EW_STATE_LIST.STATE_IDLE_SPECIAL;
         int rr = (int)_currentState;
-        CurrentAniCodeIdx = (int)SINGLE_ANI_CODE.StartGangnum;
+        CurrentAniCodeIdx = 0;
         AniViewer.OnChangeState(_stateCode[rr].code[CurrentAniCodeIdx], true);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.HIT_OFF);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE_DAMAGE);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
         _moveSpeed = Vector3.zero;
         _inState = true;
         while (_inState)
         {
             yield return null;
         }
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.HIT_OFF);
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE_DAMAGE);
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
         ChangeState(_nextState);
     }
     void StartGangnum()
     {
-        if (HasActionSwitchFlag(EW_ACTION_SWITCH.RPC_ENABLED))
+        if (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED))
         {
             SendRPC("OnRPCGangnumEnabled", RPCMode.All, true, Networkcontroller.guid);
         }
-        else if (!HasActionSwitchFlag(EW_ACTION_SWITCH.NETWORK))
+        else if (!HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_MULTIPLAYER))
         {
             OnGangnumEnabled(true);
         }
     }
     void StopGangnum()
     {
-        if (HasActionSwitchFlag(EW_ACTION_SWITCH.RPC_ENABLED))
+        if (HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.RPC_ENABLED))
         {
             SendRPC("OnRPCGangnumEnabled", RPCMode.All, false, Networkcontroller.guid);
         }
-        else if (!HasActionSwitchFlag(EW_ACTION_SWITCH.NETWORK))
+        else if (!HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_MULTIPLAYER))
         {
             OnGangnumEnabled(false);
         }
@@ -1440,10 +1434,10 @@ public class PlayerWarrior : ActionController
         CurrentAniCodeIdx = _gangnum.NextAni;
         Vector3 angleDirection = CameraController.Inst().MainCamera.transform.eulerAngles;
         AniViewer.OnChangeState(_stateCode[rr].code[CurrentAniCodeIdx], true);
-        SetActionSwitchFlag(EW_ACTION_SWITCH.HIT_OFF);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
         _runSpeedScale = 0.3f;
         StartGangnum();
-        SetActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE);
+        SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
         _moveSpeed = Vector3.zero;
         _inState = true;
         float timeCount = AniViewer.GetCurrentAniLength() * _gangnum._aniLoopCount;
@@ -1487,7 +1481,7 @@ public class PlayerWarrior : ActionController
                 {
                     AniViewer.OnChangeState(_stateCode[rr].code[CurrentAniCodeIdx], true);
                     timeCount = AniViewer.GetCurrentAniLength();
-                    SetActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE_DAMAGE);
+                    SetActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
                 }
             }
             yield return null;
@@ -1495,9 +1489,9 @@ public class PlayerWarrior : ActionController
         AddToThreat();
         _runSpeedScale = 1.0f;
         StopGangnum();
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.HIT_OFF);
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE_DAMAGE);
-        ClearActionSwitchFlag(EW_ACTION_SWITCH.NO_DIE);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_SUPER_NAMEKIAN);
+        ClearActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_GOD_2);
         ChangeState(_nextState);
     }
     public void ForceToIdleSP()
@@ -1767,7 +1761,7 @@ public class PlayerWarrior : ActionController
         {
             return;
         }
-        if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_DOMINATION)//self is dead, we need to disable user input
+        if (NetworkManager.Instance.IsPVPEnabled && PvPManager.Instance.PvPGameMode == PvPManager.PVP_GameMode.PVP_1VS1)//self is dead, we need to disable user input
         {
             CombatController.Instance.PlayerAcceptInput = false;
             CombatController.Instance.IsLevelStart = false;

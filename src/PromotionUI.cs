@@ -26,7 +26,7 @@ public class PromotionUI
     public bool _isSpaciel;
     public string _additionalOffText;
     
-    public PromotionUI(int oriInt,float oriFloat,bool isFloat,SpriteText number)
+    public PromotionUI(int oriInt,float oriFloat,bool isFloat = false,SpriteText number = null)
     {
         _originalInt = oriInt;
         _originalFloat = oriFloat;

@@ -6,6 +6,7 @@ using Holoville.HOTween;
 using Holoville.HOTween.Plugins;
 using LitJson;
 using ExitGames.Client.Photon;
+using Hashtable = System.Collections.Hashtable;
 
 public class PvPManager : MonoBehaviour, TimerCallBack, CountDownCallBack {
     public enum PvPState {
@@ -1783,10 +1784,10 @@ public class PvPManager : MonoBehaviour, TimerCallBack, CountDownCallBack {
 
         foreach (ActionController ac in CombatController.Instance.PlayerControllers) {
             BufferEffect.StopAllBuffer(ac);
-            if (ac.IsMine && ac.CurrentState != EW_STATE_LIST.STATE_DIE && ac.CurrentState != EW_STATE_LIST.STATE_SPAWN) {
-                if (ac.CurrentState == EW_STATE_LIST.STATE_ATTACK 
-                    || ac.CurrentState == EW_STATE_LIST.STATE_DASH_ATTACK
-                    || ac.CurrentState == EW_STATE_LIST.STATE_SUPER_ATTACK) {
+            if (ac.IsMine && ac.CurrentState != (int)EW_STATE_LIST.STATE_DIE && ac.CurrentState != (int)EW_STATE_LIST.STATE_PVP_RESPAWN) {
+                if (ac.CurrentState == (int)EW_STATE_LIST.STATE_ATTACK 
+                    || ac.CurrentState == (int)EW_STATE_LIST.STATE_DASH
+                    || ac.CurrentState == (int)EW_STATE_LIST.STATE_SKILL) {
                     ac.SetNextState(EW_STATE_LIST.STATE_IDLE);
                 } else {
                     StartCoroutine(WaitForSetToIdle(ac));

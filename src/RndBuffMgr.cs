@@ -84,7 +84,7 @@ public class RndBuffMgr : MonoBehaviour {
             // the master's packet.
             if (NetworkManager.IsMasterClient)
             {
-                Packet p = Packet.BuildPacketToWrite(PlayGameServices.ParticipantID, gameObject.name, GetComponent<RndBuffMgr>().name, "OnRPCActiveRndBuff", new object[] { ID, rndMechIdx, buffIdx });
+                Packet p = Packet.BuildPacketToWrite(PlayGameServices.ParticipantID, gameObject.name, GetType().FullName, "OnRPCActiveRndBuff", new object[] { ID, rndMechIdx, buffIdx });
                 p.SendPacket(true);
                 OnRPCActiveRndBuff(ID, rndMechIdx, buffIdx);
             }

@@ -180,19 +180,19 @@ public class SkillUpgradeController : MonoBehaviour {
 		
 		// The HC and upgrade-all prices share one suffix string and the SC price uses another.
 		// Only the SC and HC prices get sale flag sprites.
-		_promotionHC = new PromotionUI(0.0f, 0.0f, false, _upgradeButtonHcPriceText);
+		_promotionHC = new PromotionUI(0, 0.0f, false, _upgradeButtonHcPriceText);
 		_promotionHC._addtionStr  = "#";
 		_promotionHC.addFlag(_saleOffBgHc);
 		_promotionHC.addFlag(_saleOffFlashHc);
 		_promotionHC._offText = _saleOffTextHc;
 		
-		_promotionSC = new PromotionUI(0.0f, 0.0f, false, _upgradeButtonScPriceText);
+		_promotionSC = new PromotionUI(0, 0.0f, false, _upgradeButtonScPriceText);
 		_promotionSC._addtionStr  = "@";
 		_promotionSC.addFlag(_saleOffBgSc);
 		_promotionSC.addFlag(_saleOffFlashSc);
 		_promotionSC._offText = _saleOffTextSc;
 		
-		_promotionAll = new PromotionUI(0.0f, 0.0f, false, _upgradeAllButtonPriceText);
+		_promotionAll = new PromotionUI(0, 0.0f, false, _upgradeAllButtonPriceText);
 		_promotionAll._addtionStr  = "#";
 		_promotionAll._offText = _saleOffTextAll;
 		// The upgrade-all price carries its own extra reduction through _additonalOff, which is

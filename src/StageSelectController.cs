@@ -62,7 +62,7 @@ public class StageSelectController : MonoBehaviour {
 		// without a separate refresh call.
 		if(_show && 
 		   GameManager.Instance.SelectedGameMode == GameManager.GameMode.Multiplay &&
-		   NetworkManager.Instance._multiConnMode == NetworkManager.MULTI_CONNECTION_MODE.ROOM_PHOTON_MODE){
+		   NetworkManager.Instance._multiConnMode == NetworkManager.MULTI_CONNECTION_MODE.PURE_PHOTON_MODE){
 			_totalPlayerOnlineCount.Text = string.Format(LanguageTextManager.GetString("IDS_PLAYERS_ONLINE"), NetworkManager.Instance.PlayerCountOnline);
 		}
 	}
@@ -133,7 +133,7 @@ public class StageSelectController : MonoBehaviour {
 		state.speed = _backToMainAnimSpeed;
 		_backToMainAnimation.Play();
 		SoundManager.Instance.PlaySoundEffect("ui_button_back");
-		if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.Single) {
+		if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay) {
 			HomeUIController.Instance.GoToHome();
 		} else {
 			if((NetworkManager.Instance._multiConnMode == NetworkManager.MULTI_CONNECTION_MODE.GC_INVITE_PHOTON_MODE)) {
@@ -167,7 +167,7 @@ public class StageSelectController : MonoBehaviour {
 			// The count label is shown only here; hiding the screen always hides it, whatever the
 			// mode.
 			if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.Multiplay &&
-			   NetworkManager.Instance._multiConnMode == NetworkManager.MULTI_CONNECTION_MODE.ROOM_PHOTON_MODE){
+			   NetworkManager.Instance._multiConnMode == NetworkManager.MULTI_CONNECTION_MODE.PURE_PHOTON_MODE){
 				_totalPlayerOnlineCount.Hide(false);
 			}
 			

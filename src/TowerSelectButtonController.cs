@@ -127,7 +127,7 @@ public class TowerSelectButtonController : MonoBehaviour {
 
 		// Player counts come from Photon lobbies, so they are hidden in solo play and when VALMELOR
 		// networking is used.
-		if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.Solo
+		if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay
 			|| VALMELORNetworkManager.UsingVALMELOR)
         {
             _playersOnlineText.Hide (true);
@@ -249,7 +249,7 @@ public class TowerSelectButtonController : MonoBehaviour {
 
                 if (!serverTimeError)
                 {
-                    if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.Solo)
+                    if (GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay)
                     {
                         HomeUIController.Instance.GoToLevelSelect();
                     } else

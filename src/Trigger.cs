@@ -171,7 +171,7 @@ public class Trigger : MonoBehaviour
                     return;
                 }
 
-                CombatController.Instance.OnRPCChangeCameraState((int)CameraController.STANDBY_STATE.NORMAL, (int)CameraController.ENTER_TYPE.TRIGGER);
+                CombatController.Instance.OnRPCChangeCameraState((int)EW_CAMERA_TYPE.NORMAL, 2, null);
 			}
 			else if(Type == TYPE.CAMERA_FOCUS){
 
@@ -183,7 +183,7 @@ public class Trigger : MonoBehaviour
 
                 // The focus target name is built from the raw id, e.g. id 3 gives
                 // "cameraTrigger_Focus_3".
-                CombatController.Instance.OnRPCChangeCameraState((int)CameraController.STANDBY_STATE.FOCUS, (int)CameraController.ENTER_TYPE.PVP, "cameraTrigger_Focus_" + _triggerId);
+                CombatController.Instance.OnRPCChangeCameraState((int)EW_CAMERA_TYPE.FOCUS_OBJ, 2, "cameraTrigger_Focus_" + _triggerId);
 			}
             else if (Type == TYPE.CAMERA_PVP_NORMAL)
             {
@@ -193,7 +193,7 @@ public class Trigger : MonoBehaviour
                     return;
                 }
 
-                CombatController.Instance.OnRPCChangeCameraState((int)CameraController.STANDBY_STATE.NORMAL, (int)(CameraController.ENTER_TYPE.PVP));
+                CombatController.Instance.OnRPCChangeCameraState((int)EW_CAMERA_TYPE.NORMAL, 2, null);
             }
             else if (Type == TYPE.CAMERA_PVP_ARENA)
             {
@@ -203,7 +203,7 @@ public class Trigger : MonoBehaviour
                     return;
                 }
 
-                CombatController.Instance.OnRPCChangeCameraState((int)CameraController.STANDBY_STATE.PVP_ARENA, (int)CameraController.ENTER_TYPE.PVP);
+                CombatController.Instance.OnRPCChangeCameraState((int)EW_CAMERA_TYPE.PVP_VIEW, 2, null);
             }
 		}
 	}

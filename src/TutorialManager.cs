@@ -159,7 +159,7 @@ public class TutorialCondition
 
     /// <summary>
     /// Polled conditions. kill_number, timer and auto_Complete latch true once met, but
-    /// tutorial_data_finish follows the current state and can turn false again.
+    /// tutorial_id follows the current state and can turn false again.
     /// </summary>
     public void Check()
     {
@@ -170,7 +170,7 @@ public class TutorialCondition
                 _isOK = true;
             }
         }
-        else if (_type == ConditionType.tutorial_data_finish)
+        else if (_type == ConditionType.tutorial_id)
         {
             _isOK = TutorialManager.Instance.IsFinish(_valueStr);
         }
@@ -993,7 +993,7 @@ public class TutorialManager : MonoBehaviour
     {
         foreach (TutorialAction _action in _actions)
         {
-            if (_action._type == ActionType.set_hud)
+            if (_action._type == ActionType.hud)
             {
                 SetHudState(_action._hud);
             }

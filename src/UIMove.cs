@@ -294,7 +294,7 @@ public class UIMove : MonoBehaviour
         return -1;
     }
 
-    public void play(int index, bool isReverse)
+    public void play(int index, bool isReverse = false)
     {
         play(index, isReverse, true);
     }

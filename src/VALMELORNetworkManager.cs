@@ -140,7 +140,6 @@ public class VALMELORNetworkManager : MonoBehaviour
     #endregion
 
     #region SIL
-    private Logger Log = null;
     private bool isServer;
     private int loadedPlayersCount = 0;
     private bool isResolvingCloudDataConflict = false;
@@ -171,7 +170,6 @@ public class VALMELORNetworkManager : MonoBehaviour
         PreviouslyFoundGameObjects = new Hashtable();
         GUIDToActionControllerMap = new Hashtable();
         MessagesPendingProcessing = new Hashtable();
-        Log = new Logger("VALMELORNetworkManager");
         Reset();
     }
     public void ResetLoadedPlayersCount()
@@ -1209,7 +1207,7 @@ public class VALMELORNetworkManager : MonoBehaviour
             }
             catch (Exception e)
             {
-                Log.E(e.ToString());
+                Logger.logError(LOG_TYPE.NetworkDebug, e.ToString());
             }
         }
         Logger.logError(LOG_TYPE.Normal, "*** InvokeMethod() unable to invoke method on gameobject " + p.GetGameObjectName() +
@@ -1292,7 +1290,7 @@ public class VALMELORNetworkManager : MonoBehaviour
         RoomInfo = (Hashtable)p.GetParameters()[0];
         if (RoomInfo == null)
         {
-            Log.E("*** ReceiveRoomInfo() RoomInfo NULL!!!");
+            Logger.logError(LOG_TYPE.NetworkDebug, "*** ReceiveRoomInfo() RoomInfo NULL!!!");
             return;
         }
         SetPlayerInfo();
@@ -1353,6 +1351,7 @@ public class VALMELORNetworkManager : MonoBehaviour
 		Logger.log(LOG_TYPE.Normal, "OnNetworkLoadedLevel() stageID = " + sID + " bullet_random_seed = " + bullet_random_seed);
 
 		GameManager.Instance.SelectedStageId = sID.ToString();
+		CombatController.BULLET_RANDOM_SEED = bullet_random_seed;
         char[] delimiterChars = {'_'};
         string[] words = sID.Split(delimiterChars);
         int level = int.Parse(words[3]);

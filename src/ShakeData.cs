@@ -1,0 +1,7 @@
+/// <summary>
+/// Camera shake settings of the camera controller.
+/// </summary>
+[System.Serializable]
+public class ShakeData
+{
+}
