@@ -688,13 +688,16 @@ public class PlayerProfile : ISaveable
 
 	/// <summary>
 	/// Unlocks the level with the given value; an unlocked level keeps its value. A newly unlocked
-	/// level of a dungeon is also kept as the tip to show after the level.
+	/// level of a dungeon is also kept as the tip to show after the level, and a level with an
+	/// unlock offer ("unlock_" + id in the promotion table) starts that offer.
 	/// </summary>
 	public void UnlockLevel(string levelId, int value)
 	{
 		if( LevelUnlocked.ContainsKey(levelId) )
 			return;
 		LevelUnlocked[levelId] = value;
+		if( PromotionManager.Instance != null && PromotionManager.Instance.GetPromotionIAPData(PromotionManager.IAP_PROMOTION_UNLOCK + levelId) != null )
+			PromotionManager.Instance.ActivePromotionIAPData(PromotionManager.IAP_PROMOTION_UNLOCK + levelId);
 
 		LevelData levelData = FindLevelData(levelId);
 		if( levelData != null )

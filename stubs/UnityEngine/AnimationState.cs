@@ -1,8 +1,12 @@
 // Stand-in for UnityEngine's AnimationState (the engine is not on this machine): one clip's playback state. Its time
 // runs on the simulated clock (Time.time) at its speed; a Once/Default state stops itself past its end, a Loop
 // state plays until stopped. Nothing is animated.
+using System;
+
 namespace UnityEngine
 {
+    // Serializable so that Instantiate copies an Animation's states with it.
+    [Serializable]
     public class AnimationState : TrackedReference
     {
         internal AnimationClip m_Clip;
@@ -65,6 +69,7 @@ namespace UnityEngine
 
         internal void Play()
         {
+            Advance();
             m_Playing = true;
             if (m_Speed < 0f && m_Time <= 0f) m_Time = length;
             else if (m_Speed >= 0f && m_Time >= length && wrapMode != WrapMode.Loop) m_Time = 0f;

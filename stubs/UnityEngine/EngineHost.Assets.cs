@@ -15,6 +15,7 @@ namespace UnityEngine
     public static partial class EngineHost
     {
         const int MaxDepth = 10;
+        const string ScriptKey = "m_Script";
         const BindingFlags InstanceFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly object NotCopied = new object();
         static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
@@ -176,23 +177,22 @@ namespace UnityEngine
 
         // ---- data assets ----
 
-        /// <summary>Reads data/&lt;name&gt;.json into a new instance of type (a ScriptableObject gets Awake and
-        /// OnEnable after its fields are set); null when the file is missing. The same type and name give the same
-        /// instance until Reset.</summary>
+        /// <summary>Reads data/&lt;name&gt;.json into a new instance of type, or of the subclass its "m_Script" names
+        /// (a ScriptableObject gets Awake and OnEnable after its fields are set); null when the file is missing. The
+        /// same name gives the same instance until Reset.</summary>
         public static object LoadAsset(Type type, string name)
         {
-            string key = type.FullName + "|" + name;
             Object cached;
-            if (s_Assets.TryGetValue(key, out cached) && cached) return cached;
+            if (s_Assets.TryGetValue(name, out cached) && cached && type.IsInstanceOfType(cached)) return cached;
             string path = Path.Combine(DataPath, name + ".json");
             if (!File.Exists(path)) return null;
             JsonData json = JsonMapper.ToObject(File.ReadAllText(path));
-            object target = NewInstance(type);
+            object target = NewInstance(ScriptType(json, type));
             Object asset = target as Object;
             if (asset != null)
             {
                 asset.m_Name = name;
-                s_Assets[key] = asset;
+                s_Assets[name] = asset;
             }
             Populate(target, json, 0);
             if (target is ScriptableObject)
@@ -213,11 +213,20 @@ namespace UnityEngine
             return true;
         }
 
+        // As an asset file records its script, "m_Script": "<ClassName>" picks a subclass of the declared type.
+        static Type ScriptType(JsonData json, Type declared)
+        {
+            if (json == null || !json.IsObject || !json.Keys.Contains(ScriptKey) || !json[ScriptKey].IsString) return declared;
+            Type t = FindType((string)json[ScriptKey], declared);
+            return t ?? declared;
+        }
+
         static void Populate(object target, JsonData json, int depth)
         {
             if (json == null || !json.IsObject) return;
             foreach (string key in json.Keys)
             {
+                if (key == ScriptKey) continue;
                 FieldInfo f = FindSerializedField(target.GetType(), key);
                 if (f == null)
                 {
@@ -268,7 +277,7 @@ namespace UnityEngine
             }
             if (typeof(Object).IsAssignableFrom(type)) return ObjectFromJson(v, type, depth);
             if (depth > MaxDepth || !v.IsObject) return type.IsValueType ? Activator.CreateInstance(type) : null;
-            object obj = NewInstance(type);
+            object obj = NewInstance(ScriptType(v, type));
             Populate(obj, v, depth);
             return obj;
         }
@@ -292,9 +301,11 @@ namespace UnityEngine
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
                 if (v.IsString) return LoadAsset(type, name);
-                if (!v.IsObject || type.IsAbstract) return null;
-                ScriptableObject so = (ScriptableObject)NewInstance(type);
-                so.m_Name = type.Name;
+                if (!v.IsObject) return null;
+                Type script = ScriptType(v, type);
+                if (script.IsAbstract) return null;
+                ScriptableObject so = (ScriptableObject)NewInstance(script);
+                so.m_Name = script.Name;
                 Populate(so, v, depth);
                 SendCallback(so, "Awake");
                 SendCallback(so, "OnEnable");
@@ -304,8 +315,9 @@ namespace UnityEngine
             if (type == typeof(Transform)) return CreatePlaceholderPrefab(name).transform;
             if (typeof(Component).IsAssignableFrom(type))
             {
-                if (type.IsAbstract) return null;
-                Component c = AddComponent(CreatePlaceholderPrefab(name), type);
+                Type script = ScriptType(v, type);
+                if (script.IsAbstract) return null;
+                Component c = AddComponent(CreatePlaceholderPrefab(name), script);
                 if (v.IsObject) Populate(c, v, depth);
                 return c;
             }

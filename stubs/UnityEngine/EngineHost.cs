@@ -113,6 +113,7 @@ namespace UnityEngine
                 FinishQuit();
                 return;
             }
+            WWW.WaitForPending(10000);
             s_Frame++;
             Time.Advance();
 
@@ -244,8 +245,15 @@ namespace UnityEngine
 
         internal static Type FindComponentType(string name)
         {
+            return FindType(name, typeof(Component));
+        }
+
+        // A class of that name (without namespace) deriving from baseType, in any loaded assembly.
+        internal static Type FindType(string name, Type baseType)
+        {
+            string key = baseType.FullName + "|" + name;
             Type found;
-            if (s_ComponentTypes.TryGetValue(name, out found)) return found;
+            if (s_ComponentTypes.TryGetValue(key, out found)) return found;
             foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type[] types;
@@ -259,9 +267,9 @@ namespace UnityEngine
                 }
                 foreach (Type t in types)
                 {
-                    if (t != null && t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
+                    if (t != null && t.Name == name && baseType.IsAssignableFrom(t) && !t.IsAbstract)
                     {
-                        s_ComponentTypes[name] = t;
+                        s_ComponentTypes[key] = t;
                         return t;
                     }
                 }

@@ -28,10 +28,5 @@ namespace UnityEngine
         {
             get { return 0; }
         }
-
-        public override string ToString()
-        {
-            return "0";
-        }
     }
 }

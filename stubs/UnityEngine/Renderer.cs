@@ -13,7 +13,6 @@ namespace UnityEngine
                 if ((object)m_Material == null) m_Material = new Material();
                 return m_Material;
             }
-            set { m_Material = value; }
         }
 
         public Material material
@@ -25,7 +24,6 @@ namespace UnityEngine
         public Material[] materials
         {
             get { return new Material[] { sharedMaterial }; }
-            set { m_Material = value != null && value.Length > 0 ? value[0] : null; }
         }
     }
 }

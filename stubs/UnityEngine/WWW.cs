@@ -15,6 +15,7 @@ namespace UnityEngine
     public class WWW : IDisposable
     {
         private static readonly HttpClient s_Client = new HttpClient();
+        private static readonly List<Task> s_Pending = new List<Task>();
 
         private readonly string m_Url;
         private readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
@@ -69,7 +70,7 @@ namespace UnityEngine
         private void Start(byte[] postData, Dictionary<string, string> headers)
         {
             CancellationToken token = m_Cancel.Token;
-            Task.Run(async () =>
+            Task fetch = Task.Run(async () =>
             {
                 try
                 {
@@ -84,6 +85,20 @@ namespace UnityEngine
                 }
                 m_IsDone = true;
             });
+            lock (s_Pending) s_Pending.Add(fetch);
+        }
+
+        // The clock is simulated and frames run as fast as they can: the host waits here, at the start of a
+        // frame, for the requests started so far, so that an answer is in by the next frame as on a device.
+        internal static void WaitForPending(int maxMilliseconds)
+        {
+            Task[] pending;
+            lock (s_Pending)
+            {
+                pending = s_Pending.ToArray();
+                s_Pending.Clear();
+            }
+            if (pending.Length > 0) Task.WaitAll(pending, maxMilliseconds);
         }
 
         private async Task Fetch(Uri uri, byte[] postData, Dictionary<string, string> headers, CancellationToken token)
