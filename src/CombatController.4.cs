@@ -549,6 +549,7 @@ public partial class CombatController : MonoBehaviour {
 			// Every path that reaches this line, including multiplayer outside the invite mode,
 			// marks the failure and leads to the store.
 			isMultiFailed = true;
+			GameManager.Instance.NeedTryShowFailRecommendInStore = true;
 				
 			PopupManager.Instance.ShowGeneralPopup(content, LanguageTextManager.GetString("IDS_BUTTON_OK"), this, "BackToStore");
 		}

@@ -1138,7 +1138,6 @@ public class PlayerProfile : ISaveable
 		PlayTimeStep = ReadInt(playerObject, "PlayTimeStep", PlayTimeStep);
 
 		RefreshEquipmentPrefabs();
-		PlayerInventory.CheckAllEquipmentDataValid();
 	}
 
 	/// <summary>
