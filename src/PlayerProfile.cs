@@ -796,11 +796,14 @@ public class PlayerProfile : ISaveable
 
 	private void UnlockFirstFloor(string towerId)
 	{
+		// A dungeon's floors are all endless ones; a story tower's endless floor waits for its last floor.
+		TowerData towerData = GameManager.Instance.GetTowerData(LevelManager.changeToNormalLevel(towerId));
+		bool isDungeon = towerData != null && towerData._isDungeon;
 		foreach( LevelData levelData in GameManager.Instance.LevelManager )
 		{
 			string difficulty = levelData._difficulty.ToUpper();
 			if( levelData._towerId.ToUpper() == towerId.ToUpper() && levelData._floor_Id == 1 &&
-				difficulty != "ENDLESS" && difficulty != "TUTORIAL" )
+				(isDungeon || difficulty != "ENDLESS") && difficulty != "TUTORIAL" )
 			{
 				UnlockLevel(levelData._levelId, 1);
 			}

@@ -93,14 +93,14 @@ public class RoomController : MonoBehaviour {
             string levelID = string.Empty;
             foreach (string pKey in pPropertyTable.Keys)
             {
+                pLobbyPropertiesType = NetworkManager.RoomCustomPropertiesType.INVALID;
                 if (pKey == NetworkManager.RoomCustomPropertiesType.LevelID.ToString())
                 {
                     pLobbyPropertiesType = NetworkManager.RoomCustomPropertiesType.LevelID;
                 }
                 string val = pPropertyTable[pKey].ToString();
                 
-                // The type stays LevelID after the first match, so any later key also overwrites
-                // levelID.
+                // Only the LevelID key sets levelID.
                 switch (pLobbyPropertiesType)
                 {
                     case NetworkManager.RoomCustomPropertiesType.LevelID:

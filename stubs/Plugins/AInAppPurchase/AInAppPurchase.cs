@@ -1,6 +1,7 @@
 // Stand-in for the vendor's AInAppPurchase plugin (store billing): no store account is here, so billing answers
 // unpaid: each purchase request is answered, on a later frame, with PurchaseFailed. Only a test's own call to
-// PayNextPurchase makes the next request answer with a receipt instead. The store lists no items.
+// PayNextPurchase makes the next request answer with a receipt instead. The store describes each product asked
+// for, with one plain price.
 using System;
 using System.Collections.Generic;
 
@@ -50,10 +51,27 @@ namespace Zenmetor.Plugins.AInAppPurchase
         {
         }
 
-        /// <summary>The store knows no items, so there is nothing to answer.</summary>
+        /// <summary>On a later frame, one description a product asked for, all at one plain price.</summary>
         public static void QueryStoreItems(IList<string> skus)
         {
             PluginCalls.Record("AInAppPurchase.QueryStoreItems", skus.Count);
+            List<ItemDescription> items = new List<ItemDescription>();
+            foreach (string sku in skus)
+            {
+                ItemDescription d = new ItemDescription();
+                d.SKU = sku; d.Title = sku; d.Description = sku; d.Price = "$0.99"; d.Type = ItemType.InAppPurchase;
+                items.Add(d);
+            }
+            PluginDispatcher.Later(delegate
+            {
+                if (StoreItemsReceived != null)
+                {
+                    StoreItemsReceivedEventArgs e = new StoreItemsReceivedEventArgs();
+                    e.Status = ResponseStatus.Success;
+                    e.Items = items;
+                    StoreItemsReceived(null, e);
+                }
+            });
         }
 
         /// <summary>Nothing was ever bought, so no owned item is reported.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for the vendor's ASocial Packet (a message between the players of a real-time room: target object,
 // component, method and arguments): packets are built and read as the plugin's are; with no room (not signed in,
-// see PlayGameServices) a sent packet reaches no one.
+// see PlayGameServices) a sent packet reaches no one; like the other plugin calls it is recorded in PluginCalls.Sent.
 using System;
 
 namespace Zenmetor.Plugins.ASocial
@@ -69,9 +69,15 @@ namespace Zenmetor.Plugins.ASocial
             return _ownerIdentifier;
         }
 
-        /// <summary>No room is joined, so there is no peer to deliver to.</summary>
+        /// <summary>No room is joined, so there is no peer to deliver to; the send is recorded.</summary>
         public void SendPacket(bool reliable = true)
         {
+            object[] call = new object[3 + _parameters.Length];
+            call[0] = _gameObjectName;
+            call[1] = _componentName;
+            call[2] = _methodName;
+            Array.Copy(_parameters, 0, call, 3, _parameters.Length);
+            PluginCalls.Record("Packet.SendPacket", call);
         }
     }
 

@@ -9,6 +9,10 @@ namespace Game.Tests
         public void LootThatOverflowsAFullBagIsSoldForCoins()
         {
             CombatController combat = CombatScene.Enter("tower_01_level_01_normal");
+            HomeScene.ItemArt();
+            if (combat._combatBag._textNumber.GetComponent<SpriteText>() == null)
+                combat._combatBag._textNumber.AddComponent<SpriteText>();   // the bag's "x3" count label
+            HomeScene.Outfit("weapon_sword_01", "armor_helm_01", "armor_shoulder_01", "armor_breast_01", "armor_arm_01", "armor_leg_01");
             PlayerProfile profile = GameManager.Instance.PlayerProfile;
             ItemDatabase items = GameManager.Instance.ItemDatabase;
             ItemData sword = items["weapon_sword_01"], helm = items["armor_helm_01"], potion = items["potion_hp"];
@@ -26,11 +30,13 @@ namespace Game.Tests
             int sc = profile.CurrentSoftCurrency;
             int potions = profile.PlayerInventory.GetDrugCount((int)ItemData.DrugType.HPPotion);
 
-            combat.AlertAddItemToInventory();
+            // The level is won: the summary shows the loot bag, which no longer fits and is sold.
+            combat.MissionFinished(true, true);
+            CombatScene.RunUntil(() => profile.TempInventory.Inventory.Count == 0);
 
             Assert.True(expected > 0);
-            Assert.Equal(sc + expected, profile.CurrentSoftCurrency);
             Assert.Equal(expected, profile.TotalPrice);
+            Assert.True(profile.CurrentSoftCurrency >= sc + expected);
             Assert.Equal(bag, profile.PlayerInventory.GetWeaponAndArmorCount());
             Assert.Equal(potions + 3, profile.PlayerInventory.GetDrugCount((int)ItemData.DrugType.HPPotion));
             Assert.Empty(profile.TempInventory.Inventory);

@@ -33,6 +33,11 @@ namespace Game.Tests
             Assert.True(profile.IsLevelUnLocked("tower_02_level_01_normal"));
             Assert.False(profile.IsLevelUnLocked("tower_02_level_01_normal_h"));
 
+            // A dungeon opens with its first floor (all its floors are endless ones).
+            profile.UnlockTower("dungeon_01");
+            Assert.True(profile.IsLevelUnLocked("dungeon_01_level_01"));
+            Assert.False(profile.IsLevelUnLocked("dungeon_01_level_02"));
+
             // Hard mode opens the first hard floor of every unlocked tower.
             profile.FixUnlockTower();
             Assert.True(profile.IsLevelUnLocked("tower_01_level_01_normal_h"));

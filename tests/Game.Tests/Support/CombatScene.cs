@@ -17,16 +17,52 @@ namespace Game.Tests
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
+        // Holds the prefabs of this scene: inactive, so they never run; Instantiate makes live copies.
+        static GameObject s_Prefabs;
+
+        // Holds the game's asset prefabs (item models), kept across loads.
+        static GameObject s_Assets;
+
+        /// <summary>The item assets' models (each weapon's), once per boot.</summary>
+        static void Assets()
+        {
+            if (s_Assets != null) return;
+            s_Assets = new GameObject("assets (not in the scene)");
+            s_Assets.SetActive(false);
+            UnityEngine.Object.DontDestroyOnLoad(s_Assets);
+            foreach (ItemData item in GameManager.Instance.ItemDatabase)
+            {
+                if (item is WeaponData) item._instancePrefab = Weapon(s_Assets, "model_" + item._nameId, 0f);
+                // Its icon and the icon's mask (sprites), as the loot bag and the revive window list them.
+                item._picPrefab = Child(s_Assets, item._picPrefabId);
+                item._picPrefab.AddComponent<PackedSprite>();
+                item._maskPrefab = Child(s_Assets, "mask_" + item._nameId);
+                item._maskPrefab.AddComponent<PackedSprite>();
+                // What a kill drops: a body that falls, a box the player walks into, the pickup.
+                GameObject drop = Child(s_Assets, "drop_" + item._nameId);
+                drop.AddComponent<Rigidbody>();
+                drop.AddComponent<BoxCollider>().isTrigger = true;
+                drop.AddComponent<LootObject>();
+                item._dropPrefab = drop;
+            }
+        }
+
+        /// <summary>A prefab of this scene (under an inactive holder, so it never runs; its copies do).</summary>
+        public static GameObject Prefab(string name)
+        {
+            return Child(s_Prefabs, name);
+        }
+
         /// <summary>Boots, goes HOME, picks the stage, loads the combat state and builds the scene; returns once Begin has run.</summary>
         public static CombatController Enter(string stageId)
         {
-            GameManager game = Boot.BehindSignatureCheck();
-            LoadingPrefabs(game._sceneManager);
-            TutorialManager.Instance.IsTutorialLevelFinish = true;
-            TutorialManager.Instance.IsTutorialUIFInish = true;
-            TutorialManager.Instance.IsTutorialBlockFinish = true;
-            TutorialManager.Instance.IsTutorialAPFinished = true;
-            RunUntil(() => game.CurrentState == GameManager.State.HOME && !game._sceneManager.IsLoadingScene());
+            return Enter(stageId, null);
+        }
+
+        /// <summary>As Enter, with the player's profile set up (after its load, before the level) by the caller.</summary>
+        public static CombatController Enter(string stageId, Action<PlayerProfile> player)
+        {
+            GameManager game = Home(player);
 
             game.SelectedTowerId = game.LevelManager[stageId]._towerId;
             game.SelectedStageId = stageId;
@@ -38,6 +74,59 @@ namespace Game.Tests
             return combat;
         }
 
+        /// <summary>The player walks into a trigger of the first area (its collider enters the trigger's).</summary>
+        public static void WalkInto(string trigger)
+        {
+            GameObject.Find("scene_0/" + trigger).GetComponent<Trigger>().OnTriggerEnter(CombatController.Instance.Player.collider);
+        }
+
+        /// <summary>
+        /// A map's random buff area (mechanism/scene00): a RndBuffMgr with the given id and its buff points, each a
+        /// MECHANISM_BUFF trigger holding a MechanismBuff that offers the given buffs. Its Start runs next frame.
+        /// </summary>
+        public static RndBuffMgr BuffArea(int id, int points, params BuffData[] buffs)
+        {
+            GameObject mechanisms = GameObject.Find("mechanism/scene00");
+            if (mechanisms == null) mechanisms = Child(new GameObject("mechanism"), "scene00");
+            GameObject area = Child(mechanisms, "rndBuff_" + id);
+            area.SetActive(false);
+            RndBuffMgr manager = area.AddComponent<RndBuffMgr>();
+            manager.ID = id;
+            manager.reactiveIntervalMin = 1f;
+            manager.reactiveIntervalMax = 2f;
+            for (int i = 0; i < points; i++)
+            {
+                GameObject point = Child(area, "buffPoint_" + i);
+                point.transform.position = new Vector3(3f * i, 0f, 2f);
+                point.AddComponent<BoxCollider>();
+                point.AddComponent<Trigger>().Type = Trigger.TYPE.MECHANISM_BUFF;
+                MechanismBuff buff = Child(point, "buff").AddComponent<MechanismBuff>();
+                buff._buffData = buffs;
+                buff._effect = Effect("buffPoint_effect_" + i);
+            }
+            Activate(area);
+            return manager;
+        }
+
+        /// <summary>
+        /// Boots a returning player (tutorials done, the profile set up by the caller) and runs until GameManager's
+        /// start has gone HOME.
+        /// </summary>
+        public static GameManager Home(Action<PlayerProfile> player)
+        {
+            GameManager game = Boot.BehindSignatureCheck();
+            Assets();
+            if (player != null) player(game.PlayerProfile);
+            LoadingPrefabs(game._sceneManager);
+            Popups(PopupManager.Instance);
+            TutorialManager.Instance.IsTutorialLevelFinish = true;
+            TutorialManager.Instance.IsTutorialUIFInish = true;
+            TutorialManager.Instance.IsTutorialBlockFinish = true;
+            TutorialManager.Instance.IsTutorialAPFinished = true;
+            RunUntil(() => game.CurrentState == GameManager.State.HOME && !game._sceneManager.IsLoadingScene());
+            return game;
+        }
+
         /// <summary>Runs frames until the condition holds (at most 600).</summary>
         public static void RunUntil(Func<bool> done)
         {
@@ -47,8 +136,9 @@ namespace Game.Tests
         /// <summary>Builds the combat scene's objects in the loaded level; their Start (and Begin) run on the next frame.</summary>
         public static CombatController Build()
         {
-            GameObject prefabs = new GameObject("prefabs (not in the scene)");
-            prefabs.SetActive(false);
+            s_Prefabs = new GameObject("prefabs (not in the scene)");
+            s_Prefabs.SetActive(false);
+            GameObject prefabs = s_Prefabs;
 
             Layout();
             GameObject go = new GameObject("CombatController");
@@ -65,12 +155,28 @@ namespace Game.Tests
                 f.SetValue(input, a);
             }
             Wire(input, 2);
+            combat._levelUpPrefab = Prefab("levelUp");
+            combat._levelUpPrefab.AddComponent<UIPanel>();
+            Ez<SpriteText>(combat._levelUpPrefab, "Text");
             Wire(combat, 3);
+            // The loot list's cells (revive window, combat bag): a list item with its icon spot, the box icon.
+            foreach (GameObject cell in new[] { combat._resureWindow._resurgePanel, combat._combatBag._resurgePanel })
+            {
+                cell.AddComponent<UIListItem>();
+                Child(cell, "Icon");
+            }
+            combat._resureWindow._box.AddComponent<PackedSprite>();
+            combat._combatBag._box.AddComponent<PackedSprite>();
+            combat._combatBag._textNumber.AddComponent<SpriteText>();
+            // The windows sit in front of the UI camera (z > 0) when shown; hidden, they move to the mirrored z.
+            foreach (Component window in new Component[] { combat._resureWindow, combat._combatBag, combat._pauseWindow })
+                window.transform.position = new Vector3(0f, 0f, 10f);
             combat._joyStick.gameObject.AddComponent<PackedSprite>();
             Ez<SpriteText>(combat._hud._titleText, "text");
             Ez<SpriteText>(combat._hud._otherTitleText, "text");
             combat._playerPrefab = PlayerPrefab(prefabs);
             combat._playerDualPrefab = combat._playerPrefab;
+            Assets();
             foreach (Enemy enemy in combat._enemyList._allEnemys)
                 enemy._prefab = EnemyPrefab(prefabs, enemy._id);
             Activate(go);
@@ -96,52 +202,36 @@ namespace Game.Tests
             ground.offset = new Vector2(-100f, -100f);
             ground.tileCount = new Vector2(1f, 1f);
             GameObject scene = new GameObject("scene_0");
-            for (int i = 0; i < 3; i++)
+            // Five: the arena's rounds use triggers 0-4.
+            for (int i = 0; i < 5; i++)
             {
                 GameObject trigger = Child(scene, "trigger_" + i);
                 trigger.SetActive(false);
                 trigger.AddComponent<BoxCollider>();
                 trigger.AddComponent<Trigger>()._triggerId = i;
                 Child(trigger, "enemy").transform.position = new Vector3(0f, 0f, 5f);
+                // Where a wave's boss and special enemies step in.
+                Child(trigger, "boss").transform.position = new Vector3(0f, 0f, 8f);
+                Child(trigger, "special").transform.position = new Vector3(3f, 0f, 5f);
                 trigger.SetActive(true);
             }
             new GameObject("scene_1");
             new GameObject("scene_2");
+            // The cut scenes' look-at points (the arena's opening and each round's spawn): a CameraFocus with its
+            // view, which the camera blends to before calling the focus back.
+            foreach (string focus in new[] { "cameraFocus", "cameraFocus_1", "cameraFocus_spawn" })
+            {
+                GameObject go = new GameObject(focus);
+                go.AddComponent<CameraFocus>();
+                FeatureCamera view = Child(go, "view").AddComponent<FeatureCamera>();
+                view.Target = go.transform;
+            }
+            new GameObject("magicWall").tag = "MagicWall";
         }
 
         // The scene's managers and screens (after CombatController: some hook onto it in Awake).
         static void Managers()
         {
-            foreach (Type manager in new[] { typeof(DotManager), typeof(ParticleManager), typeof(AiManager),
-                typeof(ArrowManager), typeof(HomeStatesBarController), typeof(LootObjFactory), typeof(EZCriticalBar),
-                typeof(SummaryUIController), typeof(BossRushTimerController), typeof(SceneSettings) })
-                Scene(manager, null);
-
-            Scene(typeof(BloodBarManager), c =>
-            {
-                BloodBarManager bars = (BloodBarManager)c;
-                bars.bars = new GameObject[2];
-                for (int i = 0; i < 2; i++)
-                {
-                    bars.bars[i] = Child(c.gameObject, "bloodBar_" + i);
-                    Wire(bars.bars[i].AddComponent<EZBloodBar>(), 1);
-                }
-            });
-            Scene(typeof(MonsterNameManager), c =>
-            {
-                MonsterNameManager names = (MonsterNameManager)c;
-                names._monsterName = Child(c.gameObject, "monsterName");
-                Wire(names._monsterName.AddComponent<MonsterName>(), 1);
-            });
-            Scene(typeof(MessageController), c =>
-            {
-                Ez<UIPanel>(c.gameObject, "messageFontMoveIn");
-                Ez<UIPanel>(c.gameObject, "messageFontMoveOut");
-                GameObject scroll = Ez<UIPanel>(c.gameObject, "messageScoll").gameObject;
-                Ez<PackedSprite>(scroll, "messagebg");
-                Ez<PackedSprite>(scroll, "messageleft");
-                Ez<PackedSprite>(scroll, "messageright");
-            });
             Scene(typeof(CameraController), c =>
             {
                 Child(c.gameObject, "cameraeffect").AddComponent<Animation>();
@@ -152,6 +242,51 @@ namespace Game.Tests
                 shake.name = "shake";
                 core.AddComponent<Animation>().clip = shake;
                 core.AddComponent<UnderWater>();
+            });
+            // At most two enemies attack at once.
+            Scene(typeof(AiManager), c => ((AiManager)c)._maxTicketsCanHave = 2);
+            foreach (Type manager in new[] { typeof(DotManager), typeof(ParticleManager),
+                typeof(HomeStatesBarController), typeof(LootObjFactory), typeof(EZCriticalBar),
+                typeof(SummaryUIController), typeof(MultiSummaryController), typeof(BossRushTimerController),
+                typeof(SceneSettings) })
+                Scene(manager, null);
+
+            Scene(typeof(ArrowManager), c =>
+            {
+                ArrowManager arrows = (ArrowManager)c;
+                arrows._arrowUp = Prefab("arrowUp");
+                arrows._arrowUp.AddComponent<MeshRenderer>();
+                arrows._arrowUp.AddComponent<PackedSprite>();
+                Wire(arrows._arrowUp.AddComponent<Arrow>(), 1);
+                arrows._door = Prefab("door");
+                arrows._door.AddComponent<MeshRenderer>();
+                arrows._door.AddComponent<PackedSprite>();
+                Wire(arrows._door.AddComponent<Arrow>(), 1);
+            });
+            Scene(typeof(BloodBarManager), c =>
+            {
+                BloodBarManager bars = (BloodBarManager)c;
+                bars.bars = new GameObject[4];
+                for (int i = 0; i < bars.bars.Length; i++)
+                {
+                    bars.bars[i] = Prefab("bloodBar_" + i);
+                    Wire(bars.bars[i].AddComponent<EZBloodBar>(), 1);
+                }
+            });
+            Scene(typeof(MonsterNameManager), c =>
+            {
+                MonsterNameManager names = (MonsterNameManager)c;
+                names._monsterName = Prefab("monsterName");
+                Wire(names._monsterName.AddComponent<MonsterName>(), 1);
+            });
+            Scene(typeof(MessageController), c =>
+            {
+                Ez<UIPanel>(c.gameObject, "messageFontMoveIn");
+                Ez<UIPanel>(c.gameObject, "messageFontMoveOut");
+                GameObject scroll = Ez<UIPanel>(c.gameObject, "messageScoll").gameObject;
+                Ez<PackedSprite>(scroll, "messagebg");
+                Ez<PackedSprite>(scroll, "messageleft");
+                Ez<PackedSprite>(scroll, "messageright");
             });
         }
 
@@ -171,8 +306,20 @@ namespace Game.Tests
         static GameObject PlayerPrefab(GameObject prefabs)
         {
             GameObject player = Actor(prefabs, "Player");
+            player.tag = "Player";
             PlayerWarrior warrior = player.AddComponent<PlayerWarrior>();
+            warrior._type = string.Empty;   // serialized: "" (enemies get theirs at spawn)
             warrior._attributeList = ScriptableObject.CreateInstance<AttributeList>();
+            // The effect each buff shows on the warrior, one entry a buff type.
+            warrior._BufferEffects = new BufferEffectsConf[16];
+            for (int i = 0; i < warrior._BufferEffects.Length; i++)
+            {
+                warrior._BufferEffects[i] = new BufferEffectsConf();
+                warrior._BufferEffects[i].Name = (EW_BUFFER_TYPE)i;
+                warrior._BufferEffects[i]._BufferEffect = Effect("buff_" + (EW_BUFFER_TYPE)i);
+                warrior._BufferEffects[i]._IsFollowOwner = true;
+            }
+            warrior._bufferEffectPos = Child(player, "bufferEffectPos").transform;
             Modules(warrior, typeof(AttackBase), typeof(SkillBase), typeof(HurtBase), typeof(DashBase), typeof(WarriorDefense),
                 typeof(ChargeBase), typeof(ReviveBase));
 
@@ -182,11 +329,57 @@ namespace Game.Tests
         static GameObject EnemyPrefab(GameObject prefabs, string id)
         {
             GameObject enemy = Actor(prefabs, id);
+            enemy.tag = "enemy";
             ActionController actor = enemy.AddComponent<ActionController>();
-            Modules(actor, typeof(AttackBase), typeof(HurtBase), typeof(AI));
+            // The enemy's AI after its kind (EnemyData._type): archers keep their distance, the others close in
+            // (their path from the NavMeshAgent).
+            EnemyData data = GameManager.Instance.EnemyDataManager[id];
+            Type ai = data != null && data._type == "range" ? typeof(ArcherAI) : typeof(SkeletonAI);
+            enemy.AddComponent<NavMeshAgent>();
+            actor._needBorn = true;
+            actor._bornEffect = Effect(id + "_born");
+            Modules(actor, typeof(AttackBase), typeof(HurtBase), ai);
             enemy.AddComponent<LootTrigger>();
+            actor._weapon11 = Weapon(id + "_weapon", 0f);
 
             return enemy;
+        }
+
+        /// <summary>
+        /// A weapon model: its Attacker (main weapon; its attribute list, as the item or enemy asset holds it, gives the
+        /// base physical damage) and the hit box (collider + MessageReciever) that touches what it strikes.
+        /// </summary>
+        public static GameObject Weapon(string name, float attack)
+        {
+            return Weapon(s_Prefabs, name, attack);
+        }
+
+        static GameObject Weapon(GameObject holder, string name, float attack)
+        {
+            GameObject weapon = Child(holder, name);
+            Attacker attacker = weapon.AddComponent<Attacker>();
+            attacker._weaponType = EW_WEAPON_TYPE.WEAPON_MAIN;
+            attacker._hitSound = "hit";
+            attacker._criticleHitSound = "hit_critical";
+            attacker._attributeList = ScriptableObject.CreateInstance<EquipAttList>();
+            attacker._attributeList.AddParam(EW_HIT_PARAMS.PHYSICAL_DAMAGE, attack);
+            GameObject hit = Child(weapon, "hit");
+            hit.AddComponent<BoxCollider>().isTrigger = true;
+            hit.AddComponent<MessageReciever>().parent = attacker;
+            attacker._hitObject = hit;
+            // Where its skills' and parries' range hits start.
+            attacker._skillFireTransform = Child(weapon, "skillFire").transform;
+            return weapon;
+        }
+
+        /// <summary>A particle effect prefab (its ParticlePlayer with one particle system).</summary>
+        public static GameObject Effect(string name)
+        {
+            GameObject effect = Prefab(name);
+            ParticlePlayer player = effect.AddComponent<ParticlePlayer>();
+            player._systemParticles = new[] { effect.AddComponent<ParticleSystem>() };
+            player._customParticles = new Animation[0];
+            return effect;
         }
 
         static GameObject Actor(GameObject prefabs, string name)
@@ -197,14 +390,47 @@ namespace Game.Tests
             Child(go, "bloodBarPos");
             Child(go, "CameraTarget");
             GameObject model = Child(go, "model");
-            model.AddComponent<AniClip>();
-            model.AddComponent<AnimationViewer>();
+            Animation animation = model.AddComponent<Animation>();
+            AniClip clips = model.AddComponent<AniClip>();
+            string[] names = { "idle", "run", "attack01", "attack02", "attack03", "skill01", "skill02", "skill03", "skill04",
+                "hurt", "die", "defence", "charge", "revive", "born", "stand" };
+            clips._aniInfo = new AniClip.AniInfo[names.Length];
+            for (int i = 0; i < names.Length; i++)
+            {
+                AnimationClip clip = new AnimationClip();
+                clip.name = names[i];
+                clip.length = 0.6f;
+                animation.AddClip(clip, names[i]);
+                if (names[i] == "idle" || names[i] == "run") animation[names[i]].wrapMode = WrapMode.Loop;
+                clips._aniInfo[i] = new AniClip.AniInfo();
+                clips._aniInfo[i].Name = names[i];
+            }
+            ParticleListArray particles = model.AddComponent<ParticleListArray>();
+            particles._particleList = new ParticleList[0];
+            model.AddComponent<AnimationViewer>()._particleListArray = particles;
             return go;
         }
 
         static void Modules(ActionController actor, params Type[] modules)
         {
-            for (int i = 0; i < actor._stateCode.Length; i++) actor._stateCode[i].code = new int[8];
+            // Each state's clips (index into the model's clip table); the modules fill their own states.
+            string[] clips = Array.ConvertAll(actor.transform.Find("model").GetComponent<AniClip>()._aniInfo, info => info.Name);
+            for (int i = 0; i < actor._stateCode.Length; i++)
+            {
+                string clip;
+                switch ((EW_STATE_LIST)i)
+                {
+                    case EW_STATE_LIST.STATE_BORN: clip = "born"; break;
+                    case EW_STATE_LIST.STATE_RUN: case EW_STATE_LIST.STATE_RUNRANDOM: clip = "run"; break;
+                    case EW_STATE_LIST.STATE_DIE: case EW_STATE_LIST.STATE_DESTORY: clip = "die"; break;
+                    case EW_STATE_LIST.STATE_STAND: clip = "stand"; break;
+                    case EW_STATE_LIST.STATE_DEFENCE: clip = "defence"; break;
+                    case EW_STATE_LIST.STATE_REVIVE: clip = "revive"; break;
+                    default: clip = "idle"; break;
+                }
+                actor._stateCode[i].code = new int[8];
+                for (int j = 0; j < 8; j++) actor._stateCode[i].code[j] = Array.IndexOf(clips, clip);
+            }
             foreach (Type module in modules)
             {
                 // A module's own settings (arrays, tables), its link to its owner and its own transform.
@@ -228,7 +454,60 @@ namespace Game.Tests
                     attack._attackDistanceMax = 2f;
                     attack._damageSetEnabled = new[] { new DamageSetEnabled(), new DamageSetEnabled(), new DamageSetEnabled() };
                 }
+                HurtBase hurt = c as HurtBase;
+                if (hurt != null)
+                {
+                    hurt._tinyHurt = hurt._normalHurt = hurt._knockback = hurt._recoil = hurt._down = hurt._dizzy = new[] { "hurt" };
+                    hurt._knockDie = new[] { "die", "die", "die" };
+                    hurt._hitInfo.SpeedMax = 2f;
+                }
+                ReviveBase revive = c as ReviveBase;
+                if (revive != null) revive._aniClipName = new[] { "revive" };   // getting up again
+                SkillBase skill = c as SkillBase;
+                if (skill != null)
+                {
+                    // The dash skill: four clips, its upgrade table from data/.
+                    skill._aniClipName = new[] { "skill01", "skill02", "skill03", "skill04" };
+                    skill._damageSetEnabled = new[] { new DamageSetEnabled(), new DamageSetEnabled(), new DamageSetEnabled(), new DamageSetEnabled() };
+                    skill._upgradeDataList = (DashSkillUpgradeDataList)EngineHost.LoadAsset(typeof(DashSkillUpgradeDataList), "DashSkillUpgradeDataList");
+                    skill._attackDistanceMax = 4f;
+                    skill._godTime = new[] { 0.3f, 0.3f, 0.3f, 0.3f };
+                }
+                WarriorDefense defense = c as WarriorDefense;
+                if (defense != null)
+                    defense._upgradeDataList = (DefenseSkillUpgradeDataList)EngineHost.LoadAsset(typeof(DefenseSkillUpgradeDataList), "DefenseSkillUpgradeDataList");
+                ChargeBase charge = c as ChargeBase;
+                if (charge != null)
+                {
+                    // Three charge levels (their hold times from the upgrade table in data/).
+                    charge._upgradeDataList = (ChargeSkillUpgradeDataList)EngineHost.LoadAsset(typeof(ChargeSkillUpgradeDataList), "ChargeSkillUpgradeDataList");
+                    charge._aniClipName = new[] { "charge", "charge", "charge", "charge" };
+                    charge._holdTimeThresholdMS = new int[3];
+                    charge._godTime = new[] { 0f, 0f, 0.5f, 0f };
+                    charge._chargingEffectNames = new[] { "charge0", "charge1", "charge2", "charge3" };
+                    charge._damageSetEnabled = new[] { new DamageSetEnabled(), new DamageSetEnabled(), new DamageSetEnabled(), new DamageSetEnabled() };
+                }
             }
+        }
+
+        // The enter-point scene's popups (kept across loads), when PopupManager has none: the general popup, the
+        // floating currency and text counters.
+        static void Popups(PopupManager popups)
+        {
+            if (popups._generalPopupPrefab != null) return;
+            GameObject holder = new GameObject("popup prefabs");
+            holder.SetActive(false);
+            UnityEngine.Object.DontDestroyOnLoad(holder);
+            GameObject general = Child(holder, "generalPopup");
+            general.AddComponent<UIPanel>();
+            general.AddComponent<DontDestroy>();
+            Wire(general.AddComponent<GeneralPopupControl>(), 2);
+            popups._generalPopupPrefab = general;
+            popups._hcScPopPrefab = Child(holder, "hcScPop");
+            Wire(popups._hcScPopPrefab.AddComponent<HcScPopupController>(), 1);
+            popups._textFlowUpPrefab = Child(holder, "textFlowUp");
+            Wire(popups._textFlowUpPrefab.AddComponent<HcScPopupController>(), 1);
+            popups._hcIconPrefab = Child(holder, "hcIcon");
         }
 
         // The loading screens of the enter-point scene's SceneManager (kept across loads), when it has none.
@@ -329,7 +608,8 @@ namespace Game.Tests
 
         static object Make(Type type, string name, Component owner, int depth, bool parts)
         {
-            if (type == typeof(string)) return null;
+            // The engine serializes a string field as "" when the Inspector leaves it empty.
+            if (type == typeof(string)) return string.Empty;
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (!parts && (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))) return null;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +23,19 @@ namespace Game.Tests
             EngineHost.DataPath = RepoPath("data");
             EngineHost.Reset();
             PluginCalls.Sent.Clear();
+            ForgetPluginHandlers();
+        }
+
+        // The plugins' events are static and outlive a test's scene: the handlers of destroyed scripts go.
+        static void ForgetPluginHandlers()
+        {
+            foreach (Type type in typeof(PluginCalls).Assembly.GetTypes())
+            {
+                if (type.Namespace == "UnityEngine" || type.ContainsGenericParameters) continue;
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral)
+                        field.SetValue(null, null);
+            }
         }
 
         public virtual void Dispose()

@@ -10,8 +10,8 @@ namespace Game.Tests
     /// The HOME scene's screens, which no scene file holds here. Enter() goes HOME as the program does (Boot, a
     /// returning player whose tutorials are done, frames until the HOME scene is loaded); Add() then makes one screen
     /// the way the scene would hold it: its Inspector reference fields filled with plain objects (a child object per
-    /// component field, empty arrays, new [Serializable] class instances; prefab/GameObject fields stay null for the
-    /// caller), then activated (Awake runs; Start on the next frame).
+    /// component field, a child's transform per Transform field, empty arrays and strings, new [Serializable] class
+    /// instances; prefab/GameObject fields stay null for the caller), then activated (Awake runs; Start on the next frame).
     /// </summary>
     public static class HomeScene
     {
@@ -24,11 +24,9 @@ namespace Game.Tests
         public static GameManager Enter()
         {
             GameManager game = Boot.BehindSignatureCheck();
-            s_Prefabs = new GameObject("prefabs (not in the scene)");
-            s_Prefabs.SetActive(false);
-            UnityEngine.Object.DontDestroyOnLoad(s_Prefabs);
             LoadingPrefabs(game._sceneManager);
-            PopupPrefabs(PopupManager.Instance);
+            Popups();
+            ItemArt();
             TutorialManager.Instance.IsTutorialLevelFinish = true;
             TutorialManager.Instance.IsTutorialUIFInish = true;
             TutorialManager.Instance.IsTutorialBlockFinish = true;
@@ -67,10 +65,89 @@ namespace Game.Tests
         public static T Prefab<T>() where T : MonoBehaviour
         {
             GameObject go = new GameObject(typeof(T).Name + " prefab");
-            go.transform.parent = s_Prefabs.transform;
+            go.transform.parent = Prefabs().transform;
             T component = go.AddComponent<T>();
             Fill(component, 2);
             return component;
+        }
+
+        /// <summary>
+        /// The menu's player model (PlayerSimple) as the scene holds it: the character (a CharacterController, the attack
+        /// node, the hiding spot) and its model (animation viewer and clip table with an idle clip, no art).
+        /// </summary>
+        public static PlayerSimple MenuPlayer()
+        {
+            return Add<PlayerSimple>(p =>
+            {
+                p.gameObject.AddComponent<CharacterController>();
+                p._player = p.transform;
+                p._hidePlayerTrans = Child(p.gameObject, "hide").transform;
+                Child(p.gameObject, "attack_offset");
+                for (int i = 0; i < p._stateCode.Length; i++) p._stateCode[i].code = new int[8];
+                GameObject model = Child(p.gameObject, "model");
+                Animation animation = model.AddComponent<Animation>();
+                AniClip clips = model.AddComponent<AniClip>();
+                AnimationClip idle = new AnimationClip();
+                idle.name = "idle";
+                idle.length = 0.6f;
+                animation.AddClip(idle, idle.name);
+                clips._aniInfo = new AniClip.AniInfo[] { new AniClip.AniInfo() };
+                clips._aniInfo[0].Name = idle.name;
+                model.AddComponent<AnimationViewer>();
+            });
+        }
+
+        /// <summary>A returning player wears gear in every armor slot and holds a weapon (cards compare against it).</summary>
+        public static void Outfit(params string[] ids)
+        {
+            PlayerProfile profile = GameManager.Instance.PlayerProfile;
+            foreach (string id in ids)
+            {
+                ItemData item = GameManager.Instance.ItemDatabase[id];
+                ItemInfo info = profile.PlayerInventory.AddItem(item, profile.PlayerInventory.CreateItemInfo(), UiUtils.GetAttList(item));
+                profile.EquipItem(item, info);
+            }
+        }
+
+        /// <summary>The HOME screens' manager (HomeUIController with its panel manager on its own object).</summary>
+        public static HomeUIController Home()
+        {
+            if (HomeStatesBarController.Instance == null) Add<HomeStatesBarController>();
+            return Add<HomeUIController>(h => h.gameObject.AddComponent<UIPanelManager>());
+        }
+
+        /// <summary>The store screen with its category table from data/.</summary>
+        public static StoreUIController Store()
+        {
+            return Add<StoreUIController>(s =>
+                s._storeCategoryDataList = (StoreCategoryDataList)EngineHost.LoadAsset(typeof(StoreCategoryDataList), "StoreCategoryDataList"));
+        }
+
+        /// <summary>The forge's result screen with its floating result text.</summary>
+        public static EquipmentUpgradeSuccessUIController ForgeResult()
+        {
+            return Add<EquipmentUpgradeSuccessUIController>(s =>
+            {
+                TextPopController pop = Prefab<TextPopController>();
+                pop.gameObject.AddComponent<UIPanel>();
+                s._SuccessFailPopPrefab = pop.gameObject;
+            });
+        }
+
+        /// <summary>The limited-offer screen (its tabs one a promotion pack), which other screens ask whether a purchase runs.</summary>
+        public static PromotionIAPController OfferScreen()
+        {
+            return Add<PromotionIAPController>(c =>
+            {
+                int packs = PromotionManager.Instance._dataList._iapFreeSpinsList.Count;
+                c._tabPackIds = new string[packs];
+                c._packTabs = new UIPanelTab[packs];
+                for (int i = 0; i < packs; i++)
+                {
+                    c._tabPackIds[i] = "IDS_PROMOTION_IAP_PACK_" + i;
+                    c._packTabs[i] = Child(c.gameObject, "TabPack" + i).AddComponent<UIPanelTab>();
+                }
+            });
         }
 
         /// <summary>The screen is the one shown: the gamepad focus (which popups save and give back) is on it.</summary>
@@ -87,12 +164,24 @@ namespace Game.Tests
             control.OnInput(ptr);
         }
 
+        // Prefabs live under an inactive holder kept across scene loads; a new holder after the engine is reset.
+        static GameObject Prefabs()
+        {
+            if (s_Prefabs == null)
+            {
+                s_Prefabs = new GameObject("prefabs (not in the scene)");
+                s_Prefabs.SetActive(false);
+                UnityEngine.Object.DontDestroyOnLoad(s_Prefabs);
+            }
+            return s_Prefabs;
+        }
+
         // The enter-point scene's loading screens (SceneManager finds their parts by name).
         static void LoadingPrefabs(SceneManager scenes)
         {
             if (scenes._loadingPrefab == null)
             {
-                GameObject quick = Child(s_Prefabs, "loading");
+                GameObject quick = Child(Prefabs(), "loading");
                 GameObject q = Child(quick, "loadingQuick");
                 Child(q, "LoadingText").AddComponent<SpriteText>();
                 Child(q, "pvpText").AddComponent<SpriteText>();
@@ -103,16 +192,20 @@ namespace Game.Tests
             }
             if (scenes._loadingPrefab2 == null)
             {
-                GameObject full = Child(s_Prefabs, "loading2");
+                GameObject full = Child(Prefabs(), "loading2");
                 Child(full, "loadingFull");
                 scenes._loadingPrefab2 = full;
             }
             if (scenes._loadingMaterial == null) scenes._loadingMaterial = new Material();
         }
 
-        // The enter-point scene's popups: the general popup (kept across scenes) and the floating counters.
-        static void PopupPrefabs(PopupManager popups)
+        /// <summary>
+        /// The enter-point scene's popups, given to PopupManager before its Start runs (the first frame after Boot): the
+        /// general popup and the level-recommendation popup (both kept across scenes) and the floating counters.
+        /// </summary>
+        public static void Popups()
         {
+            PopupManager popups = PopupManager.Instance;
             if (popups._generalPopupPrefab == null)
             {
                 GeneralPopupControl general = Prefab<GeneralPopupControl>();
@@ -120,10 +213,39 @@ namespace Game.Tests
                 general.gameObject.AddComponent<DontDestroy>();
                 popups._generalPopupPrefab = general.gameObject;
             }
+            if (popups._levelRecommendPopupPrefab == null)
+            {
+                LevelRecommendPopupController recommend = Prefab<LevelRecommendPopupController>();
+                recommend.gameObject.AddComponent<UIPanel>();
+                recommend.gameObject.AddComponent<DontDestroy>();
+                popups._levelRecommendPopupPrefab = recommend.gameObject;
+            }
             if (popups._hcScPopPrefab == null)
             {
                 HcScPopupController counter = Prefab<HcScPopupController>();
                 popups._hcScPopPrefab = counter.gameObject;
+            }
+        }
+
+        /// <summary>
+        /// The items' art as their assets hold it: an icon sprite for every item and, for gear, the card frame (mask
+        /// sprite) that cards tint with the item's colour; the art itself is not on this machine.
+        /// </summary>
+        public static void ItemArt()
+        {
+            GameObject mask = Child(Prefabs(), "item mask");
+            mask.AddComponent<PackedSprite>();
+            foreach (ItemData item in GameManager.Instance.ItemDatabase)
+            {
+                if (item._picPrefab == null || item._picPrefab.GetComponent<PackedSprite>() == null)
+                {
+                    GameObject icon = Child(Prefabs(), "icon " + item._nameId);
+                    icon.AddComponent<PackedSprite>();
+                    item._picPrefab = icon;
+                }
+                ItemData.ItemType type = ItemData.GetItemType(item);
+                if ((type == ItemData.ItemType.Weapon || type == ItemData.ItemType.Armor) && item.MaskPrefab == null)
+                    item._maskPrefab = mask;
             }
         }
 
@@ -156,22 +278,23 @@ namespace Game.Tests
 
         static object Make(Type type, string name, Component owner, int depth)
         {
-            if (type == typeof(string)) return null;
+            if (type == typeof(string)) return string.Empty;   // Unity serializes an unset string as ""
             if (type.IsArray)
                 return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
                 return Activator.CreateInstance(type);
             if (typeof(Component).IsAssignableFrom(type))
             {
-                if (owner == null || depth <= 0 || type == typeof(Transform)) return null;
+                if (owner == null || depth <= 0) return null;
+                if (type == typeof(Transform)) return Child(owner.gameObject, name).transform;
                 Type concrete = Concrete(type);
                 if (concrete == null) return null;
                 GameObject child = new GameObject(name);
                 child.transform.parent = owner.transform;
                 Component c = child.AddComponent(concrete);
-                // The game's own parts are filled too; gamepad links only get their lists.
+                // The game's own parts are filled too; a gamepad hand control one level deep, its links only their lists.
                 if (c != null && concrete.Assembly == typeof(GameManager).Assembly)
-                    Fill(c, c is HandControl || c is ButtonLink ? 0 : depth - 1);
+                    Fill(c, c is ButtonLink ? 0 : c is HandControl ? Math.Min(1, depth - 1) : depth - 1);
                 return c;
             }
             if (typeof(UnityEngine.Object).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || !type.IsClass) return null;

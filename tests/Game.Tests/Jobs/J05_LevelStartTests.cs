@@ -1,0 +1,96 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>J5: story mode, a tower's tap and an unlocked floor's tap start that floor: the stage is chosen, its
+    /// entry counted, and the game loads the floor's map.</summary>
+    public class J05_LevelStartTests : GameTest
+    {
+        [Fact]
+        public void TappingATowerThenAnUnlockedFloorLoadsThatFloor()
+        {
+            GameManager game = HomeScene.Enter();
+            game.PlayerProfile.UnlockLevel("tower_01_level_02_normal", 1);
+            HomeScene.Outfit("weapon_sword_01", "armor_helm_01", "armor_shoulder_01", "armor_breast_01", "armor_arm_01", "armor_leg_01");
+            game.PlayerProfile.PlayerInventory.AddItem(game.ItemDatabase["potion_hp"], 2);      // a returning player's potions
+            game.PlayerProfile.PlayerInventory.AddItem(game.ItemDatabase["potion_rage"], 1);
+            HomeUIController home = HomeScene.Home();
+            AnimationClip towardTowers = new AnimationClip();                   // the camera's move to the towers
+            towardTowers.name = "moveToTower";
+            home._moveToTowerAnimClip = towardTowers;
+            home._moveToTowerAnimation.AddClip(towardTowers, towardTowers.name);
+            HomeScene.MenuPlayer();
+            HomeScene.Store();
+            HomeScene.Add<PotionManager>(p => p._potionPriceDataBase = (PotionPriceDataBase)EngineHost.LoadAsset(typeof(PotionPriceDataBase), "PotionPriceDataBase"));
+            GameObject anchors = new GameObject("CameraAnchors");
+            Screen<TowerViewAnimation>(anchors, "towerSelection");
+            StageSelectController stages = HomeScene.Add<StageSelectController>(s =>
+            {
+                TowerSelectButtonController tower = Screen<TowerSelectButtonController>(s.gameObject, "tower_01");
+                tower._towerId = "tower_01";
+                s._towerSelectButtonControllers = new[] { tower };
+            });
+            LevelSelectController levels = HomeScene.Add<LevelSelectController>(l =>
+            {
+                Rows(l, 10);
+                foreach (FieldInfo f in l.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                {
+                    // Each button carries its gamepad link.
+                    UIButton one = f.GetValue(l) as UIButton;
+                    UIButton[] row = f.GetValue(l) as UIButton[];
+                    foreach (UIButton button in one != null ? new[] { one } : row ?? new UIButton[0])
+                        if (button.GetComponent<ButtonLink>() == null) button.gameObject.AddComponent<ButtonLink>();
+                }
+            });
+            EngineHost.RunFrame();
+
+            home.GoToSinglePlay();                                              // the main menu's story button
+            HomeScene.Tap(stages._towerSelectButtonControllers[0]._selectButton);
+            Assert.Equal("tower_01", game.SelectedTowerId);
+            UIButton floor2 = levels._levelSelectButtons[1];
+            UIButton floor3 = levels._levelSelectButtons[2];
+            Assert.Equal("tower_01_level_02_normal", floor2.Data);
+            Assert.False(floor3.controlIsEnabled);                              // still locked
+
+            HomeScene.Tap(floor2);
+            Assert.Equal("tower_01_level_02_normal", game.SelectedStageId);
+            Assert.Equal(1, game.PlayerProfile.GetLevelEnterTime("tower_01_level_02_normal"));
+            HomeScene.RunUntil(() => Application.loadedLevelName == "tower_01_scene_02");
+            Assert.Equal(GameManager.State.COMBAT, game.CurrentState);
+            Assert.Equal("tower_01_level_02_normal", game.CombatConfig._level._levelId);
+        }
+
+        // A screen part as the scene holds it: a child object with T, filled.
+        static T Screen<T>(GameObject parent, string name) where T : MonoBehaviour
+        {
+            GameObject go = new GameObject(name);
+            go.transform.parent = parent.transform;
+            T part = go.AddComponent<T>();
+            HomeScene.Fill(part, 2);
+            return part;
+        }
+
+        // The level select's rows: each array of screen parts gets its count of filled children.
+        static void Rows(MonoBehaviour screen, int count)
+        {
+            foreach (FieldInfo f in screen.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                Type part = f.FieldType.GetElementType();
+                if (!f.FieldType.IsArray || !typeof(Component).IsAssignableFrom(part) || ((Array)f.GetValue(screen)).Length > 0) continue;
+                Array rows = Array.CreateInstance(part, count);
+                for (int i = 0; i < count; i++)
+                {
+                    GameObject go = new GameObject(f.Name + "_" + i);
+                    go.transform.parent = screen.transform;
+                    Component c = go.AddComponent(part.IsAbstract ? typeof(PackedSprite) : part);
+                    if (c is MonoBehaviour && part.Assembly == typeof(GameManager).Assembly) HomeScene.Fill(c, 2);
+                    rows.SetValue(c, i);
+                }
+                f.SetValue(screen, rows);
+            }
+        }
+    }
+}

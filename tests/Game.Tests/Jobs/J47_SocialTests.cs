@@ -1,0 +1,21 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class J47_SocialTests : GameTest
+    {
+        [Fact]
+        public void WithoutPlayGamesTheRankedPvPButtonAsksForSignInAndGoesNoFurther()
+        {
+            HomeScene.Enter();
+            MainMenuController menu = HomeScene.Add<MainMenuController>();
+
+            menu.gotoPvPLobby();
+
+            Assert.False(Zenmetor.Plugins.ASocial.PlayGameServices.IsSignedIn);
+            Assert.False(NetworkManager.Instance.IsPVPEnabled);
+            Assert.DoesNotContain(PluginCalls.Sent, c => c.Contains("PVP_Player_Choice"));
+        }
+    }
+}
