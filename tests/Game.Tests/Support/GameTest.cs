@@ -24,6 +24,7 @@ namespace Game.Tests
             EngineHost.Reset();
             PluginCalls.Sent.Clear();
             ForgetPluginHandlers();
+            UnityEngine.Random.seed = 1;
         }
 
         // The plugins' events are static and outlive a test's scene: the handlers of destroyed scripts go.
