@@ -104,6 +104,7 @@ namespace UnityEngine
         private async Task Fetch(Uri uri, byte[] postData, Dictionary<string, string> headers, CancellationToken token)
         {
             HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, uri);
+            request.Headers.ConnectionClose = true;
             if (postData != null)
             {
                 request.Content = new ByteArrayContent(postData);

@@ -17,34 +17,10 @@ namespace Game.Tests
             HomeScene.Outfit("weapon_sword_01", "armor_helm_01", "armor_shoulder_01", "armor_breast_01", "armor_arm_01", "armor_leg_01");
             game.PlayerProfile.PlayerInventory.AddItem(game.ItemDatabase["potion_hp"], 2);      // a returning player's potions
             game.PlayerProfile.PlayerInventory.AddItem(game.ItemDatabase["potion_rage"], 1);
-            HomeUIController home = HomeScene.Home();
-            AnimationClip towardTowers = new AnimationClip();                   // the camera's move to the towers
-            towardTowers.name = "moveToTower";
-            home._moveToTowerAnimClip = towardTowers;
-            home._moveToTowerAnimation.AddClip(towardTowers, towardTowers.name);
-            HomeScene.MenuPlayer();
-            HomeScene.Store();
-            HomeScene.Add<PotionManager>(p => p._potionPriceDataBase = (PotionPriceDataBase)EngineHost.LoadAsset(typeof(PotionPriceDataBase), "PotionPriceDataBase"));
-            GameObject anchors = new GameObject("CameraAnchors");
-            Screen<TowerViewAnimation>(anchors, "towerSelection");
-            StageSelectController stages = HomeScene.Add<StageSelectController>(s =>
-            {
-                TowerSelectButtonController tower = Screen<TowerSelectButtonController>(s.gameObject, "tower_01");
-                tower._towerId = "tower_01";
-                s._towerSelectButtonControllers = new[] { tower };
-            });
-            LevelSelectController levels = HomeScene.Add<LevelSelectController>(l =>
-            {
-                Rows(l, 10);
-                foreach (FieldInfo f in l.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-                {
-                    // Each button carries its gamepad link.
-                    UIButton one = f.GetValue(l) as UIButton;
-                    UIButton[] row = f.GetValue(l) as UIButton[];
-                    foreach (UIButton button in one != null ? new[] { one } : row ?? new UIButton[0])
-                        if (button.GetComponent<ButtonLink>() == null) button.gameObject.AddComponent<ButtonLink>();
-                }
-            });
+            HomeUIController home;
+            StageSelectController stages;
+            LevelSelectController levels;
+            TowerScreens.Build(out home, out stages, out levels);
             EngineHost.RunFrame();
 
             home.GoToSinglePlay();                                              // the main menu's story button
@@ -61,6 +37,46 @@ namespace Game.Tests
             HomeScene.RunUntil(() => Application.loadedLevelName == "tower_01_scene_02");
             Assert.Equal(GameManager.State.COMBAT, game.CurrentState);
             Assert.Equal("tower_01_level_02_normal", game.CombatConfig._level._levelId);
+        }
+    }
+
+    /// <summary>The HOME scene's way to a level (tests of J4 and J5): the home screens' manager, the menu's player,
+    /// the store's tables, the potion prices, the camera's tower anchors, the tower select with tower_01's button and
+    /// the level select with its rows, each as the scene holds it.</summary>
+    static class TowerScreens
+    {
+        public static void Build(out HomeUIController home, out StageSelectController stages, out LevelSelectController levels)
+        {
+            // As at a launch no gamepad drives the UI (the EZ GUI stand-in's flag outlives a test that connected one).
+            UIManager._padCtrlEnabled = false;
+            home = HomeScene.Home();
+            AnimationClip towardTowers = new AnimationClip();                   // the camera's move to the towers
+            towardTowers.name = "moveToTower";
+            home._moveToTowerAnimClip = towardTowers;
+            home._moveToTowerAnimation.AddClip(towardTowers, towardTowers.name);
+            HomeScene.MenuPlayer();
+            HomeScene.Store();
+            HomeScene.Add<PotionManager>(p => p._potionPriceDataBase = (PotionPriceDataBase)EngineHost.LoadAsset(typeof(PotionPriceDataBase), "PotionPriceDataBase"));
+            GameObject anchors = new GameObject("CameraAnchors");
+            Screen<TowerViewAnimation>(anchors, "towerSelection");
+            stages = HomeScene.Add<StageSelectController>(s =>
+            {
+                TowerSelectButtonController tower = Screen<TowerSelectButtonController>(s.gameObject, "tower_01");
+                tower._towerId = "tower_01";
+                s._towerSelectButtonControllers = new[] { tower };
+            });
+            levels = HomeScene.Add<LevelSelectController>(l =>
+            {
+                Rows(l, 10);
+                foreach (FieldInfo f in l.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                {
+                    // Each button carries its gamepad link.
+                    UIButton one = f.GetValue(l) as UIButton;
+                    UIButton[] row = f.GetValue(l) as UIButton[];
+                    foreach (UIButton button in one != null ? new[] { one } : row ?? new UIButton[0])
+                        if (button.GetComponent<ButtonLink>() == null) button.gameObject.AddComponent<ButtonLink>();
+                }
+            });
         }
 
         // A screen part as the scene holds it: a child object with T, filled.

@@ -24,10 +24,10 @@ namespace Game.Tests
             for (int wave = 0; wave < waves.Length; wave++)
             {
                 Trigger trigger = GameObject.Find("scene_0/trigger_" + wave).GetComponent<Trigger>();
-                CombatScene.RunUntil(() => trigger.GetComponent<BoxCollider>().enabled);
+                CombatScene.RunUntil(() => trigger.GetComponent<BoxCollider>().enabled && combat.Enemys.Count == 0);
                 Assert.Empty(combat.Enemys);
                 trigger.OnTriggerEnter(player);
-                CombatScene.RunUntil(() => combat.Enemys.Count == waves[wave].Length && combat.Enemys.All(e => !string.IsNullOrEmpty(e._id))); // within 3 s, bound
+                CombatScene.RunUntil(() => combat.Enemys.Count == waves[wave].Length && combat.Enemys.All(e => !string.IsNullOrEmpty(e._id) && e.IsAlive)); // within 3 s, bound
                 Assert.Equal(waves[wave], combat.Enemys.Select(e => e._id).OrderBy(id => id));
                 Assert.False(combat.MissionFinishInvoded);
 

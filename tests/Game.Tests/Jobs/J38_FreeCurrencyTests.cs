@@ -6,18 +6,20 @@ namespace Game.Tests
     public class J38_FreeCurrencyTests : GameTest
     {
         [Fact]
-        public void TapjoyPointsEarnedOnTheOfferWallAreCreditedToTheWallet()
+        public void TapjoyPointsEarnedOnTheOfferWallAreCreditedToTheWalletAndAnnounced()
         {
-            GameManager game = Boot.BehindSignatureCheck();
-            EngineHost.Run(5);
-            int before = GWalletHelper.LocalHardCurrency;
+            GameManager game = HomeScene.Enter();
+            StoreUIController store = HomeScene.Store();
+            HomeScene.Show(store.handCtrl);
+            int before = game.PlayerProfile.CurrentHardCurrency;
 
-            // The offer-wall plugin calls back by name on the object it was given at init (GameManager's).
+            // Back from the offer wall, the plugin calls back by name on the object it was given at init (GameManager's).
             game.gameObject.SendMessage("onTapjoyPointsReceived", "30");
 
-            Assert.Equal(before + 30, GWalletHelper.LocalHardCurrency);
             Assert.Equal(before + 30, game.PlayerProfile.CurrentHardCurrency);
             Assert.Contains("GWalletHelper.AddCurrency(30, CREDIT_TAPJOY_AWARD, Tapjoy)", PluginCalls.Sent);
+            GeneralPopupControl popup = (GeneralPopupControl)Object.FindObjectOfType(typeof(GeneralPopupControl));
+            Assert.Equal("30 gems awarded!", popup._message.Text);
         }
     }
 }

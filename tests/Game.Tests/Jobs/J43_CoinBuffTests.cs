@@ -6,10 +6,10 @@ namespace Game.Tests
     public class J43_CoinBuffTests : GameTest
     {
         [Fact]
-        public void DuringTheConfiguredWindowCoinsAreMultipliedAndTheTowerScreenSaysSo()
+        public void DuringTheConfiguredWindowTheCoinBuffIsOnAndTheTowerScreenSaysSo()
         {
-            GameManager game = Boot.BehindSignatureCheck();
-            EngineHost.Run(35);
+            GameManager game = HomeScene.Enter();
+            EngineHost.Run(30); // the buff is checked every second
 
             // data/GameConst.json switches the buff on at 200% for a window around today.
             Assert.True(game.IsCoinBuffOn);

@@ -13,7 +13,8 @@ namespace Game.Tests
 
             menu.gotoPvPLobby();
 
-            Assert.False(Zenmetor.Plugins.ASocial.PlayGameServices.IsSignedIn);
+            GeneralPopupControl popup = (GeneralPopupControl)Object.FindObjectOfType(typeof(GeneralPopupControl));
+            Assert.Equal("Sign-in Required", popup._message.Text);
             Assert.False(NetworkManager.Instance.IsPVPEnabled);
             Assert.DoesNotContain(PluginCalls.Sent, c => c.Contains("PVP_Player_Choice"));
         }

@@ -74,6 +74,25 @@ namespace Game.Tests
             return combat;
         }
 
+        /// <summary>
+        /// A first launch: Boot, GameManager's start goes into the tutorial level (not yet finished), its map loads,
+        /// the scene is built; returns once Begin has run.
+        /// </summary>
+        public static CombatController EnterTutorial(Action<PlayerProfile> player)
+        {
+            GameManager game = Boot.BehindSignatureCheck();
+            Assets();
+            if (player != null) player(game.PlayerProfile);
+            LoadingPrefabs(game._sceneManager);
+            Popups(PopupManager.Instance);
+            string tutorial = game.LevelManager.GetTutorialLevel();
+            string scene = game.MapManager[game.LevelManager[tutorial]._mapGroup[0]]._sceneId;
+            RunUntil(() => Application.loadedLevelName == scene && !game._sceneManager.IsLoadingScene());
+            CombatController combat = Build();
+            RunUntil(() => combat.IsLevelStart && combat.PlayerController != null);
+            return combat;
+        }
+
         /// <summary>The player walks into a trigger of the first area (its collider enters the trigger's).</summary>
         public static void WalkInto(string trigger)
         {
@@ -155,6 +174,7 @@ namespace Game.Tests
                 f.SetValue(input, a);
             }
             Wire(input, 2);
+            input._particle = Effect("buttonPulse");   // the lessons' pulse on a button or the stick
             combat._levelUpPrefab = Prefab("levelUp");
             combat._levelUpPrefab.AddComponent<UIPanel>();
             Ez<SpriteText>(combat._levelUpPrefab, "Text");

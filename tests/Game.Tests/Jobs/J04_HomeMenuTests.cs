@@ -1,0 +1,38 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>J4: the home menu takes up on its first frames the screen a level asked for (here the level select,
+    /// after a won floor's Next) and its back button leads to the tower select.</summary>
+    public class J04_HomeMenuTests : GameTest
+    {
+        [Fact]
+        public void TheMenuOpensTheScreenALevelAskedForAndBackLeadsToTheTowers()
+        {
+            GameManager game = HomeScene.Enter();
+            HomeScene.Outfit("weapon_sword_01", "armor_helm_01", "armor_shoulder_01", "armor_breast_01", "armor_arm_01", "armor_leg_01");
+            game.PlayerProfile.PlayerInventory.AddItem(game.ItemDatabase["potion_hp"], 2);
+            game.PlayerProfile.PlayerInventory.AddItem(game.ItemDatabase["potion_rage"], 1);
+            game.SelectedTowerId = "tower_01";                        // as a won floor's Next leaves it
+            game.SelectedStageId = "tower_01_level_01_normal";
+            game.GoToLevelSelect = true;
+            HomeUIController home;
+            StageSelectController stages;
+            LevelSelectController levels;
+            TowerScreens.Build(out home, out stages, out levels);
+
+            EngineHost.Run(2);                                       // Start takes the redirect, Update opens it
+            Assert.False(game.GoToLevelSelect);
+            Assert.True(home.isShowingStageSelect);
+            Assert.Equal("tower_01_level_01_normal", levels._levelSelectButtons[0].Data);
+            Assert.Same(levels.handCtrl, IGMPadCtrlManager.Instance.CurPadCtrl);
+
+            HomeScene.Tap(levels._backButton);
+            Assert.True(home.isShowingTowerSelect);
+            Assert.False(home.isShowingStageSelect);
+            Assert.Null(game.SelectedTowerId);                       // a tower is to be picked again
+            Assert.Same(stages.handCtrl, IGMPadCtrlManager.Instance.CurPadCtrl);
+        }
+    }
+}

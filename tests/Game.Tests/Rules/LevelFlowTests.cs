@@ -1,0 +1,62 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>How a level ends (CombatController.MissionFinished and what it hands on to), for the modes the job tests
+    /// do not cover: the tutorial level and the dragon's lair.</summary>
+    public class LevelFlowTests : GameTest
+    {
+        [Fact]
+        public void TheTutorialLevelsWinEndsTheTutorialAndOpensTheInventoryLesson()
+        {
+            // The warrior's starter gear, one item a slot: the loot bag compares the reward with what is worn.
+            CombatController combat = CombatScene.EnterTutorial(player =>
+            {
+                foreach (string id in new[] { "weapon_sword_01", "armor_helm_01", "armor_shoulder_01", "armor_breast_01", "armor_arm_01", "armor_leg_01" })
+                {
+                    ItemData item = GameManager.Instance.ItemDatabase[id];
+                    player.EquipItem(item, player.PlayerInventory.AddItem(item, null, UiUtils.GetAttList(item)));
+                }
+            });
+            Assert.True(TutorialManager.Instance.IsTutorialLevel);
+
+            combat.MissionFinished(true, true);                    // its last wave beaten
+            SummaryUIController summary = SummaryUIController.Instance;
+            PlayerInventory inventory = GameManager.Instance.PlayerProfile.PlayerInventory;
+            CombatScene.RunUntil(() => inventory.Inventory.Exists(i => i.ItemData._nameId == "AD_warrior_axe1"));
+            EngineHost.RunFrame();
+
+            Assert.True(TutorialManager.Instance.IsTutorialLevelFinish);
+            // The tutorial's reward, the warrior's axe, is in the inventory; the UI tutorial starts on the summary,
+            // whose only live button leads to the inventory.
+            Assert.True(inventory.Inventory.Exists(i => i.ItemData._nameId == "AD_warrior_axe1"));
+            Assert.True(TutorialManager.Instance.IsTutorialUI);
+            Assert.False(summary._middleButton.controlIsEnabled);
+            HomeScene.Tap(summary._leftButton);
+            CombatScene.RunUntil(() => Application.loadedLevelName == HomeScene.Scene);
+            Assert.True(GameManager.Instance.GoToInventory);
+        }
+
+        [Fact]
+        public void TheDragonsLairPaysRenownInsteadOfCoins()
+        {
+            CombatController combat = CombatScene.Enter("dungeon_04_level_01", player =>
+            {
+                ItemData sword = GameManager.Instance.ItemDatabase["weapon_sword_01"];
+                player.EquipItem(sword, player.PlayerInventory.AddItem(sword, null, UiUtils.GetAttList(sword)));
+            });
+            PlayerProfile profile = GameManager.Instance.PlayerProfile;
+            GameManager.Instance.MaxComboHit = 50;
+            int softCurrency = profile.CurrentSoftCurrency;
+
+            combat.MissionFinished(true, true);
+            CombatScene.RunUntil(() => profile.DragonPoint > 0);
+
+            string rank = profile.GetLevelRank("dungeon_04_level_01");
+            Assert.Equal(GameManager.Instance.GetDragonPointAward("dungeon_04_level_01", rank, false), profile.DragonPoint);
+            Assert.Equal(softCurrency, profile.CurrentSoftCurrency);
+            Assert.True(profile.IsLevelUnLocked("dungeon_04_level_02"));
+        }
+    }
+}
