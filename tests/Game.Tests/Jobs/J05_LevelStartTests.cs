@@ -47,8 +47,6 @@ namespace Game.Tests
     {
         public static void Build(out HomeUIController home, out StageSelectController stages, out LevelSelectController levels)
         {
-            // As at a launch no gamepad drives the UI (the EZ GUI stand-in's flag outlives a test that connected one).
-            UIManager._padCtrlEnabled = false;
             home = HomeScene.Home();
             AnimationClip towardTowers = new AnimationClip();                   // the camera's move to the towers
             towardTowers.name = "moveToTower";

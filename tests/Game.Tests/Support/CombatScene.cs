@@ -638,7 +638,7 @@ namespace Game.Tests
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (owner == null || depth <= 0) return null;
-                Type concrete = Concrete(type);
+                Type concrete = HomeScene.Concrete(type);
                 if (concrete == null) return null;
                 GameObject child = Child(owner.gameObject, name);
                 Component c = child.AddComponent(concrete);
@@ -656,22 +656,6 @@ namespace Game.Tests
                 return o;
             }
             return null;
-        }
-
-        static readonly Dictionary<Type, Type> s_Concrete = new Dictionary<Type, Type>();
-
-        static Type Concrete(Type type)
-        {
-            if (!type.IsAbstract) return type;
-            Type found;
-            if (s_Concrete.TryGetValue(type, out found)) return found;
-            found = new[] { typeof(UIButton).Assembly, typeof(GameManager).Assembly }
-                .SelectMany(a => a.GetTypes())
-                .Where(x => !x.IsAbstract && type.IsAssignableFrom(x))
-                .OrderBy(x => x.Name, StringComparer.Ordinal)
-                .FirstOrDefault();
-            s_Concrete[type] = found;
-            return found;
         }
 
         // An EZ GUI part: the control and the renderer it draws with.

@@ -25,6 +25,7 @@ namespace Game.Tests
             PluginCalls.Sent.Clear();
             ForgetPluginHandlers();
             UnityEngine.Random.seed = 1;
+            UIManager._padCtrlEnabled = false;
         }
 
         // The plugins' events are static and outlive a test's scene: the handlers of destroyed scripts go.

@@ -309,7 +309,7 @@ namespace Game.Tests
 
         static readonly Dictionary<Type, Type> s_Concrete = new Dictionary<Type, Type>();
 
-        static Type Concrete(Type type)
+        internal static Type Concrete(Type type)
         {
             if (!type.IsAbstract) return type;
             Type found;
