@@ -137,6 +137,7 @@ namespace UnityEngine
             RunCoroutines(true);
             RunDestroys();
             RunLevelLoads();
+            Input.EndFrame();
             if (s_Quit) FinishQuit();
         }
 

@@ -4,14 +4,14 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>J4: the home menu takes up on its first frames the screen a level asked for (here the level select,
-    /// after a won floor's Next) and its back button leads to the tower select.</summary>
+    /// after a won floor's Next), its back button leads to the tower select, and the back key leads on to the menu and
+    /// its exit prompt.</summary>
     public class J04_HomeMenuTests : GameTest
     {
         [Fact]
         public void TheMenuOpensTheScreenALevelAskedForAndBackLeadsToTheTowers()
         {
             GameManager game = HomeScene.Enter();
-            HomeScene.Outfit("weapon_sword_01", "armor_helm_01", "armor_shoulder_01", "armor_breast_01", "armor_arm_01", "armor_leg_01");
             game.PlayerProfile.PlayerInventory.AddItem(game.ItemDatabase["potion_hp"], 2);
             game.PlayerProfile.PlayerInventory.AddItem(game.ItemDatabase["potion_rage"], 1);
             game.SelectedTowerId = "tower_01";                        // as a won floor's Next leaves it
@@ -33,6 +33,18 @@ namespace Game.Tests
             Assert.False(home.isShowingStageSelect);
             Assert.Null(game.SelectedTowerId);                       // a tower is to be picked again
             Assert.Same(stages.handCtrl, IGMPadCtrlManager.Instance.CurPadCtrl);
+
+            // The back key: from the towers to the menu, then the exit prompt, whose Yes quits.
+            Input.PressKey(KeyCode.Escape);
+            EngineHost.RunFrame();
+            Assert.False(home.isShowingTowerSelect);
+            Assert.False(home.isShowingAnyPopUp);
+            Input.PressKey(KeyCode.Escape);
+            EngineHost.RunFrame();
+            Assert.True(home.isShowingAnyPopUp);
+            HomeScene.Tap(((GeneralPopupControl)Boot.Get(PopupManager.Instance, "_generalControl"))._leftButton);
+            EngineHost.Run(30);
+            Assert.True(EngineHost.QuitRequested);
         }
     }
 }

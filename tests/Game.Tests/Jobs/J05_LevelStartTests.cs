@@ -14,7 +14,6 @@ namespace Game.Tests
         {
             GameManager game = HomeScene.Enter();
             game.PlayerProfile.UnlockLevel("tower_01_level_02_normal", 1);
-            HomeScene.Outfit("weapon_sword_01", "armor_helm_01", "armor_shoulder_01", "armor_breast_01", "armor_arm_01", "armor_leg_01");
             game.PlayerProfile.PlayerInventory.AddItem(game.ItemDatabase["potion_hp"], 2);      // a returning player's potions
             game.PlayerProfile.PlayerInventory.AddItem(game.ItemDatabase["potion_rage"], 1);
             HomeUIController home;

@@ -13,11 +13,7 @@ namespace Game.Tests
         public void ExtraTimeIsPaidAndFiveClearedRoundsWinTheRun()
         {
             // dungeon_05_level_01: rounds of 70, 70, 85, 85, 105 s; 3 runs a day; 800 SC.
-            CombatController combat = CombatScene.Enter("dungeon_05_level_01", player =>
-            {
-                ItemData sword = GameManager.Instance.ItemDatabase["weapon_sword_01"];
-                player.EquipItem(sword, player.PlayerInventory.AddItem(sword, null, UiUtils.GetAttList(sword)));
-            });
+            CombatController combat = CombatScene.Enter("dungeon_05_level_01");
             BossRushTimerController timer = BossRushTimerController.Instance;
             ResurgeWindow window = combat._resureWindow;
             PlayerProfile profile = GameManager.Instance.PlayerProfile;

@@ -10,11 +10,7 @@ namespace Game.Tests
         [Fact]
         public void TheSummaryRanksPaysMovesTheLootAndLeadsOn()
         {
-            CombatController combat = CombatScene.Enter("tower_01_level_03_normal", player =>
-            {
-                ItemData sword = GameManager.Instance.ItemDatabase["weapon_sword_01"];        // the sword in hand
-                player.EquipItem(sword, player.PlayerInventory.AddItem(sword, null, UiUtils.GetAttList(sword)));
-            });
+            CombatController combat = CombatScene.Enter("tower_01_level_03_normal");
             GameManager game = GameManager.Instance;
             PlayerProfile profile = game.PlayerProfile;
             LootObject.OnCollectWeapon(game.ItemDatabase["weapon_sword_02"], null);   // picked up in the level

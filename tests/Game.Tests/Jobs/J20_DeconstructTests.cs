@@ -12,7 +12,6 @@ namespace Game.Tests
             HomeScene.ItemArt();
             if (combat._combatBag._textNumber.GetComponent<SpriteText>() == null)
                 combat._combatBag._textNumber.AddComponent<SpriteText>();   // the bag's "x3" count label
-            HomeScene.Outfit("weapon_sword_01", "armor_helm_01", "armor_shoulder_01", "armor_breast_01", "armor_arm_01", "armor_leg_01");
             PlayerProfile profile = GameManager.Instance.PlayerProfile;
             ItemDatabase items = GameManager.Instance.ItemDatabase;
             ItemData sword = items["weapon_sword_01"], helm = items["armor_helm_01"], potion = items["potion_hp"];

@@ -10,7 +10,6 @@ namespace Game.Tests
         {
             GameManager game = HomeScene.Enter();
             PlayerProfile profile = game.PlayerProfile;
-            HomeScene.Outfit("weapon_sword_01", "armor_helm_01", "armor_shoulder_01", "armor_breast_01", "armor_arm_01", "armor_leg_01");
             HomeScene.Home();
             HomeScene.OfferScreen();
             StoreUIController store = HomeScene.Store();

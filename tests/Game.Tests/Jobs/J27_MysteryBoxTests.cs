@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -30,13 +32,16 @@ namespace Game.Tests
             home.GoToMBox();
             EngineHost.Run(15);
             int hc = profile.CurrentHardCurrency;
+            Dictionary<int, int> before = profile.PlayerInventory.Inventory.ToDictionary(i => i.ItemInfo.Id, i => i.Amount);
 
             HomeScene.Tap(box._freeBtn);
             EngineHost.Run(20 * 30);
 
             Assert.Equal(0, profile.FreeMboxTime);
             Assert.Equal(hc, profile.CurrentHardCurrency);
-            ItemInventory prize = Assert.Single(profile.PlayerInventory.Inventory);
+            // The prize is the one entry added, or (a potion) the one whose amount grew.
+            ItemInventory prize = Assert.Single(profile.PlayerInventory.Inventory,
+                i => !before.ContainsKey(i.ItemInfo.Id) || before[i.ItemInfo.Id] != i.Amount);
             Assert.Contains(MBoxManager.Instance._list._list, p => p._id == prize.ItemData._nameId);
             // A plain draw counts every guaranteed prize one closer.
             Assert.Equal(9, profile.MBoxCountSave["weapon_sword_02"]);

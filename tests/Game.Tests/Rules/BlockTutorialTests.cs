@@ -10,11 +10,7 @@ namespace Game.Tests
         [Fact]
         public void OnlyTheBlockButtonStaysLiveUntilTheBlock()
         {
-            CombatController combat = CombatScene.Enter("tower_01_level_02_normal", profile =>
-            {
-                ItemData sword = GameManager.Instance.ItemDatabase["weapon_sword_01"];     // the player's sword
-                profile.EquipItem(sword, profile.PlayerInventory.AddItem(sword, null, UiUtils.GetAttList(sword)));
-            });
+            CombatController combat = CombatScene.Enter("tower_01_level_02_normal");
             TutorialManager.Instance.IsTutorialBlockFinish = false;          // a player who has not done it yet
             GameObject go = new GameObject("trigger_block");                  // the block tutorial's trigger in the level
             go.SetActive(false);

@@ -39,13 +39,14 @@ namespace Game.Tests
             profile.TempInventory.AddItem(sword, profile.TempInventory.CreateItemInfo(), UiUtils.GetAttList(sword));
             profile.TempInventory.AddItem(sword, profile.TempInventory.CreateItemInfo(), UiUtils.GetAttList(sword));
             profile.TempInventory.AddItem(potion, profile.TempInventory.CreateItemInfo(), 2);
+            int gear = profile.PlayerInventory.GetWeaponAndArmorCount();          // the starter outfit
 
             profile.TempInventoryDoDisassemble();
 
             Assert.Equal(2, profile.ElementCount);
             Assert.Equal(2, profile.PlayerInventory.GetElementCount(1) + profile.PlayerInventory.GetElementCount(2));
             Assert.Equal(2, profile.PlayerInventory.GetDrugCount((int)ItemData.DrugType.HPPotion));
-            Assert.Equal(0, profile.PlayerInventory.GetWeaponAndArmorCount());
+            Assert.Equal(gear, profile.PlayerInventory.GetWeaponAndArmorCount());
             Assert.Empty(profile.TempInventory.Inventory);
         }
     }

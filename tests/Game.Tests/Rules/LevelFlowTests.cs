@@ -10,15 +10,7 @@ namespace Game.Tests
         [Fact]
         public void TheTutorialLevelsWinEndsTheTutorialAndOpensTheInventoryLesson()
         {
-            // The warrior's starter gear, one item a slot: the loot bag compares the reward with what is worn.
-            CombatController combat = CombatScene.EnterTutorial(player =>
-            {
-                foreach (string id in new[] { "weapon_sword_01", "armor_helm_01", "armor_shoulder_01", "armor_breast_01", "armor_arm_01", "armor_leg_01" })
-                {
-                    ItemData item = GameManager.Instance.ItemDatabase[id];
-                    player.EquipItem(item, player.PlayerInventory.AddItem(item, null, UiUtils.GetAttList(item)));
-                }
-            });
+            CombatController combat = CombatScene.EnterTutorial();
             Assert.True(TutorialManager.Instance.IsTutorialLevel);
 
             combat.MissionFinished(true, true);                    // its last wave beaten
@@ -41,11 +33,7 @@ namespace Game.Tests
         [Fact]
         public void TheDragonsLairPaysRenownInsteadOfCoins()
         {
-            CombatController combat = CombatScene.Enter("dungeon_04_level_01", player =>
-            {
-                ItemData sword = GameManager.Instance.ItemDatabase["weapon_sword_01"];
-                player.EquipItem(sword, player.PlayerInventory.AddItem(sword, null, UiUtils.GetAttList(sword)));
-            });
+            CombatController combat = CombatScene.Enter("dungeon_04_level_01");
             PlayerProfile profile = GameManager.Instance.PlayerProfile;
             GameManager.Instance.MaxComboHit = 50;
             int softCurrency = profile.CurrentSoftCurrency;

@@ -45,6 +45,9 @@ namespace Game.Tests
                 drop.AddComponent<LootObject>();
                 item._dropPrefab = drop;
             }
+            // The save was loaded before these models were here (a launch has them from the start): the profile takes
+            // the worn items' models again.
+            typeof(PlayerProfile).GetMethod("RefreshEquipmentPrefabs", Fields).Invoke(GameManager.Instance.PlayerProfile, null);
         }
 
         /// <summary>A prefab of this scene (under an inactive holder, so it never runs; its copies do).</summary>
@@ -78,11 +81,10 @@ namespace Game.Tests
         /// A first launch: Boot, GameManager's start goes into the tutorial level (not yet finished), its map loads,
         /// the scene is built; returns once Begin has run.
         /// </summary>
-        public static CombatController EnterTutorial(Action<PlayerProfile> player)
+        public static CombatController EnterTutorial()
         {
             GameManager game = Boot.BehindSignatureCheck();
             Assets();
-            if (player != null) player(game.PlayerProfile);
             LoadingPrefabs(game._sceneManager);
             Popups(PopupManager.Instance);
             string tutorial = game.LevelManager.GetTutorialLevel();

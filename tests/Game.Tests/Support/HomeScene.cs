@@ -97,18 +97,6 @@ namespace Game.Tests
             });
         }
 
-        /// <summary>A returning player wears gear in every armor slot and holds a weapon (cards compare against it).</summary>
-        public static void Outfit(params string[] ids)
-        {
-            PlayerProfile profile = GameManager.Instance.PlayerProfile;
-            foreach (string id in ids)
-            {
-                ItemData item = GameManager.Instance.ItemDatabase[id];
-                ItemInfo info = profile.PlayerInventory.AddItem(item, profile.PlayerInventory.CreateItemInfo(), UiUtils.GetAttList(item));
-                profile.EquipItem(item, info);
-            }
-        }
-
         /// <summary>The HOME screens' manager (HomeUIController with its panel manager on its own object).</summary>
         public static HomeUIController Home()
         {
