@@ -16,19 +16,8 @@ namespace Game.Tests
             bag.ChangeElementCount(sword._level, 1);
             float attack = item.EquipAttList._equipAttributes[0].HitValues;
 
-            HomeScene.Home();
-            HomeScene.OfferScreen();
-            HomeScene.MenuPlayer();
-            HomeScene.Store();
-            HomeScene.ForgeResult();
-            EquipmentUpgradeController forge = HomeScene.Add<EquipmentUpgradeController>();
-            InventoryController screen = HomeScene.Add<InventoryController>(s =>
-            {
-                s._buttonUpgrade.scriptWithMethodToInvoke = s;
-                s._buttonUpgrade.methodToInvoke = "UpGrade";
-            });
-            HomeScene.Show(screen.handCtrl);
-            EngineHost.Run(2);
+            InventoryController screen;
+            EquipmentUpgradeController forge = HomeScene.Forge(out screen);
             screen.OnItemSelected(HomeScene.Add<ItemCardBoxController>(), item);
             EngineHost.Run(6);
             int hc = profile.CurrentHardCurrency;

@@ -36,18 +36,8 @@ namespace Game.Tests
             int needed = recipe._elementCount1 + recipe._elementCount2;
             bag.ChangeElementCount(1, needed + 1);
 
-            HomeScene.Home();
-            HomeScene.OfferScreen();
-            HomeScene.Store();
-            HomeScene.ForgeResult();
-            EquipmentUpgradeController forge = HomeScene.Add<EquipmentUpgradeController>();
-            InventoryController screen = HomeScene.Add<InventoryController>(s =>
-            {
-                s._buttonUpgrade.scriptWithMethodToInvoke = s;
-                s._buttonUpgrade.methodToInvoke = "UpGrade";
-            });
-            HomeScene.Show(screen.handCtrl);
-            EngineHost.Run(2);
+            InventoryController screen;
+            EquipmentUpgradeController forge = HomeScene.Forge(out screen);
             screen.OnItemSelected(HomeScene.Add<ItemCardBoxController>(), bag.GetItemInventory(game.ItemDatabase["element_1"]));
             EngineHost.Run(6);
             int hc = profile.CurrentHardCurrency;

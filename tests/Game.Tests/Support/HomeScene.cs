@@ -111,6 +111,25 @@ namespace Game.Tests
                 s._storeCategoryDataList = (StoreCategoryDataList)EngineHost.LoadAsset(typeof(StoreCategoryDataList), "StoreCategoryDataList"));
         }
 
+        /// <summary>HOME with the inventory screen shown, its upgrade button opening the forge beside it.</summary>
+        public static EquipmentUpgradeController Forge(out InventoryController screen)
+        {
+            Home();
+            OfferScreen();
+            MenuPlayer();
+            Store();
+            ForgeResult();
+            EquipmentUpgradeController forge = Add<EquipmentUpgradeController>();
+            screen = Add<InventoryController>(s =>
+            {
+                s._buttonUpgrade.scriptWithMethodToInvoke = s;
+                s._buttonUpgrade.methodToInvoke = "UpGrade";
+            });
+            Show(screen.handCtrl);
+            EngineHost.Run(2);
+            return forge;
+        }
+
         /// <summary>The forge's result screen with its floating result text.</summary>
         public static EquipmentUpgradeSuccessUIController ForgeResult()
         {
