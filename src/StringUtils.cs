@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 
@@ -29,7 +30,8 @@ public class StringUtils
 
 	/// <summary>
 	/// One line for each weapon attribute after the base one whose value is at least 1: the
-	/// attribute's localised name, a format string taking the value cut to an int as {0}.
+	/// attribute's localised name, a format string taking the value cut to an int as {0}. Callers
+	/// pass armor here too: an id the weapon table lacks is named from the armor table.
 	/// </summary>
 	public static string GetEquipmentForgeStr(int level, EquipAttList equipAttributes)
 	{
@@ -58,7 +60,13 @@ public class StringUtils
 			}
 
 			string attributeId = CraftManager.ReverseParseAttribute(attributes[i].HitParames);
-			string nameId = isWeapon ? CraftManager.GetWeaponAttName(attributeId) : CraftManager.GetArmorAttName(attributeId);
+			string nameId = null;
+			if (isWeapon)
+			{
+				try { nameId = CraftManager.GetWeaponAttName(attributeId); }
+				catch (KeyNotFoundException) { }
+			}
+			nameId = nameId ?? CraftManager.GetArmorAttName(attributeId);
 
 			if (text.Length > 0)
 			{

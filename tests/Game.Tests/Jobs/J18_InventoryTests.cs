@@ -54,6 +54,15 @@ namespace Game.Tests
             Assert.Equal(sc + price, profile.CurrentSoftCurrency);
             Assert.Null(bag.GetItemInventory(axeInfo));
             Assert.Null(screen.SelectItemInventory);
+
+            // A chest piece with fire resistance, compared from its card with the one worn: its line is the armour attribute's.
+            ItemData mail = game.ItemDatabase["armor_breast_02"];
+            ItemInventory mailItem = bag.GetItemInventory(bag.AddItem(mail, bag.CreateItemInfo(), UiUtils.GetAttList(mail)));
+            ItemDetailController detail = HomeScene.Add<ItemDetailController>(d =>
+                d._currentAttributeText = new[] { new GameObject("att").AddComponent<SpriteText>() });
+            card.FillData(ItemCardBoxController.CardMode.INVENTORY, mailItem, null);
+            card.ShowDetail();
+            Assert.Equal(string.Format(LanguageTextManager.GetString(CraftManager.GetArmorAttName("fire_resist")), 3), detail._currentForgeDesc.Text);
         }
     }
 }

@@ -36,5 +36,32 @@ namespace Game.Tests
             Assert.Equal(0, bag.GetElementCount(sword._level));
             Assert.Equal(1, profile.UpgradeWeaponTimes);
         }
+
+        [Fact]
+        public void GauntletsForgedThriceGainAnArmourAttributeAndReachTheResultScreen()
+        {
+            GameManager game = HomeScene.Enter();
+            PlayerInventory bag = game.PlayerProfile.PlayerInventory;
+            ItemData gauntlets = game.ItemDatabase["armor_arm_01"];
+            ItemInventory item = bag.GetItemInventory(bag.AddItem(gauntlets, bag.CreateItemInfo(), UiUtils.GetAttList(gauntlets)));
+            bag.ChangeElementCount(gauntlets._level, 6);
+
+            InventoryController screen;
+            EquipmentUpgradeController forge = HomeScene.Forge(out screen);
+            for (int i = 0; i < 3; i++)
+            {
+                screen.OnItemSelected(HomeScene.Add<ItemCardBoxController>(), item);
+                EngineHost.Run(6);
+                HomeScene.Tap(screen._buttonUpgrade);
+                HomeScene.Tap(forge._upgradeHcButton);
+                EngineHost.Run(10);
+            }
+
+            // The third forge adds an attribute from the armour table, and the result screen names it.
+            Assert.Equal(3, item.GetForgedTime());
+            EquipAttributes added = item.EquipAttList._equipAttributes[item.EquipAttList._equipAttributes.Length - 1];
+            string line = string.Format(LanguageTextManager.GetString(CraftManager.GetArmorAttName(CraftManager.ReverseParseAttribute(added.HitParames))), (int)added.HitValues);
+            Assert.Contains(line, EquipmentUpgradeSuccessUIController.Instance._forgeText.Text);
+        }
     }
 }
