@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// The game's text in the current language. The strings come from the table that ships with the
@@ -23,7 +24,7 @@ public class LanguageTextManager
 	}
 
 	[System.Serializable]
-	public class LanguageTable
+	public class LanguageTable : ScriptableObject
 	{
 		public Language[] _languages;
 	}
@@ -31,10 +32,31 @@ public class LanguageTextManager
 	private const string TABLE_NAME = "LanguageText";
 
 	/// <summary>
-	/// Two-letter code of the language the texts are shown in, e.g. "en" or "de". The table that
-	/// ships holds English, so English is the starting language.
+	/// Two-letter code of the device's language (Application.systemLanguage), e.g. "en" or "de":
+	/// the language the texts are shown in. A language without a code is taken as English.
 	/// </summary>
-	public static string CurSystemLang = "en";
+	public static string CurSystemLang
+	{
+		get
+		{
+			if (_systemLang != Application.systemLanguage)
+			{
+				_systemLang = Application.systemLanguage;
+				_systemLangCode = "en";
+				foreach (CultureInfo culture in CultureInfo.GetCultures(CultureTypes.NeutralCultures))
+				{
+					if (culture.EnglishName == _systemLang.ToString())
+					{
+						_systemLangCode = culture.TwoLetterISOLanguageName;
+					}
+				}
+			}
+			return _systemLangCode;
+		}
+	}
+
+	private static SystemLanguage? _systemLang;
+	private static string _systemLangCode;
 
 	private static LanguageTable _table;
 	private static Dictionary<string, string> _texts;
@@ -68,7 +90,7 @@ public class LanguageTextManager
 	{
 		if (_table == null)
 		{
-			_table = EngineHost.LoadAsset(typeof(LanguageTable), TABLE_NAME) as LanguageTable;
+			_table = Resources.Load(TABLE_NAME, typeof(LanguageTable)) as LanguageTable;
 			if (_table == null)
 			{
 				Logger.log(LOG_TYPE.Normal, "LanguageTextManager: no text table, ids are shown as they are");

@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine's Application (the engine is not on this machine): level loading through EngineHost
 // (a loaded scene is empty: scenes are not written), Quit ending the frame loop, the data folders, the log
-// callback, OpenURL recorded in EngineHost.OpenedUrls, and the reachability a caller may set.
+// callback, OpenURL recorded in EngineHost.OpenedUrls, the reachability a caller may set, and the machine's language
+// (CultureInfo.CurrentUICulture's).
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
@@ -57,6 +59,17 @@ namespace UnityEngine
         {
             Directory.CreateDirectory(path);
             return path;
+        }
+
+        public static SystemLanguage systemLanguage
+        {
+            get
+            {
+                CultureInfo culture = CultureInfo.CurrentUICulture;
+                if (!culture.IsNeutralCulture) culture = culture.Parent;
+                SystemLanguage language;
+                return Enum.TryParse(culture.EnglishName, out language) ? language : SystemLanguage.Unknown;
+            }
         }
 
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine's Resources (the engine is not on this machine): the game's art is not on this machine,
-// so Load gives a blank prefab placeholder (an empty GameObject outside the scene, the same one for the same path);
+// Stand-in for UnityEngine's Resources (the engine is not on this machine): Load gives the data asset of data/ of that
+// name where one exists (as EngineHost.LoadAsset reads it); the game's art is not on this machine, so otherwise it
+// gives a blank prefab placeholder (an empty GameObject outside the scene, the same one for the same path);
 // FindObjectsOfTypeAll lists every live object, in the scene or not.
 using System;
 using System.Collections.Generic;
@@ -12,10 +13,16 @@ namespace UnityEngine
 
         public static Object Load(string path)
         {
+            return Load(path, typeof(Object));
+        }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
             Object o;
             if (s_Loaded.TryGetValue(path, out o) && o) return o;
             int slash = path.LastIndexOf('/');
-            o = EngineHost.CreatePlaceholderPrefab(slash < 0 ? path : path.Substring(slash + 1));
+            o = EngineHost.LoadAsset(systemTypeInstance, path) as Object
+                ?? EngineHost.CreatePlaceholderPrefab(slash < 0 ? path : path.Substring(slash + 1));
             s_Loaded[path] = o;
             return o;
         }
