@@ -169,7 +169,7 @@ public class EnemyBossDragon : ActionController
             {
                 timeCount += Time.deltaTime;
                 EW_RUN_STATE ews = _AI.UpdateRun(ref timeCount);
-                // Only switch clips for a real, new run sub-state that has a clip in this state's
+                // Only switch clips for a new run sub-state that has a clip in this state's
                 // code table.
                 if (ews != _currentRunState && (int)ews < _stateCode[rr].code.Length)
                 {

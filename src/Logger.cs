@@ -51,6 +51,19 @@ public class Logger:MonoBehaviour
 	//Common
 	private static bool NormalFlag = true;
 	
+	private string _tag;
+	
+	public Logger(string tag) {
+		_tag = tag;
+	}
+	
+	/// <summary>
+	/// Logs an error under this logger's tag.
+	/// </summary>
+	public void E(object message) {
+		logError(LOG_TYPE.Normal, _tag + ": " + message);
+	}
+	
 	/// <summary>
 	/// Errors are always logged, whatever the category flags say.
 	/// </summary>

@@ -194,7 +194,7 @@ public class Mechanism : ActionController
 					if (attacker.WeaponType != EW_WEAPON_TYPE.WEAPON_MAIN && attacker.WeaponType != EW_WEAPON_TYPE.WEAPON_SECONDARY)
 					{
 						// Melee damage per hit is a quarter of the first weapon's base value, so
-						// 40 gives 10. Bows and secondary weapons keep their own value.
+						// 40 gives 10. Main and secondary weapons keep their own value.
 						attacker.BaseValue = (_currentWeapon[0] as Attacker).BaseValue / 4;
 						_charInfo._damagePerHit = attacker.BaseValue;
 					}

@@ -140,6 +140,7 @@ public class VALMELORNetworkManager : MonoBehaviour
     #endregion
 
     #region SIL
+    private Logger Log = null;
     private bool isServer;
     private int loadedPlayersCount = 0;
     private bool isResolvingCloudDataConflict = false;
@@ -170,6 +171,7 @@ public class VALMELORNetworkManager : MonoBehaviour
         PreviouslyFoundGameObjects = new Hashtable();
         GUIDToActionControllerMap = new Hashtable();
         MessagesPendingProcessing = new Hashtable();
+        Log = new Logger("VALMELORNetworkManager");
         Reset();
     }
     public void ResetLoadedPlayersCount()
@@ -1207,7 +1209,7 @@ public class VALMELORNetworkManager : MonoBehaviour
             }
             catch (Exception e)
             {
-                Logger.logError(LOG_TYPE.NetworkDebug, e.ToString());
+                Log.E(e.ToString());
             }
         }
         Logger.logError(LOG_TYPE.Normal, "*** InvokeMethod() unable to invoke method on gameobject " + p.GetGameObjectName() +
@@ -1290,7 +1292,7 @@ public class VALMELORNetworkManager : MonoBehaviour
         RoomInfo = (Hashtable)p.GetParameters()[0];
         if (RoomInfo == null)
         {
-            Logger.logError(LOG_TYPE.NetworkDebug, "*** ReceiveRoomInfo() RoomInfo NULL!!!");
+            Log.E("*** ReceiveRoomInfo() RoomInfo NULL!!!");
             return;
         }
         SetPlayerInfo();

@@ -86,11 +86,11 @@ public class ZenmetorPushManager : MonoBehaviour {
 			}
 			else{
 				
-				Logger.log(LOG_TYPE.PushData, "[register push , get response :] " + string.Join(", ", www.responseHeaders));
+				Logger.log(LOG_TYPE.PushData, "[register push , get response :] " + www.responseHeaders.ToStringFull());
 				Logger.log(LOG_TYPE.PushData, "[register push , get response :] " + www.text);
 #if Release
 #else
-				Debug.Log("[register push , get response Header:] " + string.Join(", ", www.responseHeaders));
+				Debug.Log("[register push , get response Header:] " + www.responseHeaders.ToStringFull());
 				Debug.Log("[register push , get response :] " + www.text);
 #endif
 			}

@@ -18,31 +18,22 @@ namespace UnityEngine
 
     public class HeaderAttribute : PropertyAttribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
     public sealed class ContextMenu : Attribute
     {
-        public readonly string menuItem;
-
         public ContextMenu(string itemName)
         {
-            menuItem = itemName;
         }
     }
 
     public sealed class AddComponentMenu : Attribute
     {
-        public readonly string componentMenu;
-
         public AddComponentMenu(string menuName)
         {
-            componentMenu = menuName;
         }
     }
 

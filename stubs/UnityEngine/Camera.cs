@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public bool orthographic;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
@@ -62,10 +61,10 @@ namespace UnityEngine
         {
         }
 
-        // Half the view's height and width at distance 1 (perspective) or in world units (orthographic).
+        // Half the view's height and width at distance 1.
         private void HalfExtents(out float halfHeight, out float halfWidth)
         {
-            halfHeight = orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            halfHeight = (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             halfWidth = halfHeight * aspect;
         }
 
@@ -75,7 +74,7 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
             float halfHeight, halfWidth;
             HalfExtents(out halfHeight, out halfWidth);
-            float scale = orthographic ? 1f : local.z;
+            float scale = local.z;
             if (scale == 0f) scale = 1E-07f;
             return new Vector3(0.5f + local.x / (scale * halfWidth) * 0.5f, 0.5f + local.y / (scale * halfHeight) * 0.5f, local.z);
         }
@@ -85,7 +84,7 @@ namespace UnityEngine
             Transform t = transform;
             float halfHeight, halfWidth;
             HalfExtents(out halfHeight, out halfWidth);
-            float scale = orthographic ? 1f : position.z;
+            float scale = position.z;
             Vector3 local = new Vector3((position.x - 0.5f) * 2f * halfWidth * scale, (position.y - 0.5f) * 2f * halfHeight * scale, position.z);
             return t.position + t.rotation * local;
         }

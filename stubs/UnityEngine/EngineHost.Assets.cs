@@ -203,16 +203,6 @@ namespace UnityEngine
             return target;
         }
 
-        /// <summary>Sets the fields of an existing object (e.g. a scene script) from data/&lt;name&gt;.json as
-        /// LoadAsset does; false when the file is missing.</summary>
-        public static bool Populate(object target, string name)
-        {
-            string path = Path.Combine(DataPath, name + ".json");
-            if (!File.Exists(path)) return false;
-            Populate(target, JsonMapper.ToObject(File.ReadAllText(path)), 0);
-            return true;
-        }
-
         // As an asset file records its script, "m_Script": "<ClassName>" picks a subclass of the declared type.
         static Type ScriptType(JsonData json, Type declared)
         {

@@ -32,7 +32,6 @@ namespace UnityEngine
 
     public enum NetworkDisconnection
     {
-        LostConnection = 20,
         Disconnected = 19
     }
 

@@ -24,6 +24,7 @@ namespace Game.Tests
             EngineHost.Reset();
             PluginCalls.Sent.Clear();
             ForgetPluginHandlers();
+            typeof(Zenmetor.Plugins.AInAppPurchase.AInAppPurchase).GetField("_paidRequests", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
             UnityEngine.Random.seed = 1;
             UIManager._padCtrlEnabled = false;
         }
