@@ -53,6 +53,7 @@ public partial class CombatController : MonoBehaviour {
 				ga.SendMessage("OnDoorClose");
 				Instance.OnActiveMechanismInArea( triggerId + 1 );
 				Instance.OnActiveCollisionInArea( triggerId + 1 );
+				Instance.EnterMap( triggerId + 1 );
 			}
 			// The play-services path ends here so the Photon or UNET branch below never runs as
 			// well.
@@ -106,6 +107,7 @@ public partial class CombatController : MonoBehaviour {
 			go.SendMessage("OnDoorClose");
 			Instance.OnActiveMechanismInArea( triggerId + 1 );
 			Instance.OnActiveCollisionInArea( triggerId + 1 );
+			Instance.EnterMap( triggerId + 1 );
 		}
 	}
 	
@@ -804,7 +806,8 @@ public partial class CombatController : MonoBehaviour {
 	/// <summary>
 	/// Drives the level while it runs: the back key, the level-up banner and the charge unlock tip,
 	/// the block tutorial's button lock, the timers, the wave rule, the boss rush time-up window
-	/// and, in solo play or on the host, the win once the last wave is cleared.
+	/// and, in solo play or on the host, once a map's last wave is cleared: the door to the next map
+	/// (the player passing it enters that map, CloseDoorTrigger), or the win on the level's last map.
 	/// </summary>
 	void Update()
 	{
@@ -905,12 +908,28 @@ public partial class CombatController : MonoBehaviour {
 			lastWaveId = 5;	// after the fourth wave the dragon lands for the last time (DragonWaveClear)
 		}
 		// Bosses are not in _curWaveEnemyCount and a wave's enemies appear up to 3 s after it is
-		// spawned, so the level is won once every wave is out, none is counted, none is alive and
+		// spawned, so a map is cleared once every wave is out, none is counted, none is alive and
 		// those 3 s have passed.
 		if( isJudge && _nextWaveId >= lastWaveId && _curWaveEnemyCount == 0 && _enemys.Count == 0
 			&& Time.realtimeSinceStartup - _lastWaveTime > 3.0f )
 		{
-			MissionFinished( true, true );
+			if( _curMapId + 1 == _combatConfig._map.Length )
+			{
+				MissionFinished( true, true );
+			}
+			else if( _openedDoorCount == _curMapId )
+			{
+				_openedDoorCount++;
+				bool isMultiplayer = VALMELORNetworkManager.UsingVALMELOR ? VALMELORNetworkManager.Instance.IsMultiplayerMode : NetworkManager.Instance.IsMultiplayerEnabled;
+				if( isMultiplayer )
+				{
+					SendRPC( "OnRPCChangeDoorState", RPCMode.All, _curMapId, true );
+				}
+				else
+				{
+					DoorOpen( _curMapId );
+				}
+			}
 		}
 	}
 	

@@ -719,6 +719,7 @@ public partial class CombatController : MonoBehaviour {
     private GameObject[] mechanismArr = new GameObject[3];//0-left 1-right
     private GameObject[] collisionArr = new GameObject[3];//0-left 1-right
     private Arrow _doorArrow;
+    private int _openedDoorCount;	// the doors opened so far; door i leads from map i to map i + 1
     private bool _isArenaBattleStart;
     private bool _boxIsOpen;
 

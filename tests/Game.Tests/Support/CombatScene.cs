@@ -249,6 +249,22 @@ namespace Game.Tests
                 view.Target = go.transform;
             }
             new GameObject("magicWall").tag = "MagicWall";
+            // The door from the first map to the second (a gate, door 0): its look-at view, its mesh's collider
+            // (closed), its opening clip and the trigger behind it that closes it once the player has passed.
+            GameObject gate = new GameObject("door_0");
+            gate.tag = "gate";
+            gate.AddComponent<FeatureCamera>().Target = gate.transform;
+            MechanismSimple door = gate.AddComponent<MechanismSimple>();
+            door._normalModel = Child(gate, "normal");
+            Child(door._normalModel, "doorMesh").AddComponent<BoxCollider>();
+            AnimationClip open = new AnimationClip();
+            open.name = "open";
+            open.length = 1f;
+            door.anim = gate.AddComponent<Animation>();
+            door.anim.AddClip(open, "open");
+            GameObject close = Child(gate, "closeDoor");
+            close.AddComponent<BoxCollider>();
+            close.AddComponent<Trigger>().Type = Trigger.TYPE.CLOSE_DOOR;
         }
 
         // The scene's managers and screens (after CombatController: some hook onto it in Awake).
