@@ -158,7 +158,7 @@ namespace Start
             Add<GiftManager>(root);
             Add<TimerManager>(root);
             Add<GameObjectPool>(root);
-            Add<GamePadManager>(root);
+            Add<GamePadManager>(root)._inputMappings = Load<GamePadInputMappings>("GamePadInputMappings");
             Add<MaterialManager>(root);
             Add<ComboCounter>(root);
             Add<CommonHitEffect>(root);

@@ -89,6 +89,7 @@ namespace UnityEngine
             Time.Reset();
             Application.ResetState();
             Resources.ResetState();
+            Input.ConnectJoystick(null);
             PlayerPrefs.Reload();
         }
 

@@ -18,6 +18,7 @@ namespace UnityEngine
         DownArrow = 274,
         RightArrow = 275,
         LeftArrow = 276,
-        Menu = 319
+        Menu = 319,
+        JoystickButton0 = 330
     }
 }
