@@ -775,9 +775,9 @@ public partial class CombatController : MonoBehaviour
         }
         AirPlayManager.Instance.uiCtrlShowInDeviceWhenAP = true;
         _hud.DisableBuyButton();
-        if(TutorialManager.Instance.IsTutorialLevel)
+        if(GameManager.Instance.SelectedGameMode == GameManager.GameMode.SinglePlay)
 		{
-			// In the tutorial a death also pauses and hides the boss rush timer.
+			// In single play a death also shows the revive hint and pauses and hides the boss rush timer.
 			TutorialManager.Instance.OnPlayerDie();			
             BossRushTimerController.Instance.pause();
 			BossRushTimerController.Instance.hide();

@@ -24,6 +24,8 @@ public class LeaderboardIdManager
 	{
 		// The player's PvP kills.
 		_gameCenterIds["EW2_PVP_KILL"] = "EW2_PVP_KILL";
+		// The player's dragon points (renown).
+		_gameCenterIds["EW2_DRAGON_POINT"] = "EW2_DRAGON_POINT";
 	}
 
 	/// <summary>

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's Social (the engine is not on this machine): the game service is not reachable from
 // here, so the player is never signed in: Authenticate, ReportProgress and ReportScore call back false, no
-// achievement loads, no UI shows.
+// achievement loads, no UI shows. A reported score is recorded in PluginCalls.Sent.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -53,6 +53,7 @@ namespace UnityEngine
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
+            PluginCalls.Record("Social.ReportScore", score, board);
             if (callback != null) callback(false);
         }
 

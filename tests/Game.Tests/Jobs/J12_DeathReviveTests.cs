@@ -4,7 +4,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>J12: the player falls, the revive window opens; the first revive is free, the next costs the level's
-    /// hard currency; giving up (confirmed) fails the level and its popup leads to the store.</summary>
+    /// hard currency; giving up (confirmed) fails the level and its popup leads to the store. A death shows the revive
+    /// hint once a battle and stops a boss rush round's timer.</summary>
     public class J12_DeathReviveTests : GameTest
     {
         [Fact]
@@ -17,6 +18,7 @@ namespace Game.Tests
 
             Fall(player);
             Assert.True(window.IsShowing());
+            Assert.Equal(1, TutorialManager.Instance.GetTutorialGameSave("revive_hint")._times);   // the revive hint
             HomeScene.Tap(window._button2);                   // revive: the first one is free
             CombatScene.RunUntil(() => player.IsAlive && !window.IsShowing());
             Assert.True(player.IsAlive);
@@ -29,6 +31,7 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("CrashHc"));    // spent in the level, refunded if it crashes
 
             Fall(player);
+            Assert.Equal(1, TutorialManager.Instance.GetTutorialGameSave("revive_hint")._times);   // once a battle
             HomeScene.Tap(window._button1);                   // give up, then Yes
             GeneralPopupControl popup = Object.FindObjectOfType(typeof(GeneralPopupControl)) as GeneralPopupControl;
             HomeScene.Tap(popup._leftButton);
@@ -40,6 +43,20 @@ namespace Game.Tests
             Assert.True(GameManager.Instance.GoToStore);
             CombatScene.RunUntil(() => Application.loadedLevelName == HomeScene.Scene);
             Assert.Equal(GameManager.State.HOME, GameManager.Instance.CurrentState);
+        }
+
+        [Fact]
+        public void ADeathInABossRushRoundPausesAndHidesItsTimer()
+        {
+            CombatController combat = CombatScene.Enter("dungeon_05_level_01");
+            BossRushTimerController timer = BossRushTimerController.Instance;
+            CombatScene.WalkInto("trigger_0");
+            CombatScene.RunUntil(() => timer.isStart() && timer.isShow());
+
+            Fall(combat.PlayerController);
+
+            Assert.False(timer.isStart());
+            Assert.False(timer.isShow());
         }
 
         // A lethal blow, as ActionController.OnHurt deals it (once the warrior is no longer shielded by a revive).

@@ -43,6 +43,7 @@ namespace Game.Tests
 
             string rank = profile.GetLevelRank("dungeon_04_level_01");
             Assert.Equal(GameManager.Instance.GetDragonPointAward("dungeon_04_level_01", rank, false), profile.DragonPoint);
+            Assert.Contains("Social.ReportScore(" + profile.DragonPoint + ", EW2_DRAGON_POINT)", PluginCalls.Sent);
             Assert.Equal(softCurrency, profile.CurrentSoftCurrency);
             Assert.True(profile.IsLevelUnLocked("dungeon_04_level_02"));
         }
