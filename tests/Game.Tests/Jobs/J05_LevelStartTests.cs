@@ -6,7 +6,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>J5: story mode, a tower's tap and an unlocked floor's tap start that floor: the stage is chosen, its
-    /// entry counted, and the game loads the floor's map.</summary>
+    /// entry counted, and the game loads the floor's map. Once tower_01's floors are won, the level select shows the
+    /// hard-mode popup and switch, whose hard floors load their own (_h) levels.</summary>
     public class J05_LevelStartTests : GameTest
     {
         [Fact]
@@ -36,6 +37,45 @@ namespace Game.Tests
             HomeScene.RunUntil(() => Application.loadedLevelName == "tower_01_scene_02");
             Assert.Equal(GameManager.State.COMBAT, game.CurrentState);
             Assert.Equal("tower_01_level_02_normal", game.CombatConfig._level._levelId);
+        }
+
+        [Fact]
+        public void WinningTowerOnesFloorsOpensHardModeWhoseFloorLoadsItsHardLevel()
+        {
+            // A new game's tower_01 floors won in turn, before the return HOME: each win opens the floor GetNextLevel
+            // gives (as CombatController.MissionFinished does).
+            GameManager game = CombatScene.Home(p =>
+            {
+                for (string floor = "tower_01_level_01_normal", next; (next = GameManager.Instance.LevelManager.GetNextLevel(floor)) != floor; floor = next)
+                    p.UnlockLevel(next, 1);
+            });
+            HomeUIController home;
+            StageSelectController stages;
+            LevelSelectController levels;
+            TowerScreens.Build(out home, out stages, out levels);
+            EngineHost.RunFrame();
+
+            home.GoToSinglePlay();
+            HomeScene.Tap(stages._towerSelectButtonControllers[0]._selectButton);
+            GeneralPopupControl popup = (GeneralPopupControl)Boot.Get(PopupManager.Instance, "_generalControl");
+            Assert.Equal(LanguageTextManager.GetString("IDS_HARD_MODE_UNLOCK"), popup._message.Text);
+            HomeScene.Tap(popup._actionButton);
+            Assert.False(levels._changeMode.IsHidden());                       // the hard-mode switch
+
+            // The switch's fades (the screen fades out and in, the bonus texts slide up): short linear moves here.
+            foreach (UIMove move in new[] { levels._uiMove, levels._uiTextMove })
+            {
+                move._types = new[] { new UIMoveType(), new UIMoveType() };
+                foreach (UIMoveType fade in move._types) { fade._type = UIMoveType.MoveType.linear; fade._duration = 0.1f; fade.setInter(); }
+            }
+            HomeScene.Tap(levels._changeMode);
+            HomeScene.RunUntil(() => !levels.BlockButton);
+            Assert.True(game.IsHardMode);
+            UIButton hardFloor1 = levels._levelSelectButtons[0];
+            Assert.Equal("tower_01_level_01_normal_h", hardFloor1.Data);
+            HomeScene.Tap(hardFloor1);
+            HomeScene.RunUntil(() => Application.loadedLevelName == "tower_01_scene_01");
+            Assert.Equal("tower_01_level_01_normal_h", game.CombatConfig._level._levelId);
         }
     }
 

@@ -5,8 +5,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>J13: a boss rush run: each round's timer runs out into the time-up window, whose paid extra time
-    /// (hard currency) restarts the round's timer; five cleared rounds win the run, which counts against the day's runs
-    /// and pays the stage's reward.</summary>
+    /// (hard currency) restarts the round's timer; the ghouls drop from the stage's loot table; five cleared rounds win
+    /// the run, which counts against the day's runs and pays the stage's reward.</summary>
     public class J13_BossRushTests : GameTest
     {
         [Fact]
@@ -43,6 +43,12 @@ namespace Game.Tests
                     // A lethal blow, as ActionController.OnHurt deals it.
                     enemy.ReduceHp(enemy.HitPoint, "Player", false, EW_HIT_DOT_TYPE_SET.UNVALID);
                     enemy.SetNextState(EW_STATE_LIST.STATE_DIE);
+                }
+                if (round == 3)
+                {
+                    // The ghouls loot from the stage's table (seeded: a hit, then the stage's element_3).
+                    EngineHost.RunFrame();
+                    Assert.Contains(Object.FindObjectsOfType(typeof(LootObject)), o => ((LootObject)o).LootObjId == "element_3");
                 }
                 if (round < 4)
                 {

@@ -15,7 +15,7 @@ namespace Game.Tests
             // The next floor of the same tower and kind; the last floor gives itself, the tutorial nothing.
             Assert.Equal("tower_01_level_03_normal", levels.GetNextLevel("tower_01_level_02_normal"));
             Assert.Equal("tower_01_level_02_normal_h", levels.GetNextLevel("tower_01_level_01_normal_h"));
-            Assert.Equal("tower_01_level_04_normal", levels.GetNextLevel("tower_01_level_04_normal"));
+            Assert.Equal("tower_01_level_06_hard", levels.GetNextLevel("tower_01_level_06_hard"));
             Assert.Equal(string.Empty, levels.GetNextLevel("tower_01_level_00_tutorial"));
 
             // Endless floor 1 opens after the tower's last normal floor only.
