@@ -98,7 +98,16 @@ namespace Start
             iap._iapOneTimeRecommendDataBase = Load<IapOneTimeRecommendDataBase>("IapOneTimeRecommendDataBase");
 
             Add<PromotionManager>(root)._dataList = Load<PromotionDataList>("PromotionDataList");
-            Add<PluginManager>(root);
+            // The ad placements the scene names, one an occasion.
+            PluginManager plugins = Add<PluginManager>(root);
+            plugins._PlayHavenPlacementMoregame = "more_games";
+            plugins._PlayHavenPlacementLaunchgame = "game_launch";
+            plugins._PlayHavenPlacementStoreLaunch = "store_launch";
+            plugins._PlayHavenPlacementTjclosed = "tapjoy_closed";
+            plugins._PlayHavenPlacementIapCancelledInStore = "iap_cancelled_in_store";
+            plugins._PlayHavenPlacementTutorialStart = "tutorial_start";
+            plugins._PlayHavenPlacementTutorialEnd = "tutorial_end";
+            plugins._PlayHavenPlacementLevelCompleted = "level_completed";
             Add<PopupManager>(root);
             Add<StateMessagePopupManager>(root);
             Add<MissionManager>(root)._dataList = new MissionDataList[]

@@ -21,9 +21,11 @@ namespace Game.Tests
             StageSelectController stages;
             LevelSelectController levels;
             TowerScreens.Build(out home, out stages, out levels);
+            MainMenuController menu = HomeScene.Menu();
 
             EngineHost.Run(2);                                       // Start takes the redirect, Update opens it
             Assert.False(game.GoToLevelSelect);
+            Assert.Equal("[Sign In]", menu.transform.Find("optionPanel/gPlusSignInBtn(Clone)/label").GetComponent<SpriteText>().Text);
             Assert.True(home.isShowingStageSelect);
             Assert.Equal("tower_01_level_01_normal", levels._levelSelectButtons[0].Data);
             Assert.Same(levels.handCtrl, IGMPadCtrlManager.Instance.CurPadCtrl);

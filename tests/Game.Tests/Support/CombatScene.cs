@@ -87,6 +87,7 @@ namespace Game.Tests
             Assets();
             LoadingPrefabs(game._sceneManager);
             Popups(PopupManager.Instance);
+            HomeScene.Cheats();
             string tutorial = game.LevelManager.GetTutorialLevel();
             string scene = game.MapManager[game.LevelManager[tutorial]._mapGroup[0]]._sceneId;
             RunUntil(() => Application.loadedLevelName == scene && !game._sceneManager.IsLoadingScene());
@@ -140,6 +141,7 @@ namespace Game.Tests
             if (player != null) player(game.PlayerProfile);
             LoadingPrefabs(game._sceneManager);
             Popups(PopupManager.Instance);
+            HomeScene.Cheats();
             TutorialManager.Instance.IsTutorialLevelFinish = true;
             TutorialManager.Instance.IsTutorialUIFInish = true;
             TutorialManager.Instance.IsTutorialBlockFinish = true;

@@ -26,6 +26,7 @@ namespace Game.Tests
             GameManager game = Boot.BehindSignatureCheck();
             LoadingPrefabs(game._sceneManager);
             Popups();
+            Cheats();
             ItemArt();
             TutorialManager.Instance.IsTutorialLevelFinish = true;
             TutorialManager.Instance.IsTutorialUIFInish = true;
@@ -157,6 +158,54 @@ namespace Game.Tests
             });
         }
 
+        /// <summary>
+        /// The main menu as HOME holds it: its panels (the second holds the option button, which Start sets the buttons it
+        /// makes beside), its parts filled, and the button prefabs its Start loads from Resources.
+        /// </summary>
+        public static MainMenuController Menu()
+        {
+            if (MBoxUIController.Instance == null)
+                Add<MBoxUIController>(b =>
+                {
+                    b._mboxPromotion._promotionID = PromotionManager.MBOX;
+                    b._mboxPromotion._values = new[] { new PromotionValue(), new PromotionValue() };
+                });
+            GameObject go = new GameObject("MainMenuController");
+            go.SetActive(false);
+            Child(go, "menuPanel");
+            Child(Child(go, "optionPanel"), "OptionButton");
+            MainMenuController menu = go.AddComponent<MainMenuController>();
+            Fill(menu, 3);
+            menu._btnQuestExclamationGreen = Child(go, "exclamationGreen");
+            menu._btnQuestExclamationGreen.AddComponent<PackedSprite>();
+            menu._btnQuestExclamationYellow = Child(go, "exclamationYellow");
+            menu._btnQuestExclamationYellow.AddComponent<PackedSprite>();
+            menu._pvpTourAcitveEffect = Child(go, "pvpTourActiveEffect");
+            menu._pvpTourAcitveEffect.AddComponent<MeshRenderer>();
+            // The sign-in/out buttons (a label beside each) and the panel they open, with its three buttons.
+            foreach (string button in new[] { "gPlusSignOutBtn", "gPlusSignInBtn" })
+            {
+                GameObject prefab = Resource(button);
+                prefab.AddComponent<UIButton>();
+                Child(prefab, "label").AddComponent<SpriteText>();
+            }
+            GameObject panel = Resource("gPlusPanel");
+            panel.AddComponent<HandControl>();
+            foreach (string button in new[] { "launchLeaderboardsBtn", "launchAchievementsBtn", "SignInBtn" })
+                Child(panel, button).AddComponent<UIButton>();
+            go.SetActive(true);
+            return menu;
+        }
+
+        // A prefab of the game's Resources folder: Resources.Load serves it by its name.
+        static GameObject Resource(string name)
+        {
+            GameObject prefab = Child(Prefabs(), name);
+            ((Dictionary<string, UnityEngine.Object>)typeof(Resources).GetField("s_Loaded", BindingFlags.Static | BindingFlags.NonPublic)
+                .GetValue(null))[name] = prefab;
+            return prefab;
+        }
+
         /// <summary>The screen is the one shown: the gamepad focus (which popups save and give back) is on it.</summary>
         public static void Show(HandControl screen)
         {
@@ -232,6 +281,17 @@ namespace Game.Tests
                 HcScPopupController counter = Prefab<HcScPopupController>();
                 popups._hcScPopPrefab = counter.gameObject;
             }
+        }
+
+        /// <summary>The enter-point scene's cheat menu's prefab: its FPS readout (the text FPS writes to), shown on demand.</summary>
+        public static void Cheats()
+        {
+            CheatManager cheats = (CheatManager)UnityEngine.Object.FindObjectOfType(typeof(CheatManager));
+            if (cheats._profilePrefab != null) return;
+            cheats._profilePrefab = Child(Prefabs(), "profile");
+            cheats._profilePrefab.AddComponent<MeshRenderer>();
+            cheats._profilePrefab.AddComponent<SpriteText>();
+            cheats._profilePrefab.AddComponent<FPS>();
         }
 
         /// <summary>
