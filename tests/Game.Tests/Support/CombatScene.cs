@@ -74,6 +74,7 @@ namespace Game.Tests
             RunUntil(() => Application.loadedLevelName == scene && !game._sceneManager.IsLoadingScene());
             CombatController combat = Build();
             RunUntil(() => combat.IsLevelStart && combat.PlayerController != null);
+            Born(combat.PlayerController);
             return combat;
         }
 
@@ -93,7 +94,16 @@ namespace Game.Tests
             RunUntil(() => Application.loadedLevelName == scene && !game._sceneManager.IsLoadingScene());
             CombatController combat = Build();
             RunUntil(() => combat.IsLevelStart && combat.PlayerController != null);
+            Born(combat.PlayerController);
             return combat;
+        }
+
+        // The end of the warrior's birth clip (the clip's event); it stands idle.
+        static void Born(PlayerWarrior player)
+        {
+            RunUntil(() => player.CurrentState == (short)EW_STATE_LIST.STATE_BORN);
+            player.AniViewer.SendMessage("AniOver", (int)EW_STATE_LIST.STATE_BORN);
+            RunUntil(() => player.CurrentState == (short)EW_STATE_LIST.STATE_IDLE);
         }
 
         /// <summary>The player walks into a trigger of the first area (its collider enters the trigger's).</summary>
@@ -334,6 +344,11 @@ namespace Game.Tests
             PlayerWarrior warrior = player.AddComponent<PlayerWarrior>();
             warrior._type = string.Empty;   // serialized: "" (enemies get theirs at spawn)
             warrior._attributeList = ScriptableObject.CreateInstance<AttributeList>();
+            warrior._attributeList._attribute[(int)EW_HIT_PARAMS.RUNSPEED] = 4f;
+            warrior._id = "Player";
+            // It steps in with its birth clip and effect.
+            warrior._needBorn = true;
+            warrior._bornEffect = Effect("Player_born");
             // The effect each buff shows on the warrior, one entry a buff type.
             warrior._BufferEffects = new BufferEffectsConf[16];
             for (int i = 0; i < warrior._BufferEffects.Length; i++)
