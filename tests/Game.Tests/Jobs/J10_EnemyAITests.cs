@@ -23,6 +23,12 @@ namespace Game.Tests
             Assert.Equal((short)EW_STATE_LIST.STATE_ATTACK, skeleton.CurrentState);
             Assert.Same(combat.PlayerController, skeleton.AI_NPC.TargetActor);
             Assert.True(Vector3.Distance(skeleton.transform.position, combat.Player.transform.position) <= 2f);
+
+            // Its attack clip's event arms its blade, which touches the warrior: the warrior is hurt.
+            float hp = combat.PlayerController.HitPoint;
+            skeleton.AniViewer.SendMessage("AttackStart", "0000attack01");
+            combat.Player.SendMessage("OnTriggerEnter", ((Attacker)skeleton._currentWeapon[0])._hitObject.collider);
+            Assert.True(combat.PlayerController.HitPoint < hp);
         }
     }
 }

@@ -45,6 +45,16 @@ namespace Game.Tests
                 drop.AddComponent<LootObject>();
                 item._dropPrefab = drop;
             }
+            // LootManager's coin (an enter-point scene prefab): a burst that flies, then the pickup worth the roll's coins.
+            GameObject coin = Child(s_Assets, "lootMoney");
+            ParticleLoot burst = coin.AddComponent<ParticleLoot>();
+            burst._particleEffect = Effect(s_Assets, "lootMoney_effect");
+            burst._particleEffect.GetComponent<ParticleSystem>().loop = false;   // one short burst
+            burst._particleEffect.GetComponent<ParticleSystem>().duration = 0.5f;
+            burst._lootObject = Child(s_Assets, "coin");
+            burst._lootObject.AddComponent<BoxCollider>().isTrigger = true;
+            burst._lootObject.AddComponent<LootObject>();
+            ((LootManager)UnityEngine.Object.FindObjectOfType(typeof(LootManager)))._lootMoney = coin;
             // The save was loaded before these models were here (a launch has them from the start): the profile takes
             // the worn items' models again.
             typeof(PlayerProfile).GetMethod("RefreshEquipmentPrefabs", Fields).Invoke(GameManager.Instance.PlayerProfile, null);
@@ -315,6 +325,8 @@ namespace Game.Tests
             });
             Scene(typeof(MessageController), c =>
             {
+                // The loot message's colour tag of each rarity (1-3).
+                ((MessageController)c)._equipmentRareColorTags = new[] { "[#FFFFFF]", "[#40FF40]", "[#FFC000]" };
                 Ez<UIPanel>(c.gameObject, "messageFontMoveIn");
                 Ez<UIPanel>(c.gameObject, "messageFontMoveOut");
                 GameObject scroll = Ez<UIPanel>(c.gameObject, "messageScoll").gameObject;
@@ -414,7 +426,12 @@ namespace Game.Tests
         /// <summary>A particle effect prefab (its ParticlePlayer with one particle system).</summary>
         public static GameObject Effect(string name)
         {
-            GameObject effect = Prefab(name);
+            return Effect(s_Prefabs, name);
+        }
+
+        static GameObject Effect(GameObject holder, string name)
+        {
+            GameObject effect = Child(holder, name);
             ParticlePlayer player = effect.AddComponent<ParticlePlayer>();
             player._systemParticles = new[] { effect.AddComponent<ParticleSystem>() };
             player._customParticles = new Animation[0];
