@@ -38,6 +38,11 @@ namespace Game.Tests
             Assert.False(skeleton.IsAlive);
             CombatScene.RunUntil(() => !combat.Enemys.Contains(skeleton));
             Assert.Equal(2, combat.Enemys.Count);
+
+            // A burning buff (30% of the 500 HP over 3 s) sets the warrior on fire: a damage over time, 50 a second.
+            BufferEffect.AddBufferTo(player, 0.3f, 3f, EW_BUFFER_TYPE.ON_FIRE);
+            EngineHost.Run(31);
+            Assert.Equal(450f, player.HitPoint);
         }
     }
 }

@@ -289,7 +289,16 @@ namespace Game.Tests
             });
             // At most two enemies attack at once.
             Scene(typeof(AiManager), c => ((AiManager)c)._maxTicketsCanHave = 2);
-            foreach (Type manager in new[] { typeof(DotManager), typeof(ParticleManager),
+            // The effect each damage over time shows on its target.
+            Scene(typeof(DotManager), c =>
+            {
+                DotManager dots = (DotManager)c;
+                dots._freezeEffect = Effect("dot_freeze");
+                dots._burningEffect = Effect("dot_burning");
+                dots._bloodEffect = Effect("dot_blood");
+                dots._poisonEffect = Effect("dot_poison");
+            });
+            foreach (Type manager in new[] { typeof(ParticleManager),
                 typeof(HomeStatesBarController), typeof(LootObjFactory), typeof(EZCriticalBar),
                 typeof(SummaryUIController), typeof(MultiSummaryController), typeof(BossRushTimerController),
                 typeof(SceneSettings) })
