@@ -27,7 +27,8 @@ namespace Game.Tests
             VideoAdsAwardEventArgs award = new VideoAdsAwardEventArgs();
             award.Sum = 5;
             award.Rewards.Add(new VideoAdsReward { Network = "adcolony", Currency = "gems", Amount = 5 });
-            ((System.EventHandler<VideoAdsAwardEventArgs>)typeof(VideoAds).GetField("VideoAdsAwarded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))(null, award);
+            object awarded = typeof(VideoAds).GetField("VideoAdsAwarded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            ((System.EventHandler<VideoAdsAwardEventArgs>)awarded)(null, award);
 
             Assert.Equal(before + 35, game.PlayerProfile.CurrentHardCurrency);
             Assert.Contains("GWalletHelper.AddCurrency(5, CREDIT_AD_COLONY_AWARD, Video ad: network='adcolony', currency='gems')", PluginCalls.Sent);

@@ -202,6 +202,14 @@ namespace Game.Tests
             combat._levelUpPrefab = Prefab("levelUp");
             combat._levelUpPrefab.AddComponent<UIPanel>();
             Ez<SpriteText>(combat._levelUpPrefab, "Text");
+            // The low HP and rage tips: a text box (its "Text") and an arrow at the potion button.
+            foreach (string tip in new[] { "hpTip", "rageTip" })
+            {
+                GameObject text = Prefab(tip + "Text");
+                Ez<SpriteText>(text, "Text");
+                typeof(CombatController).GetField("_" + tip + "Text").SetValue(combat, text);
+                typeof(CombatController).GetField("_" + tip + "Arrow").SetValue(combat, Prefab(tip + "Arrow"));
+            }
             Wire(combat, 3);
             // The loot list's cells (revive window, combat bag): a list item with its icon spot, the box icon.
             foreach (GameObject cell in new[] { combat._resureWindow._resurgePanel, combat._combatBag._resurgePanel })
