@@ -45,6 +45,16 @@ namespace Game.Tests
                 drop.AddComponent<LootObject>();
                 item._dropPrefab = drop;
             }
+            // LootManager's coin (an enter-point scene prefab): a burst that flies, then the pickup worth the roll's coins.
+            GameObject coin = Child(s_Assets, "lootMoney");
+            ParticleLoot burst = coin.AddComponent<ParticleLoot>();
+            burst._particleEffect = Effect(s_Assets, "lootMoney_effect");
+            burst._particleEffect.GetComponent<ParticleSystem>().loop = false;   // one short burst
+            burst._particleEffect.GetComponent<ParticleSystem>().duration = 0.5f;
+            burst._lootObject = Child(s_Assets, "coin");
+            burst._lootObject.AddComponent<BoxCollider>().isTrigger = true;
+            burst._lootObject.AddComponent<LootObject>();
+            ((LootManager)UnityEngine.Object.FindObjectOfType(typeof(LootManager)))._lootMoney = coin;
             // The save was loaded before these models were here (a launch has them from the start): the profile takes
             // the worn items' models again.
             typeof(PlayerProfile).GetMethod("RefreshEquipmentPrefabs", Fields).Invoke(GameManager.Instance.PlayerProfile, null);
@@ -74,6 +84,7 @@ namespace Game.Tests
             RunUntil(() => Application.loadedLevelName == scene && !game._sceneManager.IsLoadingScene());
             CombatController combat = Build();
             RunUntil(() => combat.IsLevelStart && combat.PlayerController != null);
+            Born(combat.PlayerController);
             return combat;
         }
 
@@ -87,12 +98,22 @@ namespace Game.Tests
             Assets();
             LoadingPrefabs(game._sceneManager);
             Popups(PopupManager.Instance);
+            HomeScene.Cheats();
             string tutorial = game.LevelManager.GetTutorialLevel();
             string scene = game.MapManager[game.LevelManager[tutorial]._mapGroup[0]]._sceneId;
             RunUntil(() => Application.loadedLevelName == scene && !game._sceneManager.IsLoadingScene());
             CombatController combat = Build();
             RunUntil(() => combat.IsLevelStart && combat.PlayerController != null);
+            Born(combat.PlayerController);
             return combat;
+        }
+
+        // The end of the warrior's birth clip (the clip's event); it stands idle.
+        static void Born(PlayerWarrior player)
+        {
+            RunUntil(() => player.CurrentState == (short)EW_STATE_LIST.STATE_BORN);
+            player.AniViewer.SendMessage("AniOver", (int)EW_STATE_LIST.STATE_BORN);
+            RunUntil(() => player.CurrentState == (short)EW_STATE_LIST.STATE_IDLE);
         }
 
         /// <summary>The player walks into a trigger of the first area (its collider enters the trigger's).</summary>
@@ -140,6 +161,7 @@ namespace Game.Tests
             if (player != null) player(game.PlayerProfile);
             LoadingPrefabs(game._sceneManager);
             Popups(PopupManager.Instance);
+            HomeScene.Cheats();
             TutorialManager.Instance.IsTutorialLevelFinish = true;
             TutorialManager.Instance.IsTutorialUIFInish = true;
             TutorialManager.Instance.IsTutorialBlockFinish = true;
@@ -180,6 +202,14 @@ namespace Game.Tests
             combat._levelUpPrefab = Prefab("levelUp");
             combat._levelUpPrefab.AddComponent<UIPanel>();
             Ez<SpriteText>(combat._levelUpPrefab, "Text");
+            // The low HP and rage tips: a text box (its "Text") and an arrow at the potion button.
+            foreach (string tip in new[] { "hpTip", "rageTip" })
+            {
+                GameObject text = Prefab(tip + "Text");
+                Ez<SpriteText>(text, "Text");
+                typeof(CombatController).GetField("_" + tip + "Text").SetValue(combat, text);
+                typeof(CombatController).GetField("_" + tip + "Arrow").SetValue(combat, Prefab(tip + "Arrow"));
+            }
             Wire(combat, 3);
             // The loot list's cells (revive window, combat bag): a list item with its icon spot, the box icon.
             foreach (GameObject cell in new[] { combat._resureWindow._resurgePanel, combat._combatBag._resurgePanel })
@@ -283,7 +313,16 @@ namespace Game.Tests
             });
             // At most two enemies attack at once.
             Scene(typeof(AiManager), c => ((AiManager)c)._maxTicketsCanHave = 2);
-            foreach (Type manager in new[] { typeof(DotManager), typeof(ParticleManager),
+            // The effect each damage over time shows on its target.
+            Scene(typeof(DotManager), c =>
+            {
+                DotManager dots = (DotManager)c;
+                dots._freezeEffect = Effect("dot_freeze");
+                dots._burningEffect = Effect("dot_burning");
+                dots._bloodEffect = Effect("dot_blood");
+                dots._poisonEffect = Effect("dot_poison");
+            });
+            foreach (Type manager in new[] { typeof(ParticleManager),
                 typeof(HomeStatesBarController), typeof(LootObjFactory), typeof(EZCriticalBar),
                 typeof(SummaryUIController), typeof(MultiSummaryController), typeof(BossRushTimerController),
                 typeof(SceneSettings) })
@@ -319,6 +358,8 @@ namespace Game.Tests
             });
             Scene(typeof(MessageController), c =>
             {
+                // The loot message's colour tag of each rarity (1-3).
+                ((MessageController)c)._equipmentRareColorTags = new[] { "[#FFFFFF]", "[#40FF40]", "[#FFC000]" };
                 Ez<UIPanel>(c.gameObject, "messageFontMoveIn");
                 Ez<UIPanel>(c.gameObject, "messageFontMoveOut");
                 GameObject scroll = Ez<UIPanel>(c.gameObject, "messageScoll").gameObject;
@@ -348,6 +389,11 @@ namespace Game.Tests
             PlayerWarrior warrior = player.AddComponent<PlayerWarrior>();
             warrior._type = string.Empty;   // serialized: "" (enemies get theirs at spawn)
             warrior._attributeList = ScriptableObject.CreateInstance<AttributeList>();
+            warrior._attributeList._attribute[(int)EW_HIT_PARAMS.RUNSPEED] = 4f;
+            warrior._id = "Player";
+            // It steps in with its birth clip and effect.
+            warrior._needBorn = true;
+            warrior._bornEffect = Effect("Player_born");
             // The effect each buff shows on the warrior, one entry a buff type.
             warrior._BufferEffects = new BufferEffectsConf[16];
             for (int i = 0; i < warrior._BufferEffects.Length; i++)
@@ -413,7 +459,12 @@ namespace Game.Tests
         /// <summary>A particle effect prefab (its ParticlePlayer with one particle system).</summary>
         public static GameObject Effect(string name)
         {
-            GameObject effect = Prefab(name);
+            return Effect(s_Prefabs, name);
+        }
+
+        static GameObject Effect(GameObject holder, string name)
+        {
+            GameObject effect = Child(holder, name);
             ParticlePlayer player = effect.AddComponent<ParticlePlayer>();
             player._systemParticles = new[] { effect.AddComponent<ParticleSystem>() };
             player._customParticles = new Animation[0];
