@@ -140,6 +140,7 @@ namespace Start
             craft._elementConstructionDataBase = Load<ElementConstructionDataBase>("ElementConstructionDataBase");
 
             Add<DeconstructManager>(root)._deconstructDataBase = Load<DeconstructDataBase>("DeconstructDataBase");
+            Add<PotionManager>(root)._potionPriceDataBase = Load<PotionPriceDataBase>("PotionPriceDataBase");
 
             LootManager loot = Add<LootManager>(root);
             loot._monsterLootDataBase = Load<MonsterLootDataBase>("MonsterLootDataBase");

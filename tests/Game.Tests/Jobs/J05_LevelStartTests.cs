@@ -40,7 +40,7 @@ namespace Game.Tests
     }
 
     /// <summary>The HOME scene's way to a level (tests of J4 and J5): the home screens' manager, the menu's player,
-    /// the store's tables, the potion prices, the camera's tower anchors, the tower select with tower_01's button and
+    /// the store's tables, the camera's tower anchors, the tower select with tower_01's button and
     /// the level select with its rows, each as the scene holds it.</summary>
     static class TowerScreens
     {
@@ -53,7 +53,6 @@ namespace Game.Tests
             home._moveToTowerAnimation.AddClip(towardTowers, towardTowers.name);
             HomeScene.MenuPlayer();
             HomeScene.Store();
-            HomeScene.Add<PotionManager>(p => p._potionPriceDataBase = (PotionPriceDataBase)EngineHost.LoadAsset(typeof(PotionPriceDataBase), "PotionPriceDataBase"));
             GameObject anchors = new GameObject("CameraAnchors");
             Screen<TowerViewAnimation>(anchors, "towerSelection");
             stages = HomeScene.Add<StageSelectController>(s =>

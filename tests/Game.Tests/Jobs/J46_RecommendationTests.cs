@@ -8,8 +8,8 @@ namespace Game.Tests
         [Fact]
         public void AfterAFailedStageTheStoreOffersTheStagesArmorForTheWeakestSlotAndBuysAndEquipsIt()
         {
-            // data/LevelRecommendDataBase.json asks for armor worth 30 on this floor; a new player wears none.
-            CombatController combat = CombatScene.Enter("tower_01_level_02_normal", p => { HomeScene.Popups(); HomeScene.ItemArt(); });
+            // data/LevelRecommendDataBase.json asks for armor worth 15 on floor 1; a new player wears none.
+            CombatController combat = CombatScene.Enter("tower_01_level_01_normal", p => { HomeScene.Popups(); HomeScene.ItemArt(); });
             PlayerWarrior player = combat.PlayerController;
             player.ReduceHp(player.HitPoint, "Skeleton_01", false, EW_HIT_DOT_TYPE_SET.UNVALID);
             player.SetNextState(EW_STATE_LIST.STATE_DIE);
