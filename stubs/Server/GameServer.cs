@@ -1,4 +1,4 @@
-// Stand-in for the game's PvP/backend HTTP server and its push-registration server (a game's servers are not rebuilt): one HttpListener on 127.0.0.1 that answers POSTs of the form field "data" — on PvPPath in the protocol's encoding (PvPProtocol, PvPService), on PushPath as the plain JSON of a device registration, which it records. Tests and the start start and stop it in-process.
+// Stand-in for the game's PvP/backend HTTP server and its push-registration server (a game's servers are not rebuilt): one HttpListener on 127.0.0.1 that answers POSTs of the form field "data" — on PvPPath in the protocol's encoding (PvPProtocol, PvPService), on PushPath as the plain JSON of a device registration, which it records. The tests start and stop it in-process (the start does not).
 using System;
 using System.Collections;
 using System.Collections.Generic;

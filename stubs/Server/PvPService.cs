@@ -1,8 +1,10 @@
-// Stand-in part of the game's PvP/backend server (not rebuilt): the operations HttpManager sends, each reply computed from the request, this machine's clock and what earlier requests stored (device bindings, tokens, power, battle counts, weekly and all-time scores and ranks, rewards given).
+// Stand-in part of the game's PvP/backend server (not rebuilt): the operations HttpManager sends, each reply computed from the request, this machine's clock, the game's PvP table (data/PvPDataList.json) and what earlier requests stored (device bindings, tokens, power, battle counts, weekly and all-time scores and ranks, rewards given).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using LitJson;
 
 internal sealed class PvPService
 {
@@ -26,11 +28,11 @@ internal sealed class PvPService
     private const int MondayOffset = 4 * DaySeconds;
     private const int SettleSeconds = 20 * 60;
     // The equipment the weekly rank 1 gets besides the rank's currencies (an item of the game's item list).
-    internal const string TopRewardItem = "pvp_top_reward";
-    // Winning streak bonus: streak from (inclusive), to (exclusive), bonus score.
-    private static readonly int[,] StreakBonus = { { 3, 5, 10 }, { 5, 10, 20 }, { 10, int.MaxValue, 30 } };
-    // Weekly rank reward: rank from, rank to (1-based, inclusive), hard currency, soft currency, free boxes.
-    private static readonly int[,] WeeklyAward = { { 1, 1, 500, 20000, 3 }, { 2, 3, 300, 10000, 2 }, { 4, 10, 200, 5000, 1 }, { 11, 100, 100, 2000, 0 } };
+    internal const string TopRewardItem = "weapon_dragon_01";
+    // The winning streak bonus and the weekly free boxes: the table the game shows, data/PvPDataList.json.
+    private static readonly JsonData PvPData = JsonMapper.ToObject(File.ReadAllText(Path.Combine(UnityEngine.EngineHost.DataPath, "PvPDataList.json")));
+    // Weekly rank reward: rank from, rank to (1-based, inclusive), hard currency, soft currency.
+    private static readonly int[,] WeeklyAward = { { 1, 1, 500, 20000 }, { 2, 3, 300, 10000 }, { 4, 10, 200, 5000 }, { 11, 100, 100, 2000 } };
     // All-time reward: all-time rank at most (1-based), all-time score at least, free boxes.
     private static readonly int[,] AllTimeReward = { { 1000, 500, 1 }, { 100, 2000, 2 }, { 10, 5000, 3 } };
 
@@ -498,7 +500,7 @@ internal sealed class PvPService
             {
                 award["hc_num"] = WeeklyAward[i, 2];
                 award["sc_num"] = WeeklyAward[i, 3];
-                award["free_times"] = WeeklyAward[i, 4];
+                award["free_times"] = FreeBoxes(rank);
                 if (rank == 1)
                     award["equipment_id"] = TopRewardItem;
                 p.PendingAwardCycle = settled;
@@ -554,12 +556,24 @@ internal sealed class PvPService
         }
     }
 
+    // The bonus of the last row the streak has reached (rows rise by _streakMin; past the last row its bonus stays).
     private static int Streak(int streak)
     {
-        for (int i = 0; i < StreakBonus.GetLength(0); i++)
+        int bonus = 0;
+        foreach (JsonData row in PvPData["_pvpWinningSteakData"])
         {
-            if (streak >= StreakBonus[i, 0] && streak < StreakBonus[i, 1])
-                return StreakBonus[i, 2];
+            if (streak >= (int)row["_streakMin"])
+                bonus = (int)row["_streakBonus"];
+        }
+        return bonus;
+    }
+
+    private static int FreeBoxes(int rank)
+    {
+        foreach (JsonData row in PvPData["_rewardData"])
+        {
+            if (rank >= (int)row["_rankLow"] && rank <= (int)row["_rankHight"])
+                return (int)row["_freeMboxTime"];
         }
         return 0;
     }
