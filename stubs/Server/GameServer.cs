@@ -19,6 +19,9 @@ public static class GameServer
     private static PvPService s_PvP;
     private static readonly List<Hashtable> s_Push = new List<Hashtable>();
 
+    // How far the server's clock runs ahead of this machine's: a test may move it; Stop sets it back.
+    public static TimeSpan ClockOffset;
+
     // Listens on http://127.0.0.1:port/ with nothing stored yet.
     public static void Start(int port)
     {
@@ -49,6 +52,7 @@ public static class GameServer
             thread = s_Thread;
             s_Listener = null;
             s_Thread = null;
+            ClockOffset = TimeSpan.Zero;
         }
         if (listener == null)
             return;

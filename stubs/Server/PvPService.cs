@@ -83,7 +83,7 @@ internal sealed class PvPService
     public Hashtable Handle(Hashtable req)
     {
         string method = Param(req, "method");
-        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        long now = (DateTimeOffset.UtcNow + GameServer.ClockOffset).ToUnixTimeSeconds();
         Hashtable reply = new Hashtable();
         reply["method"] = method;
         switch (method)

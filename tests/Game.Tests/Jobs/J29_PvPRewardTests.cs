@@ -44,6 +44,8 @@ namespace Game.Tests
         public void TheRankScreenOpensWithTheTopRewardAndTheRewardRows()
         {
             GameServer.Start(GameServer.DefaultPort);
+            // A Wednesday on the server: this week's ranking is open (it settles from Monday 00:00 UTC for 20 minutes).
+            GameServer.ClockOffset = System.TimeSpan.FromDays(((int)System.DayOfWeek.Wednesday - (int)System.DateTime.UtcNow.DayOfWeek + 7) % 7);
             try
             {
                 GameManager game = HomeScene.Enter();
