@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>J32: the renown screen lists the dragon titles; a title the player's dragon points reach pays its reward once.</summary>
+    /// <summary>J32: the dragon's lair pays renown (dragon points), reported to its leaderboard; the renown screen lists the dragon titles; a title the player's dragon points reach pays its reward once.</summary>
     public class J32_RenownTitleTests : GameTest
     {
         [Fact]
@@ -47,6 +47,24 @@ namespace Game.Tests
             HomeScene.Tap(hunter._actionButton);
             Assert.Equal(sc + 500, game.PlayerProfile.CurrentSoftCurrency);
             Assert.True(game.IsAnyTitleUnAwarded());             // title_02 still waits
+        }
+
+        [Fact]
+        public void TheDragonsLairPaysRenownInsteadOfCoinsAndReportsItToTheLeaderboard()
+        {
+            CombatController combat = CombatScene.Enter("dungeon_04_level_01");
+            PlayerProfile profile = GameManager.Instance.PlayerProfile;
+            GameManager.Instance.MaxComboHit = 50;
+            int softCurrency = profile.CurrentSoftCurrency;
+
+            combat.MissionFinished(true, true);
+            CombatScene.RunUntil(() => profile.DragonPoint > 0);
+
+            string rank = profile.GetLevelRank("dungeon_04_level_01");
+            Assert.Equal(GameManager.Instance.GetDragonPointAward("dungeon_04_level_01", rank, false), profile.DragonPoint);
+            Assert.Contains("Social.ReportScore(" + profile.DragonPoint + ", EW2_DRAGON_POINT)", PluginCalls.Sent);
+            Assert.Equal(softCurrency, profile.CurrentSoftCurrency);
+            Assert.True(profile.IsLevelUnLocked("dungeon_04_level_02"));
         }
 
         static DragonTitleItemController Card(DragonTitleUIController screen, int index)

@@ -3,8 +3,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>How a level ends (CombatController.MissionFinished and what it hands on to), for the modes the job tests
-    /// do not cover: the tutorial level and the dragon's lair.</summary>
+    /// <summary>How a level ends (CombatController.MissionFinished and what it hands on to), for the mode the job tests
+    /// do not cover: the tutorial level.</summary>
     public class LevelFlowTests : GameTest
     {
         [Fact]
@@ -28,24 +28,6 @@ namespace Game.Tests
             HomeScene.Tap(summary._leftButton);
             CombatScene.RunUntil(() => Application.loadedLevelName == HomeScene.Scene);
             Assert.True(GameManager.Instance.GoToInventory);
-        }
-
-        [Fact]
-        public void TheDragonsLairPaysRenownInsteadOfCoins()
-        {
-            CombatController combat = CombatScene.Enter("dungeon_04_level_01");
-            PlayerProfile profile = GameManager.Instance.PlayerProfile;
-            GameManager.Instance.MaxComboHit = 50;
-            int softCurrency = profile.CurrentSoftCurrency;
-
-            combat.MissionFinished(true, true);
-            CombatScene.RunUntil(() => profile.DragonPoint > 0);
-
-            string rank = profile.GetLevelRank("dungeon_04_level_01");
-            Assert.Equal(GameManager.Instance.GetDragonPointAward("dungeon_04_level_01", rank, false), profile.DragonPoint);
-            Assert.Contains("Social.ReportScore(" + profile.DragonPoint + ", EW2_DRAGON_POINT)", PluginCalls.Sent);
-            Assert.Equal(softCurrency, profile.CurrentSoftCurrency);
-            Assert.True(profile.IsLevelUnLocked("dungeon_04_level_02"));
         }
     }
 }
