@@ -39,24 +39,16 @@ public class LanguageTextManager
 	{
 		get
 		{
-			if (_systemLang != Application.systemLanguage)
+			foreach (CultureInfo culture in CultureInfo.GetCultures(CultureTypes.NeutralCultures))
 			{
-				_systemLang = Application.systemLanguage;
-				_systemLangCode = "en";
-				foreach (CultureInfo culture in CultureInfo.GetCultures(CultureTypes.NeutralCultures))
+				if (culture.EnglishName == Application.systemLanguage.ToString())
 				{
-					if (culture.EnglishName == _systemLang.ToString())
-					{
-						_systemLangCode = culture.TwoLetterISOLanguageName;
-					}
+					return culture.TwoLetterISOLanguageName;
 				}
 			}
-			return _systemLangCode;
+			return "en";
 		}
 	}
-
-	private static SystemLanguage? _systemLang;
-	private static string _systemLangCode;
 
 	private static LanguageTable _table;
 	private static Dictionary<string, string> _texts;
