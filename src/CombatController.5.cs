@@ -311,7 +311,7 @@ public partial class CombatController : MonoBehaviour
 	}
 
     [RPC]
-    void OnRPCChangeDoorState(int doorID, bool open)
+    public void OnRPCChangeDoorState(int doorID, bool open)
     {
         DoorOpen(doorID);
     }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -57,6 +58,40 @@ namespace Game.Tests
 
             CombatScene.RunUntil(() => combat.MissionFinishInvoded);
             Assert.True(combat.MissionFinishInvoded);
+        }
+
+        // Issue 29: in a Play Games match the room's creator judges the waves; its cleared first map opens door 0 on
+        // this device too (SendRPC to all runs the public target here) and sends the partner the door packet. The
+        // waves are fought alone (the test scene's enemies have no network component); the match starts before the
+        // last blows.
+        [Fact]
+        public void InAMatchTheHostsClearedMapOpensItsOwnDoorAndTellsThePartner()
+        {
+            CombatController combat = CombatScene.Enter("tower_01_level_04_normal");
+            Collider player = combat.Player.GetComponent<Collider>();
+            Collider door = GameObject.Find("door_0/normal/doorMesh").GetComponent<Collider>();
+            for (int id = 0; id < 2; id++)
+            {
+                Trigger trigger = GameObject.Find("scene_0/trigger_" + id).GetComponent<Trigger>();
+                CombatScene.RunUntil(() => trigger.GetComponent<BoxCollider>().enabled && combat.Enemys.Count == 0);
+                trigger.OnTriggerEnter(player);
+                CombatScene.RunUntil(() => combat.Enemys.Count == 3 + id && combat.Enemys.All(e => !string.IsNullOrEmpty(e._id) && e.IsAlive));
+                if (id == 1)
+                {
+                    typeof(VALMELORNetworkManager).GetField("_status", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(VALMELORNetworkManager.Instance, VALMELORNetworkManager.Lobby_Status.IN_A_MATCH);
+                    PluginCalls.Sent.Clear();
+                }
+                foreach (ActionController enemy in combat.Enemys.ToArray())
+                {
+                    enemy.ReduceHp(enemy.HitPoint, "Player", false, EW_HIT_DOT_TYPE_SET.UNVALID);
+                    enemy.SetNextState(EW_STATE_LIST.STATE_DIE);
+                }
+            }
+
+            CombatScene.RunUntil(() => !door.enabled);
+            Assert.False(door.enabled);
+            Assert.Contains("Packet.SendPacket(CombatController, CombatController, OnRPCChangeDoorState, 0, True)", PluginCalls.Sent);
         }
     }
 }
