@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -48,12 +47,7 @@ namespace Game.Tests
                 Assert.Equal(waves[wave], combat.Enemys.Select(e => e._id).OrderBy(id => id));
                 Assert.False(combat.MissionFinishInvoded);
 
-                foreach (ActionController enemy in combat.Enemys.ToArray())
-                {
-                    // A lethal blow, as ActionController.OnHurt deals it.
-                    enemy.ReduceHp(enemy.HitPoint, "Player", false, EW_HIT_DOT_TYPE_SET.UNVALID);
-                    enemy.SetNextState(EW_STATE_LIST.STATE_DIE);
-                }
+                CombatScene.KillAll(combat);
             }
 
             CombatScene.RunUntil(() => combat.MissionFinishInvoded);
@@ -78,15 +72,10 @@ namespace Game.Tests
                 CombatScene.RunUntil(() => combat.Enemys.Count == 3 + id && combat.Enemys.All(e => !string.IsNullOrEmpty(e._id) && e.IsAlive));
                 if (id == 1)
                 {
-                    typeof(VALMELORNetworkManager).GetField("_status", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .SetValue(VALMELORNetworkManager.Instance, VALMELORNetworkManager.Lobby_Status.IN_A_MATCH);
+                    CombatScene.InMatch();
                     PluginCalls.Sent.Clear();
                 }
-                foreach (ActionController enemy in combat.Enemys.ToArray())
-                {
-                    enemy.ReduceHp(enemy.HitPoint, "Player", false, EW_HIT_DOT_TYPE_SET.UNVALID);
-                    enemy.SetNextState(EW_STATE_LIST.STATE_DIE);
-                }
+                CombatScene.KillAll(combat);
             }
 
             CombatScene.RunUntil(() => !door.enabled);

@@ -38,12 +38,7 @@ namespace Game.Tests
             {
                 Run(900, () => combat.Enemys.Count > 0 && combat.Enemys.All(e => !string.IsNullOrEmpty(e._id) && e.IsAlive) && Settled(combat));
                 Assert.NotEmpty(combat.Enemys);
-                foreach (ActionController enemy in combat.Enemys.ToArray())
-                {
-                    // A lethal blow, as ActionController.OnHurt deals it.
-                    enemy.ReduceHp(enemy.HitPoint, "Player", false, EW_HIT_DOT_TYPE_SET.UNVALID);
-                    enemy.SetNextState(EW_STATE_LIST.STATE_DIE);
-                }
+                CombatScene.KillAll(combat);
                 if (round == 3)
                 {
                     // The ghouls loot from the stage's table (seeded: a hit, then the stage's element_3).

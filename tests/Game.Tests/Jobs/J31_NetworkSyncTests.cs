@@ -18,13 +18,6 @@ namespace Game.Tests
                 .Invoke(VALMELORNetworkManager.Instance, new object[] { null, new ReceivedPacketEventArgs(packet) });
         }
 
-        // The room's co-op match is on (what the room's start leaves: IN_A_MATCH).
-        static void InMatch()
-        {
-            typeof(VALMELORNetworkManager).GetField("_status", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(VALMELORNetworkManager.Instance, VALMELORNetworkManager.Lobby_Status.IN_A_MATCH);
-        }
-
         // The host's start (NetworkManager.StartLevel's packet: stage and bullet seed) reaches the partner at HOME:
         // the partner joins the match and loads the host's level.
         [Fact]
@@ -64,7 +57,7 @@ namespace Game.Tests
         public void LeavingForTheLobbyTellsThePartnersCombatController()
         {
             CombatController combat = CombatScene.Enter(Stage);
-            InMatch();
+            CombatScene.InMatch();
             PluginCalls.Sent.Clear();
 
             HomeScene.Tap(MultiSummaryController.Instance._leftButton);
@@ -81,7 +74,7 @@ namespace Game.Tests
         {
             BuffData attackUp = new BuffData { type = EW_BUFFER_TYPE.ATTACK, data = 0.5f, duration = 10f, weight = 1 };
             CombatScene.Enter(Stage);
-            InMatch();
+            CombatScene.InMatch();
             CombatScene.BuffArea(0, 1, attackUp);
             const string sent = "Packet.SendPacket(rndBuff_0, RndBuffMgr, OnRPCActiveRndBuff, 0, 0, 0)";
             CombatScene.RunUntil(() => PluginCalls.Sent.Contains(sent));

@@ -122,6 +122,23 @@ namespace Game.Tests
             GameObject.Find("scene_0/" + trigger).GetComponent<Trigger>().OnTriggerEnter(CombatController.Instance.Player.collider);
         }
 
+        /// <summary>A lethal blow to each enemy, as ActionController.OnHurt deals it.</summary>
+        public static void KillAll(CombatController combat)
+        {
+            foreach (ActionController enemy in combat.Enemys.ToArray())
+            {
+                enemy.ReduceHp(enemy.HitPoint, "Player", false, EW_HIT_DOT_TYPE_SET.UNVALID);
+                enemy.SetNextState(EW_STATE_LIST.STATE_DIE);
+            }
+        }
+
+        /// <summary>The room's co-op match is on (what the room's start leaves: IN_A_MATCH).</summary>
+        public static void InMatch()
+        {
+            typeof(VALMELORNetworkManager).GetField("_status", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(VALMELORNetworkManager.Instance, VALMELORNetworkManager.Lobby_Status.IN_A_MATCH);
+        }
+
         /// <summary>
         /// A map's random buff area (mechanism/scene00): a RndBuffMgr with the given id and its buff points, each a
         /// MECHANISM_BUFF trigger holding a MechanismBuff that offers the given buffs. Its Start runs next frame.
