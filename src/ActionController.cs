@@ -1890,10 +1890,11 @@ public class ActionController :IObjectEW
         ClearActionSwitchFlag(15);
         ClearActionSwitchFlag(8);
         ClearActionSwitchFlag(0);
+        ClearActionSwitchFlag(9);
         ClearActionSwitchFlag(12);
 
         AniViewer.DisconnectFuntion(ref AniViewer.AnimationOver, SkillAniOver);
-        AniViewer.DisconnectFuntion(ref AniViewer.AttackIsOver, SkillOver);
+        AniViewer.DisconnectFuntion(ref AniViewer.AttackIsOver, ChargeSkillOver);
         AniViewer.DisconnectFuntion(ref AniViewer.ChangeGameSpeed, ChangeGameSpeed);
         AniViewer.DisconnectFuntion(ref AniViewer.FireRangeDamage, FireRangeDamage);
 
@@ -2543,14 +2544,14 @@ public class ActionController :IObjectEW
         {
             
             SetActionSwitchFlag(0);
-            timeLast = _hurtBase._downTime;
+            timeLast = _hurtBase != null ? _hurtBase._downTime : -1;
             
         }
         else if (_beHitType == EW_HIT_TYPE.FORCE_UP)
         {
             thisTransform.position += new Vector3(0, 0.8f, 0);
         }
-        else if (_beHitType == EW_HIT_TYPE.FORCE_DIZZY)
+        else if (_beHitType == EW_HIT_TYPE.FORCE_DIZZY && _hurtBase != null)
         {
             timeLast = _hurtBase._dizzyTime;
             Vector3 pos = _hurtBase.transform.position;
@@ -4199,7 +4200,7 @@ public class ActionController :IObjectEW
                         _hurtBase._dizzyTime = effectTime;
                     }
                 }
-                if (damage < _thresholdMax || _hurtBase._hitInfo.FlySpeedUp <= 0 || _beHitType == EW_HIT_TYPE.FORCE_DIZZY
+                if (damage < _thresholdMax || _hurtBase == null || _hurtBase._hitInfo.FlySpeedUp <= 0 || _beHitType == EW_HIT_TYPE.FORCE_DIZZY
                     || _beHitType == EW_HIT_TYPE.FORCE_DOWN || _beHitType == EW_HIT_TYPE.FORCE_HURT)
                 {
                     if (!IsAlive)
@@ -5087,7 +5088,7 @@ public class ActionController :IObjectEW
         }
         if (_orgTransform == null)
         {
-            orgTransform = _orgTransform;
+            _orgTransform = orgTransform;
             _changeWeaponType = ewt;
         }
         return orgTransform;
