@@ -52,6 +52,7 @@ public class AndroidSessionMButton : MonoBehaviour
 	
 	private void Awake()
 	{
+		_instance = this;
 		if (!SessionMFacade.Initialized)
 		{
 			SessionMFacade.Init();
