@@ -397,7 +397,7 @@ public class AnimationViewer : MonoBehaviour
 	{
 		if (_changeSpeedFlag)
 		{
-			_curSpeed = _curSpeedMax * _aniSpeedScale;
+			_curSpeed = _curSpeedMax;
 			CurrentAniState.speed = _curSpeed;
 			_changeSpeedFlag = false;
 		}
@@ -489,7 +489,7 @@ public class AnimationViewer : MonoBehaviour
 			}
 			else
 			{
-				CurrentAniState.speed = _curSpeedMax * _aniSpeedScale;
+				CurrentAniState.speed = _curSpeedMax;
 			}
 		}
 		GetAni( stateCode, out _currentAni );
