@@ -172,8 +172,8 @@ public class ArcherAI : AI {
                             randomAngle -= 360;
                         }
                         float randomRaduis = Random.Range(_runInnerRaduis, _runOuterRaduis);
-                        targetPos.x += randomRaduis * Mathf.Sin(randomAngle);
-                        targetPos.z += randomRaduis * Mathf.Cos(randomAngle);
+                        targetPos.x += randomRaduis * Mathf.Sin(randomAngle * Mathf.Deg2Rad);
+                        targetPos.z += randomRaduis * Mathf.Cos(randomAngle * Mathf.Deg2Rad);
                         _navAgent.destination = targetPos;
                         // Run state comes from the angle between the path direction and the target
                         // direction. Under 25 is forward, over 100 is back, 25 to 90 is left, and
