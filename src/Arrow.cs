@@ -291,7 +291,7 @@ public class Arrow : MonoBehaviour
 					_fontTransform.rotation = Quaternion.identity;
 				}
 				ActionController ac = null;
-				if (_ac.ObjectType == EW_OBJECT_TYPE.OBJ_ENEMY)
+				if (_ac != null && _ac.ObjectType == EW_OBJECT_TYPE.OBJ_ENEMY)
 				{
 					ac = _ac;
 				}
