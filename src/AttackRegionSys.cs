@@ -118,7 +118,6 @@ public class AttackRegionSys : MonoBehaviour {
                         if(VALMELORNetworkManager.UsingVALMELOR)
                         {
                             attack.SendRPC(attack.name, attack.GetType().FullName, "OnRPCAddDot", RPCMode.Others, new object []{ (int) ehdt, dotTime, dotValue});
-                            return;
                         }
                         else
                         {
