@@ -85,7 +85,7 @@ public class BillBoardController : MonoBehaviour, TimerCallBack{
 			if(!_gcNameMaterial[mat])
 			{
 				item.setup(text,gcName,mat);
-				_gcNameMaterial[mat] = false;
+				_gcNameMaterial[mat] = true;
 				break;
 			}
 		}
