@@ -132,6 +132,6 @@ public class BossRushManager : MonoBehaviour
 		return getMaxFinishTimes(index) - getFinishCount(index);
 	}
 	public string getRank(int index) {
-		return GameManager.Instance.PlayerProfile.GetLevelRank(_levelDatas.Levels[index]._levelId);
+		return GameManager.Instance.PlayerProfile.GetLevelRank(getLevelId(index));
 	}
 }
