@@ -58,6 +58,7 @@ public class BufferEffect
 	public static void StopBuffer(ActionController ac, EW_BUFFER_TYPE bufferType)
 	{
 		BufferEffect bufferEffect = null;
+		bool notified = false;
 		// Stops every entry of this type, but removes only the last match. AddBufferTo keeps at
 		// most one entry per type.
 		foreach (BufferEffect be in ac._selfBufferEffect)
@@ -65,12 +66,16 @@ public class BufferEffect
 			if (be.BufferType == bufferType)
 			{
 				bufferEffect = be;
+				notified |= bufferEffect.IsInEffect && bufferEffect._bufferEffectPlayer != null && bufferEffect._owner == ac;
 				bufferEffect.StopBuffer();
 			}
 		}
 		if (bufferEffect != null)
 		{
-			ac.OnRemoveBuffEffect(bufferType);
+			if (!notified)
+			{
+				ac.OnRemoveBuffEffect(bufferType);
+			}
 			ac._selfBufferEffect.Remove(bufferEffect);
 		}
 	}
@@ -233,7 +238,10 @@ public class BufferEffect
 		if (_timeRemaining < deltaTime)
 		{
 			StopBuffer(_owner, _bufferType);
-			_owner.OnRemoveBuffEffect(_bufferType);
+			if (IsInEffect)
+			{
+				_owner.OnRemoveBuffEffect(_bufferType);
+			}
 			_timeRemaining = 0f;
 		}
 		else
