@@ -69,9 +69,10 @@ public class BulletWeb : BulletBase {
 	{
 		if (_currentState == EW_BULLET_STATE.INFIRE)
 		{			
-			// Unlike the base class, this does not refill the frame budget or clear penetration.
+			// Unlike the base class, this does not clear penetration.
 			if (HitTimesCurrentFrame < _maxHitPerTime)
 			{			
+				HitTimesCurrentFrame = _maxHitPerTime;
 				HitTotal--;
 				
 				if (HitTotal <= 0)
