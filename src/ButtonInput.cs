@@ -264,8 +264,8 @@ public class ButtonInput : MonoBehaviour
     {
         for (int i = 0; i < btns.Length; ++i)
         {
-            btns[i].transform.position = btnPosPvEAPPad[i].transform.position;
-            btns[i].transform.localScale = btnPosPvEAPPad[i].transform.localScale;
+            btns[i].transform.position = btnPosPvPAPPad[i].transform.position;
+            btns[i].transform.localScale = btnPosPvPAPPad[i].transform.localScale;
         }
     }
 
