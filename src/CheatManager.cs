@@ -1047,9 +1047,10 @@ public class CheatManager : MonoBehaviour
             if (GUILayout.Button("Disable Particle:   true", new GUILayoutOption[] { GUILayout.ExpandWidth(true), GUILayout.ExpandHeight(true) }))
             {
                 _disableParticle = false;
-                // This assumes SetParticleManager has already stored a manager. The static
-                // reference is null until then and again after ClearParticleManager.
-                _particleManager.DisableAll = _disableParticle;
+                // The static reference is null until SetParticleManager stores a manager and again
+                // after ClearParticleManager; a later SetParticleManager applies the flag.
+                if (_particleManager != null)
+                    _particleManager.DisableAll = _disableParticle;
             }
         }
         else
@@ -1057,7 +1058,8 @@ public class CheatManager : MonoBehaviour
             if (GUILayout.Button("Disable Particle: false", new GUILayoutOption[] { GUILayout.ExpandWidth(true), GUILayout.ExpandHeight(true) }))
             {
                 _disableParticle = true;
-                _particleManager.DisableAll = _disableParticle;
+                if (_particleManager != null)
+                    _particleManager.DisableAll = _disableParticle;
             }
         }
     }
@@ -1300,7 +1302,11 @@ public class CheatManager : MonoBehaviour
 
     private IEnumerator CoQuit()
     {
-        yield return new WaitForSeconds(0.5f);
+        float quitTime = Time.realtimeSinceStartup + 0.5f;
+        while (Time.realtimeSinceStartup < quitTime)
+        {
+            yield return null;
+        }
         Application.Quit();
     }
 
