@@ -27,7 +27,7 @@ public class CollisionTile : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// This returns true if any ground quad covers pos in XZ. pos.y is only ever raised, to the
+	/// This returns true if any ground quad covers pos in XZ. pos.y is lowered to the
 	/// highest covering plane that pos lies above. It needs a nonzero normal.y.
 	/// </summary>
 	public bool FallDownToGround(ref Vector3 pos)
@@ -35,7 +35,7 @@ public class CollisionTile : MonoBehaviour {
 		terrainInfo info = GetTileByPosition(ref pos);
 		bool ret = false;
 		
-		float height = pos.y;
+		float height = float.MinValue;
 		
 		Vector2 posXZ = Vector2.one;
 		posXZ.x = pos.x;
@@ -55,7 +55,10 @@ public class CollisionTile : MonoBehaviour {
 				}
 			}
 		}
-		pos.y = height;
+		if(height > float.MinValue)
+		{
+			pos.y = height;
+		}
 		return ret;
 	}
 	
