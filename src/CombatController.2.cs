@@ -209,7 +209,7 @@ public partial class CombatController : MonoBehaviour
 	{
 		Logger.log(LOG_TYPE.Normal, "SpawnPlayer()");
 		Quaternion rotation = Quaternion.identity;
-		SpawnPointInfo component = this._playerspawn.GetComponent<SpawnPointInfo>();
+		SpawnPointInfo component = (this._playerspawn != null) ? this._playerspawn.GetComponent<SpawnPointInfo>() : null;
 		if (component)
 		{
 			rotation = Quaternion.AngleAxis(component._spawnFaceToAngle, Vector3.up);
