@@ -187,8 +187,8 @@ public class DragonAI : AI
         var enemyAIStageOverrideDataArr = _enemyAIStageOverrideData._enemyAIStageOverrideDataArr;
         var dragon = (EnemyBossDragon)_owner;
 
-        // Returns with no change when the dragon's current stage has no entry.
-        if (enemyAIStageOverrideDataArr.Length - 1 < (int)dragon.BossState)
+        // Returns with no change when the given stage has no entry.
+        if (enemyAIStageOverrideDataArr.Length - 1 < (int)bossState)
             return;
 
         var overrideData = enemyAIStageOverrideDataArr[(int)bossState];
