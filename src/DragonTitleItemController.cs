@@ -172,19 +172,19 @@ public class DragonTitleItemController : MonoBehaviour
     }
 	
 	/// <summary>
-	/// Coin rewards take priority here, while the card shows the element reward first, so data with
-	/// both counts set shows one reward and pays the other.
+	/// Element rewards take priority here, as on the card, so data with
+	/// both counts set pays the reward it shows.
 	/// </summary>
 	public void Reward()
     {
-		if (_data._scAwardCount > 0)
+		if (_data._elementAwardCount > 0)
+		{
+			GameManager.Instance.PlayerProfile.PlayerInventory.ChangeElementCount(_data.ElementAwardLevel, _data._elementAwardCount);
+		}
+		else if (_data._scAwardCount > 0)
 		{
 			GameManager.Instance.PlayerProfile.AddSoftCurrency(_data._scAwardCount);
 			PluginManager.Instance.trackGainSc("Renown_Point", _data._scAwardCount);
-		}
-		else if (_data._elementAwardCount > 0)
-		{
-			GameManager.Instance.PlayerProfile.PlayerInventory.ChangeElementCount(_data.ElementAwardLevel, _data._elementAwardCount);
 		}
 		
 		// Marked as awarded before the card refresh so the card switches to the finished state;

@@ -7,11 +7,12 @@ namespace Game.Tests
     public class J32_RenownTitleTests : GameTest
     {
         [Fact]
-        public void AReachedTitlePaysItsCoinsOnceAndAnUnreachedOneCannotBeClaimed()
+        public void AReachedTitlePaysTheRewardItShowsOnceAndAnUnreachedOneCannotBeClaimed()
         {
             GameManager game = Boot.BehindSignatureCheck();
             game.PlayerProfile.DragonPoint = 350;
-            int sc = game.PlayerProfile.CurrentSoftCurrency;
+            PlayerInventory inventory = game.PlayerProfile.PlayerInventory;
+            int elements = inventory.GetElementCount(2);
 
             // The title card prefab (kept out of the scene under an inactive holder).
             GameObject prefabs = new GameObject("prefabs");
@@ -34,18 +35,18 @@ namespace Game.Tests
             EngineHost.Run(3);
 
             Assert.Equal(game._dragonTitleDataBase._dataTable.Length, screen._scrollList.Count);
-            DragonTitleItemController hunter = Card(screen, 1);   // title_01: 100 points, 500 SC
+            DragonTitleItemController hunter = Card(screen, 1);   // title_01: 100 points, 2 level-2 elements (shown before its 500 SC)
             DragonTitleItemController lord = Card(screen, 3);     // title_03: 800 points
             Assert.True(hunter._actionButton.controlIsEnabled);
             Assert.False(lord._actionButton.controlIsEnabled);
 
             HomeScene.Tap(hunter._actionButton);
 
-            Assert.Equal(sc + 500, game.PlayerProfile.CurrentSoftCurrency);
+            Assert.Equal(elements + 2, inventory.GetElementCount(2));
             Assert.True(game.IsTitleAwarded("title_01"));
             Assert.False(hunter._actionButton.controlIsEnabled);
             HomeScene.Tap(hunter._actionButton);
-            Assert.Equal(sc + 500, game.PlayerProfile.CurrentSoftCurrency);
+            Assert.Equal(elements + 2, inventory.GetElementCount(2));
             Assert.True(game.IsAnyTitleUnAwarded());             // title_02 still waits
         }
 
