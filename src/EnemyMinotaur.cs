@@ -367,15 +367,16 @@ public class EnemyMinotaur : ActionController
 			}
 			ChangeGameSpeed(100);
 			UpdateRotation();
+			var orgTransform = _orgTransform;
 			ChangeState( _nextState );
 			AttackEnd(6);
 			_isHitPlayer = false;
 			
 			// _orgTransform was cleared on entry. It is non-null only if something set it during
 			// this attack, and then the weapon node is restored.
-			if(_orgTransform != null)
+			if(orgTransform != null)
 			{
-				SetWeaponNode(_changeWeaponType, _orgTransform);
+				SetWeaponNode(_changeWeaponType, orgTransform);
 			}
 			
 		}
