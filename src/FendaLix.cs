@@ -255,17 +255,22 @@ public class ParticlePlayer : MonoBehaviour
     public virtual void Init(float lifeTime, ParticleManager pm, int id, ParticleOnOver pov, Transform anchor, bool isFollowOwner)
     {
         _pManager = pm;
+        _isDone = false;
         bool loop = false;
         // The wrapper array is built only on first use; a pooled object that comes back reuses it
         // and clears its particles instead.
         if (_internalParticles == null || _internalParticles.Length == 0)
         {
-            // Only the first _systemParticles.Length slots are filled here, and the slots counted
-            // for _customParticles stay null.
+            // The first _systemParticles.Length slots wrap the particle systems, and the slots
+            // counted for _customParticles hold plain EWParticle entries.
             _internalParticles = new EWParticle[_systemParticles.Length + _customParticles.Length];
             for (int i = 0; i < _systemParticles.Length; i++)
             {
                 _internalParticles[i] = EWSystemParticle.GenerateEWSystemParticle(_systemParticles[i]);
+            }
+            for (int i = _systemParticles.Length; i < _internalParticles.Length; i++)
+            {
+                _internalParticles[i] = new EWParticle();
             }
         }
         else
