@@ -179,8 +179,11 @@ public class GCUI : MonoBehaviour {
                     if (c >= playerList.Count)
                     {
                         name.SetActive(false);
-                        // This assumes _failTexts is at least as long as _gcNames.
-                        _failTexts[c].Hide(true);
+                        // Only slots that have a matching fail text hide it.
+                        if (c < _failTexts.Length)
+                        {
+                            _failTexts[c].Hide(true);
+                        }
                     }
                     else
                     {
@@ -219,7 +222,7 @@ public class GCUI : MonoBehaviour {
         Texture2D texture = AppInterface.GetTextTexture(nickName);
 
         SpriteText failText = null;
-        if (_failTexts.Length > 0)
+        if (index < _failTexts.Length)
         {
             failText = _failTexts[index];
         }
