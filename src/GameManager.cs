@@ -2123,6 +2123,10 @@ public partial class GameManager : MonoBehaviour
         if (!CheckNetworkReady())
         {
             GL.Clear(true, true, new UnityEngine.Color(0, 0, 0, 1));
+            if (icr != null)
+            {
+                icr(ICloudResultState.FAILED, 0);
+            }
             yield break;
         }
         PlayGameServices.LoadFromCloud();
