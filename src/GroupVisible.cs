@@ -39,7 +39,7 @@ public class GroupVisible : MonoBehaviour {
     {
 		// The previous group is hidden only when it differs from the new one, so reshowing the
 		// same group cannot hide it.
-		if (this._isSwitch && _showGroupIndex != index)
+		if (this._isSwitch && _showGroupIndex != index && _showGroupIndex >= 0)
 		{
 			this.visible(this._showGroupIndex, false);			
 		}
