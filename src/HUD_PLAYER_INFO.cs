@@ -105,13 +105,13 @@ public class HUD_PLAYER_INFO : MonoBehaviour {
 		{
 			_nickName.Text = nickName;
 			_nickName.SetCharacterSize( 20 );
-			((SpriteRoot)_hpBarCenter).height = 15;
+			if (_hpBarCenter) ((SpriteRoot)_hpBarCenter).height = 15;
 		}
 		else
 		{
 			_nickName.Text = NetworkManager.Instance.GetPlayerNameFull( nickName );
 			_nickName.SetCharacterSize( 20 );
-			((SpriteRoot)_hpBarCenter).height = 15;
+			if (_hpBarCenter) ((SpriteRoot)_hpBarCenter).height = 15;
 		}		
 	}
 	
