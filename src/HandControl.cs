@@ -543,7 +543,7 @@ public class HandControl : MonoBehaviour
             bool pvpShopBuyCredit = (IGMPadCtrlManager.Instance.CurPadCtrl == PromotionIAPController.Instance.handCtrl._prevHandCtrl ||
                                      IGMPadCtrlManager.Instance.CurPadCtrl == PvPRankController.Instance.handCtrl ||
                                      IGMPadCtrlManager.Instance.CurPadCtrl == PvPRankController.Instance.handCtrl._prevHandCtrl);
-            if (pvpShopBuyCredit || (!pvpShopBuyCredit && _selectedBtn.IsItem))
+            if (_selectedBtn != null && (pvpShopBuyCredit || (!pvpShopBuyCredit && _selectedBtn.IsItem)))
             {
                 if (_selectedBtn._detailBtn != null && !_selectedBtn._detailBtn.IsHidden() && _selectedBtn._detailBtn.controlIsEnabled)
                     _selectedBtn._detailBtn.scriptWithMethodToInvoke.Invoke(_selectedBtn._detailBtn.methodToInvoke, 0f);
