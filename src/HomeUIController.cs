@@ -764,8 +764,9 @@ public class HomeUIController : MonoBehaviour
 		}
 		else if (_gotoOption)
 		{
-			// _gotoOption is never cleared, so while it is set GoToOption runs every frame and the
-			// redirects below it are never reached.
+			GameManager.Instance.GoToOption = false;
+			_gotoOption = false;
+			
 			GoToOption();
 		}
 		else if (_gotoDragonTitle)
