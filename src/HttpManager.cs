@@ -654,10 +654,18 @@ public class HttpManager : MonoBehaviour, TimerCallBack {
 		form.AddField("data", data);
 		
 		Logger.log(LOG_TYPE.PvPLobby, "now sending http [" + hm.OP + "]");
-		_currentWWW = new WWW(URL, form);
-		while(_currentWWW.isDone == false && _isTimeOut == false && _isSending)
+		WWW www = new WWW(URL, form);
+		_currentWWW = www;
+		while(www.isDone == false && _currentWWW == www && _isTimeOut == false && _isSending)
 		{
 			yield return null;
+		}
+
+		//a newer send has taken over
+		if(_currentWWW != www)
+		{
+			www.Dispose();
+			yield break;
 		}
 
 		TimerManager.Instance.removeEventReal(this);
