@@ -75,7 +75,7 @@ public class IAPPackDetailController : MonoBehaviour {
     public void CloseIAPPackDetail()
     {
         //restore old PadController
-        if(_lastHandCtrl != null){
+        if(_lastHandCtrl != null || IGMPadCtrlManager.Instance.CurPadCtrl == this.handCtrl){
             IGMPadCtrlManager.Instance.CurPadCtrl = _lastHandCtrl;    
             _lastHandCtrl = null;
         }
@@ -138,13 +138,16 @@ public class IAPPackDetailController : MonoBehaviour {
         
         //extra        
         int bonus = data.IapCost._bonusAdd;
-        // With no bonus the extra-count label is left as it is, so a pack shown earlier can leave
-        // its bonus text here.
+        // With no bonus the extra-count label is cleared.
         if(bonus > 0)
         {
             string bonus_str = StringUtils.GetSplitNumberString(data.IapCost._bonusAdd);
             string initFormat = LanguageTextManager.GetString("IDS_FREE_IAP");
             _iapCurrencyExtraCount.Text = string.Format(initFormat, bonus_str);
+        }
+        else
+        {
+            _iapCurrencyExtraCount.Text = string.Empty;
         }
     }
     

@@ -803,7 +803,7 @@ public class ItemDetailController : MonoBehaviour
         // saved control is cleared so it cannot be restored twice.
         if(PopupManager.Instance.IsSaveControl == false)
         {
-            if (_lastHandCtrl != null)
+            if (_lastHandCtrl != null || IGMPadCtrlManager.Instance.CurPadCtrl == handCtrl)
             {
                 IGMPadCtrlManager.Instance.CurPadCtrl = _lastHandCtrl;
                 _lastHandCtrl = null;
