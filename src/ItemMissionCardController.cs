@@ -212,7 +212,7 @@ public class ItemMissionCardController : MonoBehaviour
     /// </summary>
     void Update()
     {
-        if (_lastCountDown != MainMenuController.Instance.getCountDownSecond() && MissionUIController.Instance.IsUpdateTimer)
+        if (_data != null && _data.isDailyMission() && _lastCountDown != MainMenuController.Instance.getCountDownSecond() && MissionUIController.Instance.IsUpdateTimer)
         {
             if (_lastCountDown == 0)
             {
