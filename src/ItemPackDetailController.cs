@@ -150,7 +150,8 @@ public class ItemPackDetailController : MonoBehaviour {
 		}
 		
 		if(_isVisibleLimit) {
-			StartCoroutine(CountDownVisibleLimit());
+			StopCoroutine("CountDownVisibleLimit");
+			StartCoroutine("CountDownVisibleLimit");
 		}
 		
 		if(_isSaleOffLimit) {
@@ -192,7 +193,7 @@ public class ItemPackDetailController : MonoBehaviour {
 		_storeData				= data;
 		
 		// Only packs, and real-money bundles of exactly three items, are filled. SetupPack reads
-		// Items[0], Items[1] and Items[2], so a bundle needs three entries.
+		// Items[0] and Items[1], and Items[2] when there is one.
 		if (_type == EW_STORE_ITEM_TYPE.STORE_ITEM_PACK
 			|| (_type == EW_STORE_ITEM_TYPE.STORE_ITEM_BANK && _storeData.Items.Length == 3))
 		{
@@ -303,9 +304,11 @@ public class ItemPackDetailController : MonoBehaviour {
 			
 			_visibleEndTime						= TimeUtils.ConvertFromStringWithSplit(_storeData._visibleEndTime, ",");
 			
-			StartCoroutine(CountDownVisibleLimit());
+			StopCoroutine("CountDownVisibleLimit");
+			StartCoroutine("CountDownVisibleLimit");
 		} else {
 			_isVisibleLimit						= false;
+			StopCoroutine("CountDownVisibleLimit");
 		}
 		
 		// The counts are cleared here, before SetupPack runs, because SetupPack only writes a
@@ -418,7 +421,11 @@ public class ItemPackDetailController : MonoBehaviour {
 		}
 		
 		// Pack 03
-		spriteItem							= GameManager.Instance.ItemDatabase[_storeData.Items[2].ItemID].PicPrefab;
+		if(_itemPackIconThree != null && _storeData.Items.Length < 3) {
+			Destroy(_itemPackIconThree);
+		}
+		
+		spriteItem							= _storeData.Items.Length > 2 ? GameManager.Instance.ItemDatabase[_storeData.Items[2].ItemID].PicPrefab : null;
 		
 		if(spriteItem != null) {
 			if(_itemPackIconThree != null) {
@@ -507,8 +514,8 @@ public class ItemPackDetailController : MonoBehaviour {
 		
 		// A sale with a window restarts its countdown each time this runs, including when it is
 		// called from the countdown itself.
+		StopCoroutine("CountDownSaleOffLimit");
 		if(_isSaleOffLimit) {
-			StopCoroutine("CountDownSaleOffLimit");
 			StartCoroutine("CountDownSaleOffLimit");
 		}
 		
@@ -529,6 +536,12 @@ public class ItemPackDetailController : MonoBehaviour {
 			} else {
 				_onSaleOldPriceText.Text		= "@ "+_oldPriceColorTag+_storeData.BuyCost.SoftCurrency.ToString();
 			}
+			
+			if(_storeData._saleOffBuyCost.HardCurrency > 0) {
+				_sellPrice.Text					= "# "+_onSalePriceColorTag+_storeData._saleOffBuyCost.HardCurrency.ToString();
+			} else {
+				_sellPrice.Text					= "@ "+_onSalePriceColorTag+_storeData._saleOffBuyCost.SoftCurrency.ToString();
+			}
 		} else {
 			_isSaleOff							= false;
 		
@@ -537,6 +550,15 @@ public class ItemPackDetailController : MonoBehaviour {
 			_onSaleNumberText.Text				= string.Empty;
 			_onSaleText.Text					= string.Empty;
 			_onSaleOldPriceText.Text			= string.Empty;
+			
+			Cost storeCost						= _storeData.BuyCost;
+			if(storeCost.HardCurrency > 0) {
+				_sellPrice.Text					= "# "+_priceColorTag+storeCost.HardCurrency.ToString();
+			} else if(storeCost.SoftCurrency > 0) {
+				_sellPrice.Text					= "@ "+_priceColorTag+storeCost.SoftCurrency.ToString();
+			} else {
+				_sellPrice.Text					= string.Empty;
+			}
 		}
 	}
 	

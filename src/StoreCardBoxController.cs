@@ -340,9 +340,9 @@ public class StoreCardBoxController : MonoBehaviour
             }
         }
 
+        StopCoroutine("CountDownSaleOffLimit");
         if (_isSaleOffLimit)
         {
-            StopCoroutine("CountDownSaleOffLimit");
             StartCoroutine("CountDownSaleOffLimit");
         }
 
