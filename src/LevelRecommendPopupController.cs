@@ -26,7 +26,7 @@ public class LevelRecommendPopupController : MonoBehaviour
 
 	void Awake()
 	{
-		// The promotion UI writes prices into _priceText with a "# " prefix and controls the sale
+		// The promotion UI writes prices into _priceText with a currency prefix and controls the sale
 		// flags.
 		_promotionUI = new PromotionUI(0,0.0f,false,_priceText);
 		_promotionUI._addtionStr = "# ";
@@ -68,11 +68,13 @@ public class LevelRecommendPopupController : MonoBehaviour
 			
             priceString = "# " + cost.HardCurrency.ToString();
 			_promotionUI._originalInt = cost.HardCurrency;
+			_promotionUI._addtionStr = "# ";
 		}
         else
 		{
             priceString = "@ " + cost.SoftCurrency.ToString();
 			_promotionUI._originalInt = cost.SoftCurrency;
+			_promotionUI._addtionStr = "@ ";
 		}
 
 		PromotionData tempData = PromotionManager.Instance.getPromotionData("Recommended_weapon_discount");

@@ -913,10 +913,15 @@ public class LevelSelectController : MonoBehaviour
 			if(GameManager.Instance.SelectedTowerId != "dungeon_04")
 			{
 				PromotionData promoteData = PromotionManager.Instance.getPromotionData("Recommended_weapon_discount");
-	            // The discount display is given only the hard-currency price, and dragon towers
+	            // The discount display is given the price in its currency, and dragon towers
 	            // hide the sale flags instead.
-	            _promontionUI._originalInt = cost.HardCurrency;
-	            _promontionUI._addtionStr = "#";
+				if(cost.HardCurrency > 0){
+					_promontionUI._originalInt = cost.HardCurrency;
+					_promontionUI._addtionStr = "#";
+				}else{
+					_promontionUI._originalInt = cost.SoftCurrency;
+					_promontionUI._addtionStr = "@";
+				}
 				promoteData.addUI(_promontionUI);
 			}
 			else
