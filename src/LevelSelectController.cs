@@ -754,7 +754,7 @@ public class LevelSelectController : MonoBehaviour
 					GameManager.Instance.PlayerProfile.FixUnlockTower();
 				}
 				
-				_changeMode.Hide(false);
+				_changeMode.Hide(GameManager.Instance.IsHardMode);
 				_changeModeText.Hide(false);
 				_modeText.Hide(false);
 				_modeText.Text = GameManager.Instance.IsHardMode?

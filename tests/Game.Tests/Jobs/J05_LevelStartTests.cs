@@ -71,6 +71,9 @@ namespace Game.Tests
             HomeScene.Tap(levels._changeMode);
             HomeScene.RunUntil(() => !levels.BlockButton);
             Assert.True(game.IsHardMode);
+            home.GoToLevelSelect();                                            // back to the floors in hard mode
+            Assert.True(levels._changeMode.IsHidden());                        // only the switch back shows
+            Assert.False(levels._changeModeEasy.IsHidden());
             UIButton hardFloor1 = levels._levelSelectButtons[0];
             Assert.Equal("tower_01_level_01_normal_h", hardFloor1.Data);
             HomeScene.Tap(hardFloor1);
