@@ -52,6 +52,7 @@ public class LobbyCardBoxController : MonoBehaviour {
         _matchButton.methodToInvoke = "Match";
 
         _isMatching = false;
+        _needLocked = false;
 		
 		_lobbyInfo = info;
 		_lobbyCardName.Text = LanguageTextManager.GetString(info._lobbyNameIDS);
@@ -76,8 +77,8 @@ public class LobbyCardBoxController : MonoBehaviour {
             int restTime = BossRushManager.Instance.getRemainTimes(index);
             if (0 == restTime)
             {
-                // Set only to true and never cleared in the code shown, so once locked, later Init
-                // calls leave the button disabled.
+                // Set here and cleared at the start of each Init call, so the lock applies only to
+                // the lobby currently shown.
                 _needLocked = true;
                 _matchButton.SetControlState(UIButton.CONTROL_STATE.DISABLED);
             }
