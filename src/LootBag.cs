@@ -69,6 +69,7 @@ public static class LootBag
 		{
 			
 			_elementCount += count;
+			return true;
 		}
 		return false;
 	}
