@@ -403,8 +403,27 @@ public class MBoxManager : MonoBehaviour {
         {
             ItemInfo itemInfo = GameManager.Instance.PlayerProfile.PlayerInventory.CreateItemInfo();
             EquipAttList attList = GetAttList(itemData, storeType);
-            // Packs and the NONE type fall through these branches, so nothing is granted for them.
+            // The NONE type falls through these branches, so nothing is granted for it.
             GameManager.Instance.PlayerProfile.PlayerInventory.AddItem(itemData, itemInfo, attList, data.Items[0].Count);
+        }
+        else if (storeType == EW_STORE_ITEM_TYPE.STORE_ITEM_PACK)
+        {
+            foreach (var packItem in data.Items)
+            {
+                ItemData packItemData = GameManager.Instance.ItemDatabase[packItem.ItemID];
+                ItemData.ItemType packItemType = ItemData.GetItemType(packItemData);
+                ItemInfo packItemInfo = GameManager.Instance.PlayerProfile.PlayerInventory.CreateItemInfo();
+                if (packItemType == ItemData.ItemType.Weapon || packItemType == ItemData.ItemType.Armor)
+                {
+                    EW_STORE_ITEM_TYPE packStoreType = packItemType == ItemData.ItemType.Weapon ? EW_STORE_ITEM_TYPE.STORE_ITEM_WEAPON : EW_STORE_ITEM_TYPE.STORE_ITEM_ARMOR;
+                    EquipAttList packAttList = GetAttList(packItemData, packStoreType);
+                    GameManager.Instance.PlayerProfile.PlayerInventory.AddItem(packItemData, packItemInfo, packAttList, packItem.Count);
+                }
+                else
+                {
+                    GameManager.Instance.PlayerProfile.PlayerInventory.AddItem(packItemData, packItemInfo, packItem.Count);
+                }
+            }
         }
     }
 
