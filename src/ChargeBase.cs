@@ -198,7 +198,7 @@ public class ChargeBase : IObjectEW
         _bulletDamageScale = specialArr[_currentSpecialLvl]._bulletDamageTune * _paramsScale;
         _releaseAnimID = specialArr[_currentSpecialLvl]._releaseAnimID;
     }
-    private void OnDestory()
+    private void OnDestroy()
     {
         _bulletIdxLvArr = null;
         _shakeCameraEnabled = null;

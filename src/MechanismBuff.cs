@@ -64,8 +64,8 @@ public class MechanismBuff : MonoBehaviour {
 				}
 		
 				// The pool's range ends at the total weight, and the seed comes from the real time
-				// since startup, so instances created at different times roll differently.
-				_buffRndPool = new RndPool<float>((long)(Time.realtimeSinceStartup), 100, 0, _buffWeightRangeArr[_buffWeightRangeArr.Length - 1]);
+				// since startup and the instance id, so each instance rolls differently.
+				_buffRndPool = new RndPool<float>((long)(Time.realtimeSinceStartup) + GetInstanceID(), 100, 0, _buffWeightRangeArr[_buffWeightRangeArr.Length - 1]);
 				_buffRndPool.shuffle();
 				buff_seed = (int)_buffRndPool.GetRndPoint();
 				
@@ -75,7 +75,7 @@ public class MechanismBuff : MonoBehaviour {
 				else IsAutoReactiveEnabled = false;
 		}
 		
-		void OnDestory()
+		void OnDestroy()
 		{
 				_buffWeightRangeArr = null;
 				OnDeactive(false);

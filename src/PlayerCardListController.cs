@@ -34,7 +34,7 @@ public class PlayerCardListController : MonoBehaviour {
 		}
 	}
 	
-	void OnDestory()
+	void OnDestroy()
 	{
         if (VALMELORNetworkManager.UsingVALMELOR)
         {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Object (the engine is not on this machine): name, Destroy at the end of the frame,
-// DontDestroyOnLoad, Instantiate, FindObjectOfType(s), and Unity's "destroyed equals null" comparisons.
+// DontDestroyOnLoad, Instantiate, FindObjectOfType(s), an instance id, and Unity's "destroyed equals null" comparisons.
 using System;
 using System.Collections.Generic;
 
@@ -70,6 +70,12 @@ namespace UnityEngine
         }
 
         public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        // An id of its own for each object while the program runs.
+        public int GetInstanceID()
         {
             return base.GetHashCode();
         }
