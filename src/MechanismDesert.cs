@@ -32,7 +32,7 @@ public class MechanismDesert : Mechanism
             _attackParticlePP = prefab.GetComponent<ParticlePlayer>();
             _attackParticlePP.Init(-1, null, -1, null, _attackParticleAnchor);
 
-            _idleParticlePP._dontDestroyWhenDone = true;
+            _attackParticlePP._dontDestroyWhenDone = true;
         }
         /// <summary>
         /// The desert BF state is called [STATE_ATTACK]
@@ -56,8 +56,7 @@ public class MechanismDesert : Mechanism
             if (AniViewer)
             {
                 AniViewer.OnChangeState(_stateCode[stateIdx].code[CurrentAniCodeIdx], true, 1);
-                // The handlers connected here are disconnected after the loop. AttackStart is not
-                // disconnected there.
+                // The handlers connected here are disconnected after the loop.
                 AniViewer.ConnectFuntion(ref AniViewer.AnimationOver, AttackAniOver);
                 AniViewer.ConnectFuntion(ref AniViewer.AttackIsStart, AttackStart);
                 AniViewer.ConnectFuntion(ref AniViewer.AttackIsEnd, AttackEnd);
@@ -106,6 +105,7 @@ public class MechanismDesert : Mechanism
             if (AniViewer)
             {
                 AniViewer.DisconnectFuntion(ref AniViewer.AnimationOver, AttackAniOver);
+                AniViewer.DisconnectFuntion(ref AniViewer.AttackIsStart, AttackStart);
                 AniViewer.DisconnectFuntion(ref AniViewer.AttackIsEnd, AttackEnd);
             }
             AttackEnd(0);
