@@ -222,6 +222,7 @@ public class MessageController : MonoBehaviour
         // Collapses the background horizontally to zero width, the same hidden state that Start
         // sets.
         _panelBGController.transform.localScale = new Vector3(0, 1, 1);
+        _isBgShowing = false;
 
     }
     public void HideMessageBar()
