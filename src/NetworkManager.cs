@@ -1186,6 +1186,7 @@ public class NetworkManager : MonoBehaviour
 	{
 		_isServer = false;
 		_isMultiplayerEnabled = false;
+		PhotonNetwork.LeaveRoom();
 		
 		if(PvPUIController.Instance)
 		{
@@ -1232,6 +1233,8 @@ public class NetworkManager : MonoBehaviour
 	{
         _isServer = false;
         _isMultiplayerEnabled = false;
+
+		PhotonNetwork.JoinRandomRoom();
 
      	IntentionManager.Instance.NetState = IntentionManager.NetworkState.joiningRoom;
 	}

@@ -3,10 +3,10 @@
 // listed and joined here with their custom properties (a room goes away when its last player leaves); the local
 // player (id 1) is the only player and the master client of its room. Each operation's callbacks
 // (OnConnectedToPhoton, OnConnectedToMaster or OnJoinedLobby, OnCreatedRoom, OnJoinedRoom, OnPhotonCreateRoomFailed,
-// OnPhotonJoinRoomFailed, OnPhotonRandomJoinFailed, OnLeftLobby, OnDisconnectedFromPhoton) are sent, as PUN sends
-// them, to every script of the scene by name, on the next frame while isMessageQueueRunning is on. The client's
-// state lives with a handler object in the scene, so EngineHost.Reset, which destroys every object, starts a fresh
-// client.
+// OnPhotonJoinRoomFailed, OnPhotonRandomJoinFailed, OnLeftRoom, OnLeftLobby, OnDisconnectedFromPhoton) are sent, as
+// PUN sends them, to every script of the scene by name, on the next frame while isMessageQueueRunning is on. The
+// client's state lives with a handler object in the scene, so EngineHost.Reset, which destroys every object, starts a
+// fresh client.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -341,6 +341,33 @@ public static class PhotonNetwork
             }
         }
         Queue("OnPhotonRandomJoinFailed", null);
+    }
+
+    // Joins a random room of the lobby the client is in.
+    public static void JoinRandomRoom()
+    {
+        JoinRandomRoom(Current.lobby, LobbyType.JOIN_IF_OPEN, null);
+    }
+
+    public static void LeaveRoom()
+    {
+        Client c = Current;
+        if (c.room == null)
+        {
+            return;
+        }
+        LeaveCurrentRoom(c);
+        Queue("OnLeftRoom", null);
+        // Back on the master server, as after Connect.
+        if (c.autoJoinLobby)
+        {
+            c.lobby = "";
+            Queue("OnJoinedLobby", null);
+        }
+        else
+        {
+            Queue("OnConnectedToMaster", null);
+        }
     }
 
     // No RPC is buffered in this process: no player can join later to receive it.
