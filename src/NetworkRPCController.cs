@@ -254,7 +254,7 @@ public class NetworkRPCController : MonoBehaviour
 		string[] strHitParam = strHitParams.Split( ',' );
 		for( int i = 0 ; i < strHitParam.Length && IsValidIndex( _player.Hit_Params, i ) ; ++i )
 		{
-			_player.Hit_Params[i] = float.Parse( strHitParam[i] );
+			_player.Hit_Params[i] = float.Parse( strHitParam[i], System.Globalization.CultureInfo.InvariantCulture );
 		    ConsoleManager.Instance.OutputToConsole( "OnRPCRebindEquip Hit_Params["+i+"] = " + _player.Hit_Params[i], EW_OUTPUT_TYPE.NETWORK );
 		}
 
