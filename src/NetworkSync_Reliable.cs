@@ -207,7 +207,7 @@ public class NetworkSync_Reliable : NetworkSyncController
                     isPosChagned = true;
                 }
 
-                if(curScale.x > 0.0f || curScale.y > 0.0f || curScale.z > 0.0f)
+                if(UnityEngine.Mathf.Abs(curScale.x) > 0.0f || UnityEngine.Mathf.Abs(curScale.y) > 0.0f || UnityEngine.Mathf.Abs(curScale.z) > 0.0f)
                 {
                     isScaleChanged = true;
                 }
