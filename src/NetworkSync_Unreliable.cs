@@ -38,7 +38,7 @@ public class NetworkSync_Unreliable : NetworkSyncController
 
         if (stream.isWriting)
         {
-            if (_controller)
+            if (_controller && _controller.AniViewer)
             {
                 _syncDataSend_U.animSpeedScale = _controller.AniViewer.AniSpeedScale;
                 stream.Serialize(ref _syncDataSend_U.animSpeedScale);
