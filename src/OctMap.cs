@@ -112,10 +112,9 @@ public class OctMap : MonoBehaviour {
 			}
 		}
 		
-		// (1,1) is seeded as the previous cell. If the target starts elsewhere, LateUpdate resets
-		// that tile to low, which is harmless because it is already low.
-		_lastx = 1;
-		_lastz = 1;
+		// No cell is seeded as the previous one, so the first cell the target is found in goes high.
+		_lastx = -1;
+		_lastz = -1;
 	}
 
 	void OnDestroy()
@@ -123,10 +122,16 @@ public class OctMap : MonoBehaviour {
 		if(AppManager.Instance != null && AppManager.Instance.BundlesEnabled == true)
 		{
 			// Materials are only released when bundles are enabled.
-			_lowMaterial.mainTexture = null;
+			if(_lowMaterial != null)
+			{
+				_lowMaterial.mainTexture = null;
+			}
 			_lowMaterial = null;
 			
-			_highMaterial.mainTexture = null;
+			if(_highMaterial != null)
+			{
+				_highMaterial.mainTexture = null;
+			}
 			_highMaterial = null;
 		}
 		
@@ -151,7 +156,10 @@ public class OctMap : MonoBehaviour {
 		if(x != _lastx || z != _lastz)
 		{		
 			int idx = _lastz * _width + _lastx;
-			UpdateTile(_tiles[idx], LowMaterial);
+			if(_lastx >= 0)
+			{
+				UpdateTile(_tiles[idx], LowMaterial);
+			}
 			
 			idx = z * _width + x;
 			UpdateTile(_tiles[idx], HighMaterial);
