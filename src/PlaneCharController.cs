@@ -37,6 +37,7 @@ public class PlaneCharController : CharController {
 			_motion = pos - posBeforeMotion;
 			
 			_thisTransform.localPosition = pos;
+			_lastPos = pos;
 	}
 	
 	public override bool isGrounded()
