@@ -86,11 +86,11 @@ public class PlayerCardBoxController : MonoBehaviour {
             {
                 customProperties = (Hashtable)VALMELORNetworkManager.Instance.ParticipantsInfo[participant.ParticipantID];
             }
-            // The property type carries over between keys, so a key that is neither Level nor
-            // Title is handled as whichever type came before it, and before any match it hits the
-            // default case.
+            // The property type is matched afresh for each key, and a key that is neither Level
+            // nor Title is skipped.
             foreach (string pKey in customProperties.Keys)
             {
+                playerCustomPropertiesType = NetworkManager.PlayerCustomPropertiesType.INVALID;
                 if (pKey == NetworkManager.PlayerCustomPropertiesType.Level.ToString())
                 {
                     playerCustomPropertiesType = NetworkManager.PlayerCustomPropertiesType.Level;
@@ -99,7 +99,11 @@ public class PlayerCardBoxController : MonoBehaviour {
                 {
                     playerCustomPropertiesType = NetworkManager.PlayerCustomPropertiesType.Title;
                 }
-                // Every property value is cast to string, so a non-string value throws here.
+                if (playerCustomPropertiesType == NetworkManager.PlayerCustomPropertiesType.INVALID)
+                {
+                    continue;
+                }
+                // Level and Title values are cast to string, so a non-string value throws here.
                 string val = (string)customProperties[pKey];
                 switch (playerCustomPropertiesType)
                 {
@@ -155,10 +159,11 @@ public class PlayerCardBoxController : MonoBehaviour {
 		
 		NetworkManager.PlayerCustomPropertiesType playerCustomPropertiesType = NetworkManager.PlayerCustomPropertiesType.INVALID;
 
-        // Same carry-over matching as the participant overload; Title is recognised but draws no
+        // Same per-key matching as the participant overload; Title is recognised but draws no
         // icon for Photon players.
         foreach(string pKey in player.customProperties.Keys)
         {
+            playerCustomPropertiesType = NetworkManager.PlayerCustomPropertiesType.INVALID;
             if (pKey == NetworkManager.PlayerCustomPropertiesType.Level.ToString())
             {
                 playerCustomPropertiesType = NetworkManager.PlayerCustomPropertiesType.Level;
@@ -168,6 +173,10 @@ public class PlayerCardBoxController : MonoBehaviour {
                 playerCustomPropertiesType = NetworkManager.PlayerCustomPropertiesType.Title;
             }
 
+            if (playerCustomPropertiesType == NetworkManager.PlayerCustomPropertiesType.INVALID)
+            {
+                continue;
+            }
 		    string val = (string)player.customProperties[pKey];
 			switch(playerCustomPropertiesType)
 			{
