@@ -464,7 +464,7 @@ public class PlayerWarrior : ActionController
                 {
                     SendRPC("OnRPCAddDot", RPCMode.Others, (int)EW_HIT_DOT_TYPE_SET.POISON, bufferEffect.TimeRemaining, FullHpValue * ratioPoison);
                 }
-                AddDot(EW_HIT_DOT_TYPE_SET.POISON, bufferEffect.TimeRemaining, (float)HitPoint * ratioPoison);
+                AddDot(EW_HIT_DOT_TYPE_SET.POISON, bufferEffect.TimeRemaining, FullHpValue * ratioPoison);
                 break;
             default:
                 break;
