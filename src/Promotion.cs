@@ -107,9 +107,9 @@ public class PromotionValue
 		
 		if(isInTime)
 		{
-			// The label shows the ratio itself as a percent: 0.3 gives "30%". The number the
+			// The label shows the discount as a percent: a ratio of 0.7 gives "30%". The number the
 			// player pays is still the original times the ratio.
-			_offText.Text = string.Format(_offFormat, Mathf.RoundToInt(ratio*100).ToString()+"%");
+			_offText.Text = string.Format(_offFormat, Mathf.RoundToInt((1f - ratio)*100).ToString()+"%");
 		}
 		else
 		{
