@@ -8,6 +8,7 @@ public class PvPRankController : MonoBehaviour, CountDownCallBack {
 
     private const int MAX_NUMBER = 10;
     public HandControl handCtrl;
+    private HandControl _origPrevHandCtrl;
     //设置单例接口
     private static PvPRankController _instance;
     public static PvPRankController Instance
@@ -459,11 +460,18 @@ public class PvPRankController : MonoBehaviour, CountDownCallBack {
             _lastWeekTab.gameObject.SetActive(PvPManager.Instance.LastWeekScores!=null);
             // With no last-week data the last-week tab is hidden and removed from the gamepad
             // chain by linking the tabs on either side of it.
+            if(_origPrevHandCtrl == null)
+                _origPrevHandCtrl = handCtrl._prevHandCtrl;
             if(PvPManager.Instance.LastWeekScores == null)
             {
-                HandControl handCtrl1 = handCtrl._prevHandCtrl._prevHandCtrl;
+                HandControl handCtrl1 = _origPrevHandCtrl._prevHandCtrl;
                 handCtrl._prevHandCtrl = handCtrl1;
                 handCtrl1._nextHandCtrl = handCtrl;
+            }
+            else
+            {
+                handCtrl._prevHandCtrl = _origPrevHandCtrl;
+                _origPrevHandCtrl._prevHandCtrl._nextHandCtrl = _origPrevHandCtrl;
             }
             _thisWeekTab.Value = true;
             _lastWeekTab.Value = false;
