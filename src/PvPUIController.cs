@@ -883,8 +883,8 @@ public class PvPUIController : MonoBehaviour , CountDownCallBack
         if (!NetworkManager.Instance.IsPVPEnabled)
             return;
         Logger.log(LOG_TYPE.Normal, "onLeaveRoom");
-        // The start button comes back only once per lobby visit. hide(true) clears onceIsEnough
-        // again.
+        // Only one restore of the start button is pending at a time. showStartBtn and hide(true)
+        // clear onceIsEnough again.
         if (!_startBtn.controlIsEnabled && !onceIsEnough)
         {
             StartCoroutine(showStartBtn(2.0f));
@@ -901,6 +901,7 @@ public class PvPUIController : MonoBehaviour , CountDownCallBack
         yield return new WaitForSeconds(time);
 		NetworkManager.Instance.StopCoroutine("DoCheckingTimeOut");
         reset();
+        onceIsEnough = false;
         _isSearching = false;
         HomeStatesBarController.Instance.EnableBuyButton();
         if (PvPManager.Instance.IsPractice)
