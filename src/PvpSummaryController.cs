@@ -239,6 +239,7 @@ public class PvpSummaryController : MonoBehaviour
 	{
 		// Keeps the return button hidden until StartSummaryAni reaches its end and shows it.
 		SetButtonState(false);
+		_isShowingVictory = false;
 
 		foreach (UIPanel pnl in pnls)
 		{
@@ -406,6 +407,23 @@ public class PvpSummaryController : MonoBehaviour
 			_txt_streakBonusP2.gameObject.SetActive(false);
 			_lbl_resultStreakBonusP1.gameObject.SetActive(false);
 			_lbl_resultStreakBonusP2.gameObject.SetActive(false);
+		}
+		else
+		{
+			_txt_resultScoreP1.gameObject.SetActive(true);
+			_txt_resultScoreP2.gameObject.SetActive(true);
+			_txt_resultChangeScoreP1.gameObject.SetActive(true);
+			_txt_resultChangeScoreP2.gameObject.SetActive(true);
+			_lbl_resultScoreP1.gameObject.SetActive(true);
+			_lbl_resultScoreP2.gameObject.SetActive(true);
+			_lbl_resultScoreChangeP1.gameObject.SetActive(true);
+			_lbl_resultScoreChangeP2.gameObject.SetActive(true);
+			_txt_streakCountP1.gameObject.SetActive(true);
+			_txt_streakCountP2.gameObject.SetActive(true);
+			_txt_streakBonusP1.gameObject.SetActive(true);
+			_txt_streakBonusP2.gameObject.SetActive(true);
+			_lbl_resultStreakBonusP1.gameObject.SetActive(true);
+			_lbl_resultStreakBonusP2.gameObject.SetActive(true);
 		}
 	}
 	
