@@ -170,7 +170,8 @@ public class ResurgeWindow : MonoBehaviour {
 	
 	void DoGiveUp()
 	{
-		PopupManager.Instance.Close();
+		if(PopupManager.Instance != null)
+			PopupManager.Instance.Close();
 		CombatController.Instance.GiveUp();
 		IntentionManager.Instance.IsTimeUp =  _isTimeUp;
 		IntentionManager.Instance.onExitCombat();
