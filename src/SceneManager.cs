@@ -132,12 +132,14 @@ public class SceneManager : MonoBehaviour {
 			}
 		}
 		else {
-			// The first time, the dodge tutorial is always shown. The flag is then set and saved,
-			// so later loads use the rotation above.
+			// The first time, the dodge tutorial is always shown. The flag is then set and saved on
+			// a PvP load, so later loads use the rotation above.
 			tipGroupIndex = tipGroup_Dodge;
 			tipItemIndex = 0;
-			TutorialManager.Instance.IsTutorialPvPFinished = true;
-			GameManager.Instance.Save();
+			if ( NetworkManager.Instance.IsPVPEnabled ) {
+				TutorialManager.Instance.IsTutorialPvPFinished = true;
+				GameManager.Instance.Save();
+			}
 		}
 	}
 
