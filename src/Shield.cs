@@ -30,6 +30,11 @@ public class Shield : MonoBehaviour {
 	
 	public void Show()
 	{
+		// Ends any hiding still running and removes the shield it was shrinking.
+		StopAllCoroutines();
+		if (shieldTransform != null)
+			GameManager.Instance.DestoryObject(shieldTransform.gameObject);
+		
 		GameObject go = GameManager.Instance.InstanceObjectLocal(shieldPreb, thisTransform.position, Quaternion.identity);
 		shieldTransform = go.transform;
 		
