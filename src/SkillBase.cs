@@ -139,7 +139,7 @@ public class SkillBase : IObjectEW
 	{
 		get
 		{
-			return _paramsScale[_currentPoint];
+			return _paramsScale[AniCodeIdx];
 		}
 	}
 
@@ -147,7 +147,7 @@ public class SkillBase : IObjectEW
 	{
 		get
 		{
-			return _rageCost[_currentPoint];
+			return _rageCost[AniCodeIdx];
 		}
 	}
 
@@ -189,8 +189,8 @@ public class SkillBase : IObjectEW
 	public void GetAspDamage(Attacker weapon0, Attacker asp)
 	{
 		// Example: weapon base 100 with a step factor of 0.5 gives an asp base of 50.
-		asp.BaseValue = weapon0.BaseValue * _aspDamage[CurrentPoint];
-		asp._baseDamageScale = _aspDamage[CurrentPoint];
+		asp.BaseValue = weapon0.BaseValue * _aspDamage[AniCodeIdx];
+		asp._baseDamageScale = _aspDamage[AniCodeIdx];
 	}
 
 	public bool IsEnabled()
