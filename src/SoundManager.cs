@@ -57,7 +57,7 @@ public class SoundManager : MonoBehaviour
             }
             else if ((!_enableBGM) && (value))
             {
-                if (_bgmSource)
+                if (_bgmSource && (_lastMusicName != null))
                 {
                     // Re-enabling resumes the last requested name with a short 0.1 s fade.
                     PlayBGMWithFade(_lastMusicName, 0.1f);
@@ -170,6 +170,7 @@ public class SoundManager : MonoBehaviour
             // disabled.
             _bgmSource.clip = null;
             _loadingMusicName = null;
+            _currentMusicName = null;
             _isLoadingBGMusic = false;
         }
     }
@@ -184,6 +185,7 @@ public class SoundManager : MonoBehaviour
 
     IEnumerator StopBGMWithFade(float fadeTime)
     {
+        string stoppingName = _loadingMusicName;
         if (_bgmSource.isPlaying)
         {
             float time = fadeTime;
@@ -196,8 +198,11 @@ public class SoundManager : MonoBehaviour
             }
             _bgmSource.Stop();
         }
-        _loadingMusicName = null;
-        _currentMusicName = null;
+        if (_loadingMusicName == stoppingName)
+        {
+            _loadingMusicName = null;
+            _currentMusicName = null;
+        }
     }
 
     string _lastMusicName;
@@ -295,7 +300,7 @@ public class SoundManager : MonoBehaviour
             }
             _isLoadingBGMusic = false;
             // Plays only if no newer request replaced the name while loading.
-            if (_loadingMusicName == musicName)
+            if ((_loadingMusicName == musicName) && _enableBGM)
             {
                 _bgmSource.Play();
                 _currentMusicName = musicName;
