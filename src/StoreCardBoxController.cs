@@ -112,7 +112,8 @@ public class StoreCardBoxController : MonoBehaviour
     {
         if (_isVisibleLimit)
         {
-            StartCoroutine(CountDownVisibleLimit());
+            StopCoroutine("CountDownVisibleLimit");
+            StartCoroutine("CountDownVisibleLimit");
         }
         if (_isSaleOffLimit)
         {
@@ -156,8 +157,7 @@ public class StoreCardBoxController : MonoBehaviour
     /// <summary>
     /// Counts down to _visibleEndTime once a second using the same PST clock as the sale checks.
     /// When the end time passes, the card asks the store list to remove it. This coroutine is
-    /// started with an IEnumerator, so the string-based StopCoroutine calls elsewhere cannot stop
-    /// it; only StopAllCoroutines or disabling the card ends it.
+    /// started by name, so StopCoroutine by name, StopAllCoroutines or disabling the card ends it.
     /// </summary>
     private IEnumerator CountDownVisibleLimit()
     {
@@ -420,7 +420,7 @@ public class StoreCardBoxController : MonoBehaviour
                 string countStr = StringUtils.GetSplitNumberString(saleOffIapCost);
                 _iapCountText.Text = string.Format(format, countStr);
 
-                _sellPrice.Text = string.Empty;
+                _sellPrice.Text = _priceColorTag + IAPManager.Instance.GetProductPriceStr(_storeData.IapCost.IapId);
                 _freeText.Text = string.Empty;
             }
 
@@ -735,11 +735,12 @@ public class StoreCardBoxController : MonoBehaviour
         // "0" means the card has no visibility window. Any other start value turns on the end-time
         // countdown, and the card removes itself when that time runs out. Only the end time is
         // parsed; the start time is not read.
+        StopCoroutine("CountDownVisibleLimit");
         if (_storeData._visibleStartTime != "0")//input is 0 or a valid time
         {
             _isVisibleLimit = true;
             _visibleEndTime = TimeUtils.ConvertFromStringWithSplit(_storeData._visibleEndTime, ",");
-            StartCoroutine(CountDownVisibleLimit());
+            StartCoroutine("CountDownVisibleLimit");
         }
         else
         {
