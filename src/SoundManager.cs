@@ -277,6 +277,10 @@ public class SoundManager : MonoBehaviour
     IEnumerator StreamPlay(string musicName)
     {
         string filePath = Path.Combine(Application.streamingAssetsPath, musicName);
+        if (!filePath.Contains("://"))
+        {
+            filePath = "file://" + filePath;
+        }
         Debug.Log("[BG Music] " + Application.streamingAssetsPath + musicName);
 
         _currentMusicName = null;

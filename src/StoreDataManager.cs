@@ -157,6 +157,10 @@ public class StoreDataManager : MonoBehaviour
         if (!File.Exists(cacheFileName))
         {
             bundleUrl = Path.Combine(Application.streamingAssetsPath , BundleFileName);
+            if (!bundleUrl.Contains("://"))
+            {
+                bundleUrl = "file://" + bundleUrl;
+            }
         }
         else
         {
