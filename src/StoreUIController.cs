@@ -29,6 +29,7 @@ public class StoreUIController : MonoBehaviour
     public bool maskNetworkReachable = false;
     private bool networkReachable = true;
     private bool _needRest = false;
+    private float _baseListHeight = -1f;
     public int iapStartposition = 75;
     public static StoreUIController Instance {
         get{
@@ -58,7 +59,11 @@ public class StoreUIController : MonoBehaviour
     {
         // Scales the authored height from a 640-pixel reference, e.g. 400 on a 1280-pixel-high
         // screen becomes 800.
-        float listHeight = _scrollList.viewableArea.y;
+        if (_baseListHeight < 0f)
+        {
+            _baseListHeight = _scrollList.viewableArea.y;
+        }
+        float listHeight = _baseListHeight;
         _scrollList.viewableArea.y = Screen.height * listHeight / 640f;
         _scrollList.viewableArea.x = Screen.width;
         _scrollList.SetupCameraAndSizes();
@@ -214,6 +219,9 @@ public class StoreUIController : MonoBehaviour
             // The first index seen for each category becomes its jump target, which relies on the
             // list already being sorted so each category is contiguous.
             _storeCategoryIndex = new Dictionary<string, int>();
+            _gangnamItemIndex = -1;
+            _storeIAPHcIndex = -1;
+            _storeIAPScIndex = -1;
             int index = 0;
             string lastCategory = string.Empty;
             foreach(StoreData data in _storeDataList)
@@ -1123,7 +1131,11 @@ public class StoreUIController : MonoBehaviour
     public IEnumerator UpdateList()
     {
         Debug.Log("In UpdateList");
-        float listHeight = _scrollList.viewableArea.y;
+        if (_baseListHeight < 0f)
+        {
+            _baseListHeight = _scrollList.viewableArea.y;
+        }
+        float listHeight = _baseListHeight;
         _scrollList.viewableArea.y = Screen.height * listHeight / 640f;
         _scrollList.viewableArea.x = Screen.width;
         _scrollList.SetupCameraAndSizes();
