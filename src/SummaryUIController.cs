@@ -48,6 +48,8 @@ public class SummaryUIController : MonoBehaviour {
 	private int _totalScore;
 	private bool _hasNewItem;
 	private bool _newTitle;
+	private bool _showLeftButton = true;
+	private bool _showRightButton = true;
 	
 	
 	public SpriteText _moneyCount;
@@ -254,6 +256,9 @@ public class SummaryUIController : MonoBehaviour {
 		                                     out towerNormalBonus);
 		
 		GameManager.Instance.PlayerProfile.ChangeLevelRank(GameManager.Instance.SelectedStageId, _rank);
+		
+		_showLeftButton = leftButton != null;
+		_showRightButton = rightButton != null;
 		
 		
 		if(null != _leftButton) {
@@ -623,12 +628,12 @@ public class SummaryUIController : MonoBehaviour {
 	}
 	
 	private void EnableButtons(bool enable) {
-		_leftButton.Hide(!enable);
+		_leftButton.Hide(!(enable && _showLeftButton));
 		_middleButton.Hide(!enable);
-		_rightButton.Hide(!enable);
-		_leftButton.controlIsEnabled = enable;
+		_rightButton.Hide(!(enable && _showRightButton));
+		_leftButton.controlIsEnabled = enable && _showLeftButton;
 		_middleButton.controlIsEnabled = enable;
-		_rightButton.controlIsEnabled = enable;
+		_rightButton.controlIsEnabled = enable && _showRightButton;
 		
 		// The new-item alert appears only when enabling and only if ShowVictory received
 		// hasNewItem; the skill alert is always hidden here.
