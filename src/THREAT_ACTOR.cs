@@ -85,14 +85,16 @@ public class THREAT_ACTOR
 		else if(targ == _currentThreatTarget.Target)
 		{
 			int ttValue = 0;
-			// Finds the first entry whose threat is higher than every entry before it, not the
-			// overall maximum.
-			index = _threatList.FindIndex(delegate(THREAT tt)
-            { 
-				bool flag = tt.Threat > ttValue; 
-				if(flag) ttValue = tt.Threat; 
-				return flag; 
-			});		
+			// Finds the entry with the highest threat.
+			index = -1;
+			for(int i = 0; i < _threatList.Count; i++)
+			{
+				if(_threatList[i].Threat > ttValue)
+				{
+					ttValue = _threatList[i].Threat;
+					index = i;
+				}
+			}
 			if(index >= 0)
 			{
 				_currentThreatTarget = _threatList[index];
