@@ -102,13 +102,13 @@ public class UILayout : MonoBehaviour {
         float delta_y = _height - _insets._top - _insets._bottom;
 
         float start_x = -_width / 2 + _insets._left;
-        float start_y = _height / 2 + _insets._top;
+        float start_y = _height / 2 - _insets._top;
         // For example a width of 100 with no insets and 3 columns gives a gap of 25, so x
         // positions are -25, 0 and 25.
         float d_x = delta_x / (_column + 1);
         float d_y = delta_y / (_row + 1);
         start_x += d_x;
-        start_y += d_y;
+        start_y -= d_y;
         int index = 0;
         for (int i = 0; i < _row; i++)
         {
@@ -121,14 +121,14 @@ public class UILayout : MonoBehaviour {
                     return;
                 }
                 _objList[index].localPosition = new Vector3(start_x, start_y, 0);
-                // start_x is not reset when a row ends, so each new row keeps going to the right
-                // of the one above.
+                // start_x is reset when a row ends, so each new row aligns under the one above.
                 start_x += d_x;
                 index++;
             }
-            // The y value grows each row and starts above the top edge, so rows move upward on
+            start_x -= d_x * _column;
+            // The y value shrinks each row and starts below the top edge, so rows move downward on
             // screen.
-            start_y += d_y;
+            start_y -= d_y;
         }
     }
 }
