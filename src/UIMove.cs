@@ -72,8 +72,8 @@ public class UIMoveType
 
     public float linear(float time)
     {
-        // Not clamped, so time past the duration gives progress above 1.
-        return time / _duration;
+        // Clamped, so time past the duration or below zero gives the end values.
+        return Mathf.Clamp01(time / _duration);
     }
     public float exp(float time)
     {
@@ -301,6 +301,8 @@ public class UIMove : MonoBehaviour
 
     public void play(int index, bool isReverse, bool isToggle)
     {
+        // A reverse right after this move ran forward returns to where the forward move began.
+        bool afterForward = _toggleIndex == index && !_toggleReverse && !_isPlaying;
         if (isToggle)
         {
             // Asking for the same move in the same direction twice does not replay it; the finish
@@ -319,6 +321,10 @@ public class UIMove : MonoBehaviour
                 _toggleReverse = isReverse;
             }
         }
+        if (isReverse && afterForward)
+        {
+            _startPos -= _types[index]._deltaVector;
+        }
         _types[index].play(isReverse, _animation);
 
         _currentMove = _types[index];
@@ -332,6 +338,7 @@ public class UIMove : MonoBehaviour
     public void reset()
     {
         _isPlaying = false;
+        _toggleIndex = -1;
         if (_animation != null)
         {
             _animation.Stop();
