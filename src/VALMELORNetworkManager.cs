@@ -1118,7 +1118,9 @@ public class VALMELORNetworkManager : MonoBehaviour
             if (method != null)
             {
                 Logger.log(LOG_TYPE.Normal, "*** ProcessPacket() Invoking method onself " + p.GetMethodName());
-                method.Invoke(this, new object[] { p });
+                ParameterInfo[] methodParams = method.GetParameters();
+                bool takesPacket = methodParams.Length != 1 || methodParams[0].ParameterType.IsAssignableFrom(typeof(Packet));
+                method.Invoke(this, takesPacket ? new object[] { p } : p.GetParameters());
             }
             else
             {
