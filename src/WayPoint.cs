@@ -20,7 +20,7 @@ public class WayPoint : MonoBehaviour
 
         for (int i = 0; i < wpi.Length; i++)
         {
-            wpi[i].currentPos = childTrans[i + 1].localPosition;
+            wpi[i].currentPos = childTrans[i + 1].position;
             // Clamped so the first point's pre and the last point's next point back to themselves.
             wpi[i].pre = Mathf.Max(i - 1, 0);
             wpi[i].next = Mathf.Min(i + 1, wpi.Length - 1);
