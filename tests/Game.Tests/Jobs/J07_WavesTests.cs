@@ -54,7 +54,7 @@ namespace Game.Tests
             Assert.True(combat.MissionFinishInvoded);
         }
 
-        // Issue 29: in a Play Games match the room's creator judges the waves; its cleared first map opens door 0 on
+        // In a Play Games match the room's creator judges the waves; its cleared first map opens door 0 on
         // this device too (SendRPC to all runs the public target here) and sends the partner the door packet. The
         // waves are fought alone (the test scene's enemies have no network component); the match starts before the
         // last blows.

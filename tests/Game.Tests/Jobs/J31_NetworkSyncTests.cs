@@ -35,7 +35,7 @@ namespace Game.Tests
             Assert.Equal(GameManager.State.COMBAT, game.CurrentState);
         }
 
-        // Issue 14.1: both receivers of the host's start keep its bullet seed (the partner's own differs), so both
+        // Both receivers of the host's start keep its bullet seed (the partner's own differs), so both
         // players' bullet pools (CombatController.Begin) draw the same rolls.
         [Fact]
         public void BothReceiversKeepTheHostsBulletSeed()
@@ -51,7 +51,7 @@ namespace Game.Tests
             Assert.Equal(888f, CombatController.BULLET_RANDOM_SEED);
         }
 
-        // Issue 14.2: the co-op summary's lobby button tells the partner: the quit goes to CombatController, whose
+        // The co-op summary's lobby button tells the partner: the quit goes to CombatController, whose
         // OnRPCRemoteQuit answers it.
         [Fact]
         public void LeavingForTheLobbyTellsThePartnersCombatController()
@@ -68,7 +68,7 @@ namespace Game.Tests
             Assert.Contains("Packet.SendPacket(CombatController, CombatController, OnRPCReceivedRemoteQuitResponse)", PluginCalls.Sent);
         }
 
-        // Issue 14.3: the host's random buff point (rolled by its RndBuffMgr) activates on the partner's side too.
+        // The host's random buff point (rolled by its RndBuffMgr) activates on the partner's side too.
         [Fact]
         public void TheHostsRandomBuffReachesThePartner()
         {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 14.4: while the block tutorial runs (time frozen, waiting for the block), the frame's update keeps
+    /// <summary>While the block tutorial runs (time frozen, waiting for the block), the frame's update keeps
     /// every button but block locked; pressing block ends the tutorial and frees them again.</summary>
     public class BlockTutorialTests : GameTest
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 14.5: purchase records kept by PlayerProfile.BuyIAP survive GameManager's save and load.</summary>
+    /// <summary>Purchase records kept by PlayerProfile.BuyIAP survive GameManager's save and load.</summary>
     public class PurchaseRecordSaveTests : GameTest
     {
         [Fact]
