@@ -234,15 +234,7 @@ public static class PhotonNetwork
         }
         c.state = ConnectionState.Connected;
         Queue("OnConnectedToPhoton", null);
-        if (c.autoJoinLobby)
-        {
-            c.lobby = "";
-            Queue("OnJoinedLobby", null);
-        }
-        else
-        {
-            Queue("OnConnectedToMaster", null);
-        }
+        OnMaster(c);
     }
 
     public static void Disconnect()
@@ -358,16 +350,7 @@ public static class PhotonNetwork
         }
         LeaveCurrentRoom(c);
         Queue("OnLeftRoom", null);
-        // Back on the master server, as after Connect.
-        if (c.autoJoinLobby)
-        {
-            c.lobby = "";
-            Queue("OnJoinedLobby", null);
-        }
-        else
-        {
-            Queue("OnConnectedToMaster", null);
-        }
+        OnMaster(c);
     }
 
     // No RPC is buffered in this process: no player can join later to receive it.
@@ -410,6 +393,20 @@ public static class PhotonNetwork
             }
         }
         return null;
+    }
+
+    // On the master server (after Connect or a left room): into the default lobby when autoJoinLobby is on.
+    static void OnMaster(Client c)
+    {
+        if (c.autoJoinLobby)
+        {
+            c.lobby = "";
+            Queue("OnJoinedLobby", null);
+        }
+        else
+        {
+            Queue("OnConnectedToMaster", null);
+        }
     }
 
     static bool CanJoin(Room r)
