@@ -2998,6 +2998,10 @@ public class ActionController :IObjectEW
         for (int i = 0; i < _dotID.Length; i++)
         {
             DotManager.Instance.ForceRemove(_dotID[i]);
+            if (_dotID[i] >= 0)
+            {
+                DotManager.Instance.DotArray[_dotID[i]].IsAssigned = false;
+            }
             _dotID[i] = -1;
         }
 
@@ -3238,6 +3242,10 @@ public class ActionController :IObjectEW
         for (int i = 0; i < _dotID.Length; i++)
         {
             DotManager.Instance.ForceRemove(_dotID[i]);
+            if (_dotID[i] >= 0)
+            {
+                DotManager.Instance.DotArray[_dotID[i]].IsAssigned = false;
+            }
             _dotID[i] = -1;
         }
         if (ObjectType != EW_OBJECT_TYPE.OBJ_MECHANISM)
@@ -3337,6 +3345,10 @@ public class ActionController :IObjectEW
             for (int i = 0; i < _dotID.Length; i++)
             {
                 DotManager.Instance.ForceRemove(_dotID[i]);
+                if (_dotID[i] >= 0)
+                {
+                    DotManager.Instance.DotArray[_dotID[i]].IsAssigned = false;
+                }
                 _dotID[i] = -1;
             }
         }

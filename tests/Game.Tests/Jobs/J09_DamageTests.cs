@@ -43,6 +43,24 @@ namespace Game.Tests
             BufferEffect.AddBufferTo(player, 0.3f, 3f, EW_BUFFER_TYPE.ON_FIRE);
             EngineHost.Run(31);
             Assert.Equal(450f, player.HitPoint);
+
+            // A burning skeleton holds a slot of the scene's damage-over-time pool; once it dies the slot is free
+            // again, and the next skeleton set alight burns in it.
+            ActionController first = combat.Enemys[0], second = combat.Enemys[1];
+            first.AddDot(EW_HIT_DOT_TYPE_SET.FIRE, 3f, 30f);
+            int slot = DotSlot(first);
+            Assert.True(slot >= 0);
+            first.ReduceHp(first.HitPoint, "Player", false, EW_HIT_DOT_TYPE_SET.UNVALID);
+            first.SetNextState(EW_STATE_LIST.STATE_DIE);
+            EngineHost.RunFrame();
+            second.AddDot(EW_HIT_DOT_TYPE_SET.FIRE, 3f, 30f);
+            Assert.Equal(slot, DotSlot(second));
+        }
+
+        static int DotSlot(ActionController target)
+        {
+            return System.Array.FindIndex(DotManager.Instance.DotArray,
+                d => !d.IsDone && d._dotFunction != null && ReferenceEquals(d._dotFunction.Target, target));
         }
     }
 }
