@@ -664,8 +664,8 @@ public class ItemCardBoxController : MonoBehaviour
 			if (null != PicPrefab)
 			{
 				GameObject newGO = (GameObject)Instantiate(PicPrefab);
-				newGO.transform.localPosition = new Vector3(0, 0, -1);
 				newGO.transform.parent = _itemIconAnchor;
+				newGO.transform.localPosition = new Vector3(0, 0, -1);
 			}
 		}
 	}

@@ -63,6 +63,16 @@ namespace Game.Tests
             card.FillData(ItemCardBoxController.CardMode.INVENTORY, mailItem, null);
             card.ShowDetail();
             Assert.Equal(string.Format(LanguageTextManager.GetString(CraftManager.GetArmorAttName("fire_resist")), 3), detail._currentForgeDesc.Text);
+
+            // A card further down the list showing a store entry of one sword: the sword's icon sits on the card's
+            // icon spot.
+            card.transform.position = new Vector3(0f, -3f, 0f);
+            StoreData entry = new StoreData();
+            entry._displayName = "sword";
+            entry._items = new[] { new ItemPack { _itemID = "weapon_sword_01", _count = 1 } };
+            card.FillData(ItemCardBoxController.CardMode.STORE, mailItem, entry);
+            Transform icon = card._itemIconAnchor.GetChild(card._itemIconAnchor.childCount - 1);
+            Assert.Equal(new Vector3(0f, 0f, -1f), icon.localPosition);
         }
     }
 }
