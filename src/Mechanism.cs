@@ -121,7 +121,6 @@ public class Mechanism : ActionController
 				}
 			}
 		}
-		abl._attribute[0] = 1.0f;
 		if(abl._attribute[0] < 0.01f)
 			abl._attribute[0] = 1.0f;
 		Spawn(abl, _id);

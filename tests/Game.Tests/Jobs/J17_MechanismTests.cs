@@ -25,5 +25,26 @@ namespace Game.Tests
             Assert.True(player.HasActionSwitchFlag((int)EW_ACTION_SWITCH_FLAG.IN_ATTACK_BUFF));
             Assert.False(point.enabled);
         }
+
+        // A breakable crystal of the map (a destroyable mechanism under its trigger) stands with the hit points of
+        // its enemy data (300), not one.
+        [Fact]
+        public void ABreakableCrystalTakesItsHitPointsFromItsEnemyData()
+        {
+            CombatScene.Enter("tower_01_level_01_normal");
+            GameObject spot = new GameObject("crystal_0");
+            spot.SetActive(false);
+            spot.AddComponent<BoxCollider>();
+            spot.AddComponent<Trigger>().Type = Trigger.TYPE.MECHANISM_DESTROYABLE;
+            GameObject model = new GameObject("crystal");
+            model.transform.parent = spot.transform;
+            new GameObject("attack_offset").transform.parent = model.transform;
+            Mechanism crystal = model.AddComponent<Mechanism>();
+            crystal._id = "Dragon_crystal_01";
+            spot.SetActive(true);
+            EngineHost.RunFrame();
+
+            Assert.Equal(300f, crystal.HitPoint);
+        }
     }
 }
