@@ -1526,10 +1526,6 @@ public class CheatManager : MonoBehaviour
             if (GUILayout.Button("Disable hit info: true", new GUILayoutOption[] { GUILayout.ExpandWidth(true), GUILayout.ExpandHeight(true) }))
             {
                 _disableHitInfo = false;
-                if (CombatController.Instance != null)
-                {
-                    CombatController.Instance.DisableSpawnEnemy = _disableHitInfo;
-                }
             }
         }
         else
@@ -1537,10 +1533,6 @@ public class CheatManager : MonoBehaviour
             if (GUILayout.Button("Show hit info: true", new GUILayoutOption[] { GUILayout.ExpandWidth(true), GUILayout.ExpandHeight(true) }))
             {
                 _disableHitInfo = true;
-                if (CombatController.Instance != null)
-                {
-                    CombatController.Instance.DisableSpawnEnemy = _disableHitInfo;
-                }
             }
         }
     }
