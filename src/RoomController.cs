@@ -116,12 +116,12 @@ public class RoomController : MonoBehaviour {
             string pStageKey;
 
             bool isLevelIDIsValid = GameManager.Instance.ResolveLevelInfo(levelID, out pLevelName, out pStageTitleName, out pStageKey);
-            // After an invalid level the code still runs and writes the out values to the labels.
             if (!isLevelIDIsValid)
 			{
 				//we dont have this levelID
 				Logger.logError(LOG_TYPE.Normal,"Dont have that level = " + levelID);
 				BackToLobby();
+				return;
 			}
 			_levelNameText.Text = pLevelName;
             _stageNameText.Text = pStageTitleName;
@@ -179,6 +179,7 @@ public class RoomController : MonoBehaviour {
 			//we dont have this levelID
 			Logger.logError(LOG_TYPE.Normal,"Dont have that level = " + roomLevelID);
 			BackToLobby();
+			return;
 		}
 		
 		if(!NetworkManager.Instance.IsPVPEnabled)

@@ -40,5 +40,24 @@ namespace Game.Tests
             Assert.Equal(stage, game.SelectedStageId);
             Assert.Equal(VALMELORNetworkManager.Lobby_Status.IN_A_MATCH, VALMELORNetworkManager.Instance.MP_Lobby_Status);
         }
+
+        // A room on a level this device does not have (the creator's game is newer) sends the player back towards
+        // the lobby; the room screen it leaves keeps its labels.
+        [Fact]
+        public void ARoomOnALevelThisDeviceLacksGoesBackToTheLobby()
+        {
+            HomeScene.Enter();
+            HomeUIController home = HomeScene.Add<HomeUIController>();
+            RoomController room = HomeScene.Add<RoomController>(r => r._startButton = new GameObject("StartButton"));
+            EngineHost.Run(2);
+            room._stageNameText.Text = "stage";
+            home.isShowingMultiplayerRoom = true;
+
+            VALMELORNetworkManager.Instance.RoomInfo[NetworkManager.RoomCustomPropertiesType.LevelID.ToString()] = "tower_09_level_01_normal";
+            room.Show();
+
+            Assert.False(home.isShowingMultiplayerRoom);
+            Assert.Equal("stage", room._stageNameText.Text);
+        }
     }
 }
