@@ -2997,11 +2997,7 @@ public class ActionController :IObjectEW
 
         for (int i = 0; i < _dotID.Length; i++)
         {
-            DotManager.Instance.ForceRemove(_dotID[i]);
-            if (_dotID[i] >= 0)
-            {
-                DotManager.Instance.DotArray[_dotID[i]].IsAssigned = false;
-            }
+            DotManager.Instance.Release(_dotID[i]);
             _dotID[i] = -1;
         }
 
@@ -3241,11 +3237,7 @@ public class ActionController :IObjectEW
         float destroyTime = 2f;
         for (int i = 0; i < _dotID.Length; i++)
         {
-            DotManager.Instance.ForceRemove(_dotID[i]);
-            if (_dotID[i] >= 0)
-            {
-                DotManager.Instance.DotArray[_dotID[i]].IsAssigned = false;
-            }
+            DotManager.Instance.Release(_dotID[i]);
             _dotID[i] = -1;
         }
         if (ObjectType != EW_OBJECT_TYPE.OBJ_MECHANISM)
@@ -3344,11 +3336,7 @@ public class ActionController :IObjectEW
         {
             for (int i = 0; i < _dotID.Length; i++)
             {
-                DotManager.Instance.ForceRemove(_dotID[i]);
-                if (_dotID[i] >= 0)
-                {
-                    DotManager.Instance.DotArray[_dotID[i]].IsAssigned = false;
-                }
+                DotManager.Instance.Release(_dotID[i]);
                 _dotID[i] = -1;
             }
         }

@@ -367,6 +367,17 @@ public class DotManager : MonoBehaviour
 		}
 	}
 	
+	// For an owner that drops its index: ends the slot's DOT as ForceRemove does and gives the slot back to
+	// the free-slot search.
+	public void Release(int idx)
+	{
+		ForceRemove(idx);
+		if(idx >= 0)
+		{
+			_dotArray[idx].IsAssigned = false;
+		}
+	}
+	
 	//删除前需要保证特效的效果都终止
 	public void RemoveAt(int idx)
 	{
